@@ -1,0 +1,7 @@
+public class CreateTextureFactory : TextureFactory
+{
+    public override CreateTexture Create_Texture()
+    {
+        return new CreateCommonTexture();
+    }
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+using BestHTTP;
+using MiniJSON;
+
+
+public class EnterpriseData {
+  
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+
+    }
+
+    
+
+}

@@ -1,0 +1,191 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using System.IO;
+using System.Text;
+
+public class FailMimiItem : MonoBehaviour
+{
+    public UITexture _Marker;
+    public UILabel _Content;
+    public UILabel _Time;
+
+    public FailMimiData FMData;
+
+    public void FillData(FailMimiData fmdata)
+    {
+        FMData = fmdata;
+        _Time.text = MMUtils._MTime.Get_TimeInterval(DateTime.Now, FMData.CreateTime);
+        StringBuilder builder = new StringBuilder("[333333]");
+        builder.Append(FMData.Title);
+        builder.Append("[-]");
+        builder.Append(Globe.GetTextFromUserData(Globe.GetUserFromJsonList(FMData.RemindUser)));
+        _Content.text = builder.ToString();
+
+        Mimi._Mimi.GetUploadFailMimiMarker(FMData.ID, _Marker, null);
+        EventDelegate.Add(GetComponent<UIButton>().onClick, OnItemClicked);
+    }
+
+    private void OnItemClicked()
+    {
+        ShowSupervise._Instance.ShowPullUpMenu(new List<Menu>() { new Menu("删除", DeleteMimi), new Menu("重新发送", OnResendMimi) });
+    }
+
+    private static string ToSqlNumber(string value)
+    {
+        long number;
+        if (long.TryParse(value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out number))
+            return number.ToString(System.Globalization.CultureInfo.InvariantCulture);
+        return "NULL";
+    }
+
+    void DeleteMimi()
+    {
+        ShowSupervise._Instance.ShowDialogBox(40, () =>
+        {
+            DBHelper.Instance.ExcuteSQL("DELETE FROM UploadingMimi WHERE ID =" + ToSqlNumber(FMData.ID));
+            if (Mimi._Mimi.ExistThisMimi(MimiType.MiMi, "-1", FMData.ID))
+                Mimi._Mimi.DeleteItemFromContainer(FMData.ID);
+            GetComponentInParent<FailMimiManager>().OnDeleteItemFromList(this);
+        });
+    }
+    /// <summary>
+    /// 标题内容点击
+    /// </summary>
+    public void ContentClicked()
+    {
+        UILabel url = UIButton.current.GetComponent<UILabel>();
+        if (url != null)
+        {
+            String tt = url.GetMimiUrlAtPosition(UICamera.lastWorldPosition);
+            if (!String.IsNullOrEmpty(tt))
+            {
+                string[] s = tt.Split('@');
+                OnShowUserInfo(s[1], s[0]);
+            }
+            else
+            {
+                OnItemClicked();
+            }
+        }
+    }
+
+    private void OnShowUserInfo(string nickname, string id)
+    {
+        //View user
+        Dictionary<string, string> dict = new Dictionary<string, string>();
+        dict.Add("id", id);
+        MainManagerController.Page.NewPage(PageTable.OtherPeople.ToString(), nickname, dict);
+    }
+
+
+    private void OnResendMimi()
+    {
+        ShowSupervise._Instance.ShowCircleLoding(-1);
+        Invoke("ToResend", 0.5f);
+    }
+
+    private void ToResend()
+    {
+        string _CurrentNName = FMData.ID;
+        string _CurrentMarkerPath = MMUtils._MPath.LocalUploadResPath + "Marker/" + _CurrentNName + ".png";
+        string _CurrentContentPath = MMUtils._MPath.LocalUploadResPath + "Content/";
+        Directory.CreateDirectory(MMUtils._MPath.LocalUploadResPath + "Marker/");
+        Directory.CreateDirectory(MMUtils._MPath.LocalUploadResPath + "Content/");
+
+        string _NTag = FMData.Title;
+
+        Release _NRelease = new Release(_CurrentNName, _NTag, FMData.Address, FMData.Type, FMData.RemindUser);
+        Mimi._Mimi.GetXmlContent(FMData.ID, (result, nodelist) =>
+            {
+                if (result == 0)
+                {
+                    ShowSupervise._Instance.ShowTip(6);
+                    return;
+                }
+                bool AllResIsOk = true;
+                for (int i = 0; i < nodelist.Count; i++)
+                {
+                    switch (nodelist[i]["type"].InnerText)
+                    {
+                        case "Picture":
+                            if (!File.Exists(_CurrentContentPath + _CurrentNName + ".png"))
+                            {
+                                AllResIsOk = false;
+                                break;
+                            }
+                            ReleaseInfo _RIPinfdo = new ReleaseInfo(_CurrentContentPath + _CurrentNName + ".png",
+                                nodelist[i]["position"].InnerText,
+                                nodelist[i]["rostation"].InnerText,
+                                nodelist[i]["scale"].InnerText,
+                                MimiContentType.Picture);
+                            _NRelease.Add(_RIPinfdo);
+                            break;
+                        case "Audio":
+                            if (!File.Exists(_CurrentContentPath + _CurrentNName + ".bytes"))
+                            {
+                                AllResIsOk = false;
+                                break;
+                            }
+                            ReleaseInfo _RIAuInfo = new ReleaseInfo(_CurrentContentPath + _CurrentNName + ".bytes",
+                                Vector3.zero.ToString(),
+                                Vector3.zero.ToString(),
+                                Vector3.one.ToString(),
+                                MimiContentType.Audio);
+                            _NRelease.Add(_RIAuInfo);
+                            break;
+                        case "Model":
+                            ReleaseInfo _RI3Dinfdo = new ReleaseInfo(nodelist[i]["content"].InnerText,
+                                nodelist[i]["position"].InnerText,
+                                nodelist[i]["rostation"].InnerText,
+                                nodelist[i]["scale"].InnerText,
+                                MimiContentType.Model);
+                            _NRelease.Add(_RI3Dinfdo);
+                            break;
+                        case "Video":
+                        case "IOSVideo":
+                            if (!File.Exists(_CurrentContentPath + _CurrentNName + ".mp4"))
+                            {
+                                AllResIsOk = false;
+                                break;
+                            }
+                            ReleaseInfo _RIVinfdo = new ReleaseInfo(_CurrentContentPath + _CurrentNName + ".mp4",
+                                nodelist[i]["position"].InnerText,
+                                nodelist[i]["rostation"].InnerText,
+                                nodelist[i]["scale"].InnerText,
+                                MimiContentType.Video);
+                            _NRelease.Add(_RIVinfdo);
+                            break;
+                    }
+                    if (!AllResIsOk)
+                        break;
+                }
+                if (!File.Exists(_CurrentMarkerPath))
+                {
+                    AllResIsOk = false;
+                }
+                else
+                {
+                    ReleaseInfo _RI_D_infdo = new ReleaseInfo(_CurrentMarkerPath,
+                        Vector3.zero.ToString(),
+                        Vector3.zero.ToString(),
+                        Vector3.one.ToString(),
+                        MimiContentType.DiscernImg);
+                    _NRelease.Add(_RI_D_infdo);
+                }
+                DBHelper.Instance.ExcuteSQL(string.Format("UPDATE UploadingMimi SET createtime = {1} WHERE id = {0}", ToSqlNumber(FMData.ID), MMUtils._MTime.Convert_DateToStamp(DateTime.Now)));
+                ShowSupervise._Instance.CloseCircleLoding();
+                if (AllResIsOk)
+                {
+                    GetComponentInParent<FailMimiManager>().OnDeleteItemFromList(this);
+                    _NRelease.Run();
+                    HomeMimiController._HomeMimiController._IsNeedToReset = true;
+                    MainManagerController.Page.RemovePageFromStack();
+                }
+                else
+                {
+                    ShowSupervise._Instance.ShowTip(12);
+                }
+            });
+    }
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+using MMUtils;
+
+public class FriendsPage : MonoBehaviour
+{
+    public ToggleSupervise _ToggleS;
+	void Start ()
+    {
+        _ToggleS.Init();
+    }
+	
+	// Update is called once per frame
+	void Update ()
+    {
+	
+	}
+}

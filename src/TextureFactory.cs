@@ -1,0 +1,4 @@
+public abstract class TextureFactory
+{
+    public abstract CreateTexture Create_Texture();
+}
