@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using MiniJSON;
-using User;
+using static User;
 
 public class DBHelper : MonoBehaviour
 {

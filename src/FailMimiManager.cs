@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using MMUtils;
+using static MMUtils;
 using MiniJSON;
 using BestHTTP;
 

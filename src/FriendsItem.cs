@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using MMUtils;
+using static MMUtils;
 using BestHTTP;
 
 public class FriendsItem : MonoBehaviour

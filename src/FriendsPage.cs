@@ -1,5 +1,5 @@
 using UnityEngine;
-using MMUtils;
+using static MMUtils;
 
 public class FriendsPage : MonoBehaviour
 {

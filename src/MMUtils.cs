@@ -278,6 +278,7 @@ public struct MPath
         Statistics = Server + "mimi/partakeRecord/";
         Integral = Server + "mimi/score/";
         Missasia = Server + "mimi/missasia/";
+        SpecialEvents = Missasia;
 
         MallPath = Server + "mimi/duiba/";
 

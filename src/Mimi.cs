@@ -253,8 +253,8 @@ public class Mimi : MonoBehaviour
 				newDict["content"].ToString(),//content
 				newDict["discernImg"].ToString().Split(','),//增强现实图片地址
 				isliked,//isLiked
-				newDict["likes"].ToString(),//点赞数
 				newDict["comments"].ToString(),//评论数
+				newDict["likes"].ToString(),//点赞数
 				newDict["forwardNum"].ToString(),//转发数
 				originalIsExist,//原微米是否存在
 				new List<RemindUserData>(),//remindUserlist@谁
@@ -556,7 +556,7 @@ public class Mimi : MonoBehaviour
 		return _MimiMarker.Find((MimiMarker o) => { return o.ID == id && o.UID == uid; });
 	}
 	
-	public void GetMimiMarker(string id , string uid, string[] markerUrl, UITexture[] uitex, Action<int> finishedCallBack, MarkerType markerType, string type)
+	public void GetMimiMarker(string id , string uid, string[] markerUrl, UITexture[] uitex, Action<int> finishedCallBack = null, MarkerType markerType = MarkerType.Thumbnail, string type = "")
 	{
 		if(id == "-1")
 		{
@@ -705,7 +705,7 @@ public class Mimi : MonoBehaviour
 		}
 	}
 	//未加载过增强现实接口并不会返回鉴别地址,只适用在详情页
-	public void GetMimiMarker(string id, UITexture uitex, Action<int> finishedCallBack, MarkerType markerType, string type, string markerURL = "")
+	public void GetMimiMarker(string id, UITexture uitex, Action<int> finishedCallBack = null, MarkerType markerType = MarkerType.Thumbnail, string type = "", string markerURL = "")
 	{
 		int _MimiMarkerIndex = _MimiMarker.FindIndex((MimiMarker o) => { return o.ID == id && o.UID == "-1"; });
 		if(_MimiMarkerIndex == -1)

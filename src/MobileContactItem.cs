@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Framework;
 using BestHTTP;
 using MiniJSON;
-using MMUtils;
+using static MMUtils;
 public class MobileContactItem : MonoBehaviour
 {
     public UITexture _head;

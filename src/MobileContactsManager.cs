@@ -4,7 +4,7 @@ using BestHTTP;
 using MiniJSON;
 using System;
 using Framework;
-using MMUtils;
+using static MMUtils;
 
 public class MobileContactsManager : MonoBehaviour
 {

@@ -24,7 +24,7 @@ public class RStep1 : RStepSupervise
         base.Init();
         _CuttingBoxComp = _CuttingBox.GetComponent<CuttingBox>();
 
-        if (RStepAssistant._RType == RType.Marker)
+        if (RStepAssistant._RType == RSuperviseType.normal)
         {
             EventDelegate.Set(_Btn_FlashLamp.onClick, On_BtnFlashLight_Clicked);
             EventDelegate.Set(_Btn_Capture.onClick, On_BtnCaptureMarker_Clicked);
@@ -56,7 +56,7 @@ public class RStep1 : RStepSupervise
 	public override void Refresh()
 	{
         base.Refresh();
-        if (RStepAssistant._RType == RType.Marker)
+        if (RStepAssistant._RType == RSuperviseType.normal)
         {
             if (FlashLight.trunonAndoff)
             {

@@ -289,7 +289,7 @@ public class RStepAssistant : MonoBehaviour {
                 break;
             case RStep.step2_3:
                 MType mtype = (MType)Get_CacheData(RStep.step2_3, "MType");
-                if (mtype == MType.Fantisy) {
+                if (mtype == MType.model) {
                     object model = Get_CacheData(RStep.step2, "Model");
 
                     _Model = (GameObject)model;

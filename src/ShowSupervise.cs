@@ -215,7 +215,7 @@ public class ShowSupervise : MonoBehaviour {
     /// <param name="Title_ID">标题ID </param>
     /// <param name="Content_ID">内容ID</param>
     /// <param name="Callback">回调</param>
-    public void ShowPromptBox(int Title_ID, int Content_ID, System.Action Callback) {
+    public void ShowPromptBox(int Title_ID, int Content_ID, System.Action Callback = null) {
         Show(ref _PromptBox, 2);
         _PromptBox.Show(_TipDict[Title_ID], _TipDict[Content_ID], Callback);
     }
@@ -230,7 +230,7 @@ public class ShowSupervise : MonoBehaviour {
     /// <param name="Content_ID">将显示的提示文本ID</param>
     /// <param name="ConfirmCallback">确认回调</param>
     /// <param name="CancelCallback">取消回调</param>
-    public void ShowDialogBox(int Content_ID, System.Action ConfirmCallback, System.Action CancelCallback) {
+    public void ShowDialogBox(int Content_ID, System.Action ConfirmCallback, System.Action CancelCallback = null) {
         Show(ref _DialogBox, 3);
         _DialogBox.Show(_TipDict[Content_ID], ConfirmCallback, CancelCallback);
     }
@@ -241,7 +241,7 @@ public class ShowSupervise : MonoBehaviour {
     /// <param name="Content">将显示的提示文本</param>
     /// <param name="ConfirmCallback">确认回调</param>
     /// <param name="CancelCallback">取消回调</param>
-    public void ShowDialogBox(string Content, System.Action ConfirmCallback, System.Action CancelCallback) {
+    public void ShowDialogBox(string Content, System.Action ConfirmCallback, System.Action CancelCallback = null) {
         Show(ref _DialogBox, 3);
         _DialogBox.Show(Content, ConfirmCallback, CancelCallback);
     }
@@ -282,7 +282,7 @@ public class ShowSupervise : MonoBehaviour {
     /// </summary>
     /// <param name="Scene_ID">加载的场景ID，-1：不赋值</param>
     /// <param name="pos">将显示加载动画的位置</param>
-    public void ShowCircleLoding(int Scene_ID, Vector3 pos) {
+    public void ShowCircleLoding(int Scene_ID = -1, Vector3 pos = default(Vector3)) {
         Show(ref _loadingCtrl, 6);
         _loadingCtrl.Show(Scene_ID == -1 ? null : _TipDict[Scene_ID], pos);
     }

@@ -116,7 +116,7 @@ public class TranObjCtrl : MonoBehaviour
     /// </summary>
     /// <param name="trigger"></param>
     /// <param name="triggerAct"></param>
-    public void SetTrigger(bool trigger, Action<GameObject> triggerAct)
+    public void SetTrigger(bool trigger, Action<GameObject> triggerAct = null)
     {
         TriggerAct = triggerAct;
         _Trigger = trigger;

@@ -1,0 +1,24 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Parameters of creating a user item: the user and the widgets that show it
+/// </summary>
+public class CUserParameter
+{
+	public UserContainerType containertype;
+	public UserType type;
+	public string userId;
+	public Dictionary<string, object> userDict;
+	public bool FromDBData;
+	public GameObject itemObj;
+	public UITexture UserHeadPortrait;
+	public UISprite UserSex;
+	public UILabel UserNameLab;
+	public UILabel RemarksLab;
+	public UILabel SignatureLab;
+	public UIButton FollowBtn;
+	public Action FinishedCall;
+	public Action RefreashCall;
+}

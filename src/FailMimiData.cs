@@ -1,0 +1,29 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// A Mimi kept locally because its upload failed
+/// </summary>
+public class FailMimiData
+{
+	public string ID;
+	public string Title;
+	public string Content;
+	public string DiscernImg;
+	public List<object> RemindUser;
+	public AddressData Address;
+	public string Type;
+	public DateTime CreateTime;
+
+	public FailMimiData (string id, string title, string content, string discernImg, List<object> remindUser, AddressData address, string type, DateTime createTime)
+	{
+		ID = id;
+		Title = title;
+		Content = content;
+		DiscernImg = discernImg;
+		RemindUser = remindUser;
+		Address = address;
+		Type = type;
+		CreateTime = createTime;
+	}
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Display language; its number is kept in PlayerPrefs
+/// </summary>
+public enum Language
+{
+	SimplifiedChinese,
+	TraditionalChinese
+}

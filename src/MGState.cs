@@ -1,0 +1,9 @@
+/// <summary>
+/// State of a task fetch
+/// </summary>
+public enum MGState
+{
+	Ready,
+	Geting,
+	Finished
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Where a captured marker comes from
+/// </summary>
+public enum MarkerSource
+{
+	Caputre,
+	Album
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Kind of push message; its number is the Message table's type
+/// </summary>
+public enum MimiMessageType
+{
+	At
+}

@@ -1,0 +1,18 @@
+/// <summary>
+/// Steps of the release wizard; the name is also the novice-guide key
+/// </summary>
+public enum RStep
+{
+	step0,
+	step1,
+	step1_1,
+	step1_2,
+	step2,
+	step2_1,
+	step2_2,
+	step2_3,
+	step2_4,
+	step2_5,
+	step3,
+	step3_1
+}

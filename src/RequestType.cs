@@ -1,0 +1,8 @@
+/// <summary>
+/// Kind of queued server request
+/// </summary>
+public enum RequestType
+{
+	CheckDynamicByID,
+	UserInfo
+}

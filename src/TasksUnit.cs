@@ -1,0 +1,15 @@
+/// <summary>
+/// A points task or a points record
+/// </summary>
+public class TasksUnit
+{
+	public string ID;
+	public string Title;
+	public string Content;
+	public string Score;
+	public string Icon;
+	public string Type;
+	public string CreateTime;
+	public string TObj;
+	public string RID;
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// How tracked AR content is shown
+/// </summary>
+public enum TrackingState
+{
+	Common,
+	Full
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Ids of tip texts in Resources/Xml/ShowText
+/// </summary>
+public enum tipType
+{
+	NetNotWork = 4
+}
