@@ -58,11 +58,26 @@ namespace MimiPlayer
 				if (button != null) {
 					EventDelegate.Execute (button.onClick);
 				}
-				go.SendMessage ("OnClick", null);
+				if (Receives (go, "OnClick")) {
+					go.SendMessage ("OnClick", null);
+				}
 			} finally {
 				UIButton.current = null;
 			}
 			return "";
+		}
+
+		/// Whether a script of the object has a method of that name (the touch's message needs no receiver).
+		static bool Receives (GameObject go, string message)
+		{
+			foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour> ()) {
+				for (Type t = mb.GetType (); t != typeof (MonoBehaviour); t = t.BaseType) {
+					if (t.GetMethods (AnyMember | BindingFlags.DeclaredOnly).Any (m => m.Name == message)) {
+						return true;
+					}
+				}
+			}
+			return false;
 		}
 
 		/// Types text into the input at path (its onChange runs).
@@ -196,13 +211,14 @@ namespace MimiPlayer
 				if (Time.time >= end && watch.Elapsed.TotalSeconds > RequestCap) {
 					return EngineLoop.Pending + " requests still in flight";
 				}
-				bool busy = EngineLoop.Pending > 0;
-				if (busy) {
-					Thread.Sleep (2);
+				// while requests are in flight, game time runs no faster than real time (as on the phone)
+				var frame = Stopwatch.StartNew ();
+				while (EngineLoop.Pending > 0 && frame.Elapsed.TotalSeconds < EngineLoop.Step) {
+					Thread.Sleep (1);
 				}
 				// a request that ended before this frame has its result run in it
+				settled = EngineLoop.Pending == 0;
 				EngineLoop.Frame ();
-				settled = !busy;
 			}
 			return "";
 		}

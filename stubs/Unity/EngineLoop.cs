@@ -88,7 +88,7 @@ namespace UnityEngine
 						} else {
 							handler.UseProxy = false;
 						}
-						http = new HttpClient (handler);
+						http = new HttpClient (handler) { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
 						httpProxy = proxy;
 					}
 					return http;

@@ -97,7 +97,8 @@ namespace UnityEngine
 			return null;
 		}
 
-		/// The component of that type; added when the object lacks it (the scene that would hold it is not written).
+		/// The component of that type; an engine or NGUI component the object lacks is added (the scene that would hold it is not written).
+		/// An app script is not: the app tests for it and adds it itself; the player's scene table places those the scenes hold.
 		public T GetComponent<T> ()
 		{
 			return (T)(object)GetComponent (typeof (T));
@@ -106,7 +107,7 @@ namespace UnityEngine
 		public Component GetComponent (Type type)
 		{
 			Component c = Find (type);
-			if (c == null && CanAdd (type)) {
+			if (c == null && CanAdd (type) && !EngineLoop.IsAppScript (type)) {
 				c = AddComponent (type);
 			}
 			return c;
