@@ -53,6 +53,7 @@ public class AppController : MonoBehaviour {
     public void LoadingToMain() 
     {
 		ShowSupervise._Instance.ShowCircleLoding (43, new Vector3(0, -150, 0));
+		ToMain ();
     
     }
 

@@ -38,6 +38,7 @@ public class CommonController : MonoBehaviour {
     public void OnBtnMimiClicked()
     { 
 		ShowSupervise._Instance.ShowCircleLoding (45, Vector3.zero);
+		AppController.App.ToRelease ();
 
     }
     

@@ -16,5 +16,6 @@ public class MimiBox : MonoBehaviour {
 		RSuperviseType type = (RSuperviseType)Enum.Parse(typeof(RSuperviseType), UIButton.current.name);
 		RStepAssistant._RType = type;
 		ShowSupervise._Instance.ShowCircleLoding(45, Vector3.zero);
+		AppController.App.ToRelease();
 	}
 }
