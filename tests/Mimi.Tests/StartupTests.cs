@@ -1,0 +1,38 @@
+using System.Linq;
+using Xunit;
+
+namespace Mimi.Tests
+{
+	public class StartupTests
+	{
+		[Fact]
+		public void FirstRunShowsTheGuideThenLogin ()
+		{
+			using (var app = new AppSession ()) {
+				string screen = app.Run ("wait 3", "scene", "call GuideController.OnGotoMimi", "wait 2", "scene");
+				Assert.Contains ("> scene\nGuide\n", screen);
+				Assert.Contains ("> scene\nLogin\n", screen);
+				Assert.Equal ("2.1.0", app.PlayerPref ("LastOpen"));
+			}
+		}
+
+		[Fact]
+		public void LoggedInUserStartsOnTheHomePage ()
+		{
+			using (var app = new AppSession ()) {
+				Assert.Contains ("> scene\nMain\n", app.Run (AppSession.ToLogin.Concat (AppSession.LogIn ("marbury", "marbury199")).Concat (new[] { "scene" }).ToArray ()));
+				Assert.Equal ("199", app.PlayerPref ("MimiUser"));
+				Assert.Contains ("> pages\nHome\n", app.Run ("wait 6", "pages"));
+			}
+		}
+
+		[Fact]
+		public void NewerVersionOnTheServerOffersAnUpdate ()
+		{
+			using (var app = new AppSession ()) {
+				app.Server.Data.Versions.ForEach (v => v ["versionNo"] = "2.2.0");
+				Assert.Contains ("新版本2.2.0", app.Run ("wait 3", "show"));
+			}
+		}
+	}
+}
