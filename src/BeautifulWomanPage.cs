@@ -120,6 +120,7 @@ public class BeautifulWomanPage : MonoBehaviour
         NullTex = Resources.Load("Textures/defaultTx") as Texture;
         DPicturePathder = new StringBuilder(MMUtils._MPath.LocalMissAsia);
         DPicturePathder.Append("/Albums/");
+        Directory.CreateDirectory(DPicturePathder.ToString());
 
         if (ShowEditAlbum)
         {

@@ -142,7 +142,7 @@ public class CountDownGame : MonoBehaviour
             Scale = MiPackContent.Scale,
             Rotation = MiPackContent.Rostation,
             Parent = transform,
-            Index = 0,
+            Index = ARSupervise._Instance._ARTrackObjData.IndexOf(ARTrackData),
         };
 
         GameObject _ModelObj = ARSupervise._Instance.CreateObj(parms, ARTrackData);
@@ -209,7 +209,7 @@ public class CountDownGame : MonoBehaviour
             Scale = MiPackContent.Scale,
             Rotation = MiPackContent.Rostation,
             Parent = transform,
-            Index = 0,
+            Index = ARSupervise._Instance._ARTrackObjData.IndexOf(ARTrackData),
         };
 
         GameObject _ContentObj = ARSupervise._Instance.CreateObj(parms, ARTrackData);

@@ -354,6 +354,7 @@ public class HomeMimiController : MonoBehaviour
         {
             if (Application.loadedLevelName != "Main" || string.IsNullOrEmpty(rep.DataAsText))
             {
+                _IsGetingData = false;
                 return;
             }
             try
@@ -411,6 +412,7 @@ public class HomeMimiController : MonoBehaviour
         {
             if (Application.loadedLevelName != "Main" || string.IsNullOrEmpty(rep.DataAsText) || rep.DataAsText == "null")
             {
+                _IsGetingData = false;
                 return;
             }
             try

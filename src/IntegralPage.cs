@@ -114,6 +114,7 @@ public class IntegralPage : MonoBehaviour
         
         On_AreaPanel_Set();
         SetSignBtn();
+        SetData(User._User.Me.ID);
     }
 
     private void OnDestroy()
@@ -147,7 +148,36 @@ public class IntegralPage : MonoBehaviour
             _Lab_Score.text = data.Score.ToString();
             _Lab_Ranking.text = data.Ranking.Equals("null") ? "未有排名" : "排名" + data.Ranking.ToString();
         }
+        On_GetScore();
         On_GetArea();
+    }
+
+    /// <summary>
+    /// 获取积分、排名与签到状态
+    /// </summary>
+    private void On_GetScore()
+    {
+        HTTPRequest request = new HTTPRequest(new Uri(MMUtils._MPath.Integral + "queryUserSumScore"), HTTPMethods.Post, On_GetScore_Finshed);
+        request.AddField("userId", UserID);
+        request.AddField("tokenId", User._User.Me.ID);
+        request.AddField("token", User._User.Token);
+        request.Send();
+    }
+
+    private void On_GetScore_Finshed(HTTPRequest req, HTTPResponse resp)
+    {
+        if (req.State == HTTPRequestStates.Finished && resp.IsSuccess)
+        {
+            Dictionary<string, object> data = MiniJSON.Json.Deserialize(resp.DataAsText) as Dictionary<string, object>;
+            Dictionary<string, object> scoreInfo = data["userScore"] as Dictionary<string, object>;
+            IntegralSupervise.GetInstance().SetIntegral(UserID, float.Parse(scoreInfo["scoreSum"].ToString()), float.Parse(scoreInfo["scoreDaySum"].ToString()), data["ranking"].ToString());
+            IntegralSupervise.GetInstance().Set_ContinueSign_Score(data["continuAttendScore"].ToString());
+            IntegralSupervise.GetInstance().InitSign(data["isSign"].ToString() == "1");
+        }
+        else
+        {
+            ShowSupervise._Instance.ShowTip(4);
+        }
     }
 
     #region 签到

@@ -338,8 +338,8 @@ public class IntegralSupervise : MonoBehaviour
 
 	public void InitSign(bool isSign)
 	{
-		Set_IsSign(isSign);
 		IsEnableSign = true;
+		Set_IsSign(isSign);
 	}
 
 	public bool IsSign()
@@ -395,6 +395,7 @@ public class IntegralSupervise : MonoBehaviour
 
 		}else
 		{
+			Set_IsSign(false);
 			ShowSupervise._Instance.ShowTip(4);
 		}
 	}
@@ -449,6 +450,7 @@ public class IntegralData
 	public IntegralData(string userID)
 	{
 		UserID = userID;
+		Ranking = "null";
 	}
 
 	public string UserID

@@ -498,11 +498,11 @@ public class MTime
         string value = string.Empty;
         if (ftime > DateTime.Now || ttime < DateTime.Now)
         {
-            value = ftime.ToString("yyyy年MM月dd日hh点") + "至" + ttime.ToString("yyyy年MM月dd日hh点");
+            value = ftime.ToString("yyyy年MM月dd日HH点") + "至" + ttime.ToString("yyyy年MM月dd日HH点");
         }
         else
         {
-            value = "即日起至" + ttime.ToString("yyyy年MM月dd日hh点");
+            value = "即日起至" + ttime.ToString("yyyy年MM月dd日HH点");
         }
         return value;
     }

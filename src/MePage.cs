@@ -110,6 +110,15 @@ public class MePage : MonoBehaviour
 	}
 	#endregion
 
+	#region 个人资料
+	// 头像栏点击：打开自己的资料页，可以编辑
+	public void OnCustomerInfo ()
+	{
+		MainManagerController.Page.NewPage (PageTable.UserInfo.ToString ());
+		MainManagerController.Page.GetStackTransformPage.GetComponentInChildren<SelfUserInfoManager> ().SetInfo (User._User.Me.ID, true);
+	}
+	#endregion
+
 	#region 粉丝、关注、Mimi数量信息
 	/// <summary>
 	/// 重新获取数量

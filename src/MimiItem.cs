@@ -689,7 +689,7 @@ public class MimiItem : MonoBehaviour
         else
         {
             like.CancelLike(_thisData.UserID, _thisData.ID, finished);
-            DBHelper.Instance.RemoveNews("Praise", _thisData.UserID, _thisData.ID);
+            DBHelper.Instance.RemoveNews("Praise", User._User.Me.ID, _thisData.ID);
         }
 
         isPraise = _thisData.IsPraise;

@@ -374,7 +374,7 @@ public class MimiScrollViewManager : MonoBehaviour {
                     {
                         dict = data[a] as Dictionary<string, object>;
 
-                        int forIndex = itemList.FindIndex(o => o.gameObject.name == dict["ID"].ToString());
+                        int forIndex = itemList.FindIndex(o => o.gameObject.name == dict["favoriteId"].ToString());
                         if (forIndex != -1) //已经存在
                         {
                             break;
@@ -630,7 +630,7 @@ public class MimiScrollViewManager : MonoBehaviour {
                     {
                         dict = data[a];
 
-                        int forIndex = itemList.FindIndex(o => o.gameObject.name == dict["ID"].ToString());
+                        int forIndex = itemList.FindIndex(o => o.gameObject.name == dict["favoriteId"].ToString());
                         if (forIndex != -1) //已经存在
                         {
                             break;
@@ -790,7 +790,7 @@ public class MimiScrollViewManager : MonoBehaviour {
             if (PullUpLoadingObj)
                 PullUpLoadingObj.SetActive(true);
 
-            string maxid = itemList[itemList.Count - 1].gameObject.name;
+            string maxid = itemList.Count > 0 ? itemList[itemList.Count - 1].gameObject.name : "0";
 
             switch (_Type)
             {

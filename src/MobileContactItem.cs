@@ -36,7 +36,6 @@ public class MobileContactItem : MonoBehaviour
         CUP.itemObj = gameObject;
         CUP.UserHeadPortrait = _head;
         CUP.UserNameLab = _name;
-        CUP.FollowBtn = _BtnFuc;
         CUP.FinishedCall = () =>
         {
             EventDelegate.Add(GetComponent<UIButton>().onClick, OnShowUserInfo);

@@ -107,6 +107,7 @@ public class MySignUpPage : MonoBehaviour
             {
                 StringBuilder albumPath = new StringBuilder(MMUtils._MPath.LocalMissAsia);
                 albumPath.Append("/Albums/");
+                Directory.CreateDirectory(albumPath.ToString());
                 for (int i = 0; i < _Tran_AlbumParent.childCount; i++)
                 {
                     byte[] picbytes = (_Tran_AlbumParent.GetChild(i).GetComponent<UITexture>().mainTexture as Texture2D).EncodeToPNG();

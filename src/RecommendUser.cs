@@ -192,7 +192,7 @@ public class RecommendUser : MonoBehaviour {
 				
 				for(int a=0;a<loadCount;a++){
 					dict = userList[a] as Dictionary<string,object>;	
-					dict.Add("distance",nearUserDis[a]);
+					dict.Add("distance",nearUserDis[nearUserIDs.IndexOf(dict["id"].ToString())]);
 
 					DataList.Add(dict);
 				}

@@ -660,6 +660,7 @@ public class Register : MonoBehaviour
             if (_HeadUITex.mainTexture != _HeadInitTex)
             {
                 var bytes = (_HeadUITex.mainTexture as Texture2D).EncodeToPNG();
+                Directory.CreateDirectory(MMUtils._MPath.LocalUserPath);
                 File.WriteAllBytes(MMUtils._MPath.LocalUserPath + _RegisterID + ".mimi", bytes);
 
                 QiniuInterface qiniuInterface = new QiniuInterface();
@@ -682,6 +683,8 @@ public class Register : MonoBehaviour
                 qiniuInterface.UpFailure += (object sender, OnFailure e) =>
                 {
                     ShowSupervise._Instance.ShowTip(20);
+                    ShowSupervise._Instance.CloseCircleLoding();
+                    Step4SubmitBtn.enabled = true;
                 };
             }
             else

@@ -30,7 +30,7 @@ public class TasksItem : MonoBehaviour
             _Btn_Sign.gameObject.SetActive(true);
             _Lab_Tip.gameObject.SetActive(false);
             _Btn_Sign.enabled = false;
-            SetSignBtn();
+            EnableSignData();
         }
         else
         {

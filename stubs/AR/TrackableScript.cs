@@ -1,6 +1,7 @@
-// Stand-in for the armarkerless AR SDK: a marker the camera tracks; the player says when the camera finds or loses it (Track)
+// Stand-in for the armarkerless AR SDK: a marker the camera tracks through the app's ARScript; the player says when the camera finds or loses it (Track)
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using UnityEngine;
 
 [StandIn]
@@ -25,8 +26,11 @@ public class TrackableScript : MonoBehaviour
 	// Live trackables in creation order.
 	static readonly List<TrackableScript> live = new List<TrackableScript> ();
 
-	// Whether the camera sees the marker now.
-	bool inView;
+	// The tracker's id of the marker (-1: not loaded).
+	int markerId = -1;
+
+	[DllImport ("armarkerless")]
+	static extern void ARStandIn_SetInView (int markerId, int found);
 
 	void Awake ()
 	{
@@ -36,15 +40,29 @@ public class TrackableScript : MonoBehaviour
 	void OnDestroy ()
 	{
 		live.Remove (this);
+		if (markerId >= 0) {
+			arScript.arScript.unloadMarker (markerId);
+		}
 	}
 
-	// Each frame the tracker's state is compared with what the camera sees, as the SDK polls it.
+	// The marker is loaded into the tracker, which starts with it.
+	void Start ()
+	{
+		arScript.StartTracking ();
+		markerId = arScript.arScript.loadImageMarker (markerFileOrURL, sourceType);
+	}
+
+	// Each frame the tracker is asked whether it tracks the marker (then the object is put where the marker is), as the SDK polls it.
 	void Update ()
 	{
-		if (!_CanTrack || inView == _ThisTracking) {
+		bool tracked = markerId >= 0 && arScript.arScript.isTrackingMarker (markerId);
+		if (tracked) {
+			arScript.arScript.transformModel (transform, markerId);
+		}
+		if (!_CanTrack || tracked == _ThisTracking) {
 			return;
 		}
-		_ThisTracking = inView;
+		_ThisTracking = tracked;
 		if (_OnTrack != null) {
 			_OnTrack (_ThisTracking, gameObject.name);
 		}
@@ -65,7 +83,7 @@ public class TrackableScript : MonoBehaviour
 			Debug.Log ("No marker " + index + ": " + tracked.Count + " in the camera's scene");
 			return;
 		}
-		tracked[index].inView = found;
+		ARStandIn_SetInView (tracked[index].markerId, found ? 1 : 0);
 	}
 }
 

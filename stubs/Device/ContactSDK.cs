@@ -23,5 +23,7 @@ public static class ContactSDK
 	{
 		LastSmsPhone = phone;
 		LastSmsText = text;
+		// the composer the user would see
+		Console.WriteLine ("SMS composer to " + phone + ": " + text);
 	}
 }

@@ -1,7 +1,9 @@
-// Stand-in for the native map and location plugin (Baidu LBS): the phone stands at MIMI_LOCATION ("lat,lng"); maps are not drawn
+// Stand-in for the native map and location plugin (Baidu LBS): the phone stands at MIMI_LOCATION ("lat,lng"); maps are not drawn;
+// nearby people come from the LBS cloud (api.map.baidu.com, answered by the server replacement through the proxy)
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Net.Http;
 using UnityEngine;
 
 public static class LBSPlugin
@@ -70,16 +72,73 @@ public static class LBSPlugin
 		Raise (() => GetAddressFinshed, MiniJSON.Json.Serialize (address));
 	}
 
-	// The real plugin publishes the user's position to Baidu's LBS cloud and asks it for the users near it. That cloud
-	// holds other phones' positions, which are not here: no user is near.
+	// The LBS cloud the real plugin talks to (Baidu's geodata and geosearch services), reached like every other service; the search radius in metres.
+	const string Cloud = "http://api.map.baidu.com/";
+	const int Radius = 10000;
+	static string publishedUser;
+
+	// Publishes the user's position to the LBS cloud, then asks it for the users near it (the user left out): [{uid, distance}], "" when the cloud fails.
 	public static void GetNearbyPeople (string userId)
 	{
-		Raise (() => GetNearbyFinshed, "[]");
+		string[] point = Location.Split (',');
+		string lat = point[0].Trim (), lng = point[1].Trim ();
+		publishedUser = userId;
+		Send (HttpMethod.Post, Cloud + "geodata/v3/poi/create", new Dictionary<string, string> { { "user_id", userId }, { "latitude", lat }, { "longitude", lng } }, created => {
+			if (created == null) {
+				Raise (() => GetNearbyFinshed, "");
+				return;
+			}
+			Send (HttpMethod.Get, Cloud + "geosearch/v3/nearby?location=" + lng + "," + lat + "&radius=" + Radius, null, found => {
+				var near = new List<object> ();
+				var answer = found == null ? null : MiniJSON.Json.Deserialize (found) as Dictionary<string, object>;
+				if (answer == null || !(answer ["contents"] is List<object>)) {
+					Raise (() => GetNearbyFinshed, "");
+					return;
+				}
+				foreach (Dictionary<string, object> poi in (List<object>)answer ["contents"]) {
+					if (poi ["user_id"].ToString () != userId) {
+						near.Add (new Dictionary<string, object> { { "uid", poi ["user_id"].ToString () }, { "distance", poi ["distance"].ToString () } });
+					}
+				}
+				Raise (() => GetNearbyFinshed, MiniJSON.Json.Serialize (near));
+			});
+		});
 	}
 
 	// Removes the user's position from the LBS cloud.
 	public static void ClearUser ()
 	{
+		if (publishedUser != null) {
+			Send (HttpMethod.Post, Cloud + "geodata/v3/poi/delete", new Dictionary<string, string> { { "user_id", publishedUser } }, answer => { });
+		}
+	}
+
+	// One call to the cloud; done gets the answer's text (null when it failed) on the frame loop.
+	static void Send (HttpMethod method, string url, Dictionary<string, string> form, Action<string> done)
+	{
+		EngineLoop.BeginRequest ();
+		System.Threading.Tasks.Task.Run (async () => {
+			string text = null;
+			try {
+				var message = new HttpRequestMessage (method, url);
+				if (form != null) {
+					message.Content = new FormUrlEncodedContent (form);
+				}
+				using (HttpResponseMessage answer = await EngineLoop.Http.SendAsync (message)) {
+					if (answer.IsSuccessStatusCode) {
+						text = await answer.Content.ReadAsStringAsync ();
+					}
+				}
+			} catch (Exception) {
+			}
+			EngineLoop.Post (() => {
+				try {
+					done (text);
+				} finally {
+					EngineLoop.EndRequest ();
+				}
+			});
+		});
 	}
 
 	static string Point (double latitude, double longitude)

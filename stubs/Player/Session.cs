@@ -27,15 +27,17 @@ namespace MimiPlayer
 			get { return backend; }
 		}
 
-		/// Starts the server replacement (unless http_proxy is set), then the first scene, Init.
+		/// Starts the server replacement (unless http_proxy is set; its data kept in MIMI_DATA/server.json), then the first scene, Init.
 		public void Start ()
 		{
 			if (string.IsNullOrEmpty (Environment.GetEnvironmentVariable ("http_proxy"))) {
-				backend = Backend.Start ();
+				// the server keeps its data in the data folder, so that a later run knows the accounts and tokens of this one
+				backend = Backend.Start (0, null, System.IO.Path.Combine (Application.persistentDataPath, "server.json"));
 				Environment.SetEnvironmentVariable ("http_proxy", backend.ProxyUrl);
 			}
 			EngineLoop.SceneBuilder = Scenes.Build;
 			EngineLoop.PrefabScript = Scenes.PrefabScript;
+			EngineLoop.PrefabBuilder = Scenes.BuildPrefab;
 			Application.LoadLevel ("Init");
 			// the scene loads at the end of the first frame; its scripts start in the second
 			EngineLoop.Frame ();

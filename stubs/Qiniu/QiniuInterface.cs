@@ -126,17 +126,23 @@ public class QiniuInterface
 		System.Threading.Tasks.Task.Run (async () => {
 			Action result;
 			try {
-				var message = new HttpRequestMessage (method, url);
-				if (localPath != null) {
-					message.Content = new ByteArrayContent (File.ReadAllBytes (localPath));
-				}
-				using (HttpResponseMessage answer = await EngineLoop.Http.SendAsync (message, token)) {
-					byte[] body = await answer.Content.ReadAsByteArrayAsync (token);
-					var failure = new OnFailure { StatusCode = (int)answer.StatusCode, Error = answer.ReasonPhrase };
-					if (answer.IsSuccessStatusCode) {
-						result = () => finished (body);
-					} else {
-						result = () => failed (failure);
+				// a file URI (content kept on the phone) is read from disk, as the wrapper's web client reads it
+				if (url.IsFile) {
+					byte[] local = File.ReadAllBytes (url.LocalPath);
+					result = () => finished (local);
+				} else {
+					var message = new HttpRequestMessage (method, url);
+					if (localPath != null) {
+						message.Content = new ByteArrayContent (File.ReadAllBytes (localPath));
+					}
+					using (HttpResponseMessage answer = await EngineLoop.Http.SendAsync (message, token)) {
+						byte[] body = await answer.Content.ReadAsByteArrayAsync (token);
+						var failure = new OnFailure { StatusCode = (int)answer.StatusCode, Error = answer.ReasonPhrase };
+						if (answer.IsSuccessStatusCode) {
+							result = () => finished (body);
+						} else {
+							result = () => failed (failure);
+						}
 					}
 				}
 			} catch (OperationCanceledException) when (token.IsCancellationRequested) {

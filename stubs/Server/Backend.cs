@@ -52,6 +52,9 @@ namespace MimiServer
 		public int Port { get; private set; }
 		public string ProxyUrl { get { return "http://127.0.0.1:" + Port; } }
 		public Store Data { get; private set; }
+		/// <summary>The access log: "path user" of each API call answered (user: the caller its token names, if any).</summary>
+		public readonly List<string> Calls = new List<string> ();
+		string dataPath; // where the store is kept across runs (null: in memory only)
 
 		TcpListener listener;
 		bool stopped;
@@ -60,12 +63,13 @@ namespace MimiServer
 		readonly Dictionary<string, Func<Request, object>> routes = new Dictionary<string, Func<Request, object>> ();
 		static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
-		public static Backend Start (int port = 0, string seedPath = null)
+		public static Backend Start (int port = 0, string seedPath = null, string dataPath = null)
 		{
 			if (seedPath == null)
 				seedPath = Path.Combine (Path.GetDirectoryName (typeof (Backend).Assembly.Location), "seed.json");
 			Backend b = new Backend ();
-			b.Data = Store.Load (seedPath);
+			b.Data = Store.Load (dataPath != null && File.Exists (dataPath) ? dataPath : seedPath);
+			b.dataPath = dataPath;
 			b.AddUserRoutes ();
 			b.AddDynamicRoutes ();
 			b.AddCommentRoutes ();
@@ -137,6 +141,9 @@ namespace MimiServer
 						byte[] body = ReadBody (stream, headers);
 						Request req = MakeRequest (parts [0], parts.Length > 1 ? parts [1] : "/", headers, body);
 						Reply rep = Answer (req);
+						if (dataPath != null && req.Method != "GET")
+							lock (gate)
+								Data.Save (dataPath);
 						Write (stream, "HTTP/1.1 " + rep.Status + " " + (rep.Status == 200 ? "OK" : "Error") + "\r\nContent-Type: " + rep.Type + "\r\nContent-Length: " + rep.Body.Length + "\r\n\r\n");
 						stream.Write (rep.Body, 0, rep.Body.Length);
 						stream.Flush ();
@@ -254,12 +261,17 @@ namespace MimiServer
 				lock (gate) {
 					if (name.EndsWith (".media-store.example"))
 						return MediaStore (req, name);
+					if (name == "api.map.baidu.com")
+						return Json (LbsCloud (req));
 					if (name == "api.time.3023.com")
 						return Json (new Dictionary<string, object> { { "stime", DateTimeOffset.UtcNow.ToUnixTimeSeconds () } });
 					Func<Request, object> handler;
 					if (!routes.TryGetValue (req.Path.TrimEnd ('/'), out handler))
 						return Text (404, "no such endpoint: " + req.Path);
-					return Json (handler (req));
+					object result = handler (req);
+					User caller = Caller (req);
+					Calls.Add (req.Path + (caller == null ? "" : " " + caller.Id));
+					return Json (result);
 				}
 			} catch (Exception e) {
 				return Text (500, e.ToString ());

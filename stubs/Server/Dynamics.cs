@@ -52,7 +52,7 @@ namespace MimiServer
 				"address", p.Address, "longitude", p.Longitude, "latitude", p.Latitude);
 			User poster = Data.FindUser (p.UserId);
 			if (withUser && poster != null)
-				foreach (KeyValuePair<string, object> kv in UserJson (poster))
+				foreach (KeyValuePair<string, object> kv in UserJson (poster, viewer))
 					if (kv.Key != "id")
 						d [kv.Key] = kv.Value;
 			return d;

@@ -85,7 +85,12 @@ namespace MimiServer
 			User me = Caller (req);
 			if (me == null)
 				return Unauthorized ();
-			return Obj ("userScore", SumScore (me), "dailyScoreLimit", Data.Rule ("dailyScoreLimit", "0"), "continuAttendScore", Data.Rule ("continuAttendScore", "0"));
+			// ranking: place among the users who have points ("null" before any); isSign: signed in today
+			double mine = Data.ScoreOf (me.Id);
+			string ranking = Data.ScoreRecords.Any (r => r.UserId == me.Id) ? (1 + Data.ScoreRecords.Select (r => r.UserId).Distinct ().Count (u => Data.ScoreOf (u) > mine)).ToString () : "null";
+			bool signed = Data.ScoreRecords.Any (r => r.UserId == me.Id && r.Obj == "1" && r.Type == "0" && r.Date.Date == DateTime.Now.Date);
+			return Obj ("userScore", SumScore (me), "dailyScoreLimit", Data.Rule ("dailyScoreLimit", "0"), "continuAttendScore", Data.Rule ("continuAttendScore", "0"),
+				"ranking", ranking, "isSign", signed ? "1" : "0");
 		}
 
 		/// <summary>A user's score records, newest first, paged by srid; each row carries its month's totals.</summary>

@@ -88,6 +88,7 @@ namespace MimiServer
 		public Dictionary<string, string> Rules = new Dictionary<string, string> ();   // dailyScoreLimit, continuAttendScore, dailyBallots
 		public Dictionary<string, string> Duiba = new Dictionary<string, string> ();   // url, appKey, appSecret
 		public string SpecialGoodsAreaId = "", ShareSlogan = "";
+		public string FixedSmsCode = ""; // a test SMS gateway's fixed code ("" = a random code each time)
 		public List<MediaFile> MediaFiles = new List<MediaFile> ();
 
 		// Made by the app's calls (users and posts also seeded)
@@ -97,6 +98,7 @@ namespace MimiServer
 		public List<Like> Likes = new List<Like> ();
 		public List<Follow> Follows = new List<Follow> ();
 		public Dictionary<string, string> Remarks = new Dictionary<string, string> (); // "me:friend" -> remark
+		public Dictionary<long, double[]> Positions = new Dictionary<long, double[]> (); // the LBS cloud: user -> {latitude, longitude} their phone reported
 		public List<Favorite> Favorites = new List<Favorite> ();
 		public List<Report> Reports = new List<Report> ();
 		public List<Binding> Bindings = new List<Binding> ();
@@ -111,19 +113,27 @@ namespace MimiServer
 		public Dictionary<string, byte[]> Media = new Dictionary<string, byte[]> (); // "host/key" -> bytes
 
 		long nextId = 1000;
+		public long NextId { get { return nextId; } set { nextId = value; } } // kept in a saved store
 		static readonly byte[] Png = Convert.FromBase64String ("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==");
 
+		static readonly JsonSerializerOptions Options = new JsonSerializerOptions { IncludeFields = true, PropertyNameCaseInsensitive = true };
+
+		/// <summary>Loads the seed file, or a store saved by Save.</summary>
 		public static Store Load (string seedPath)
 		{
-			JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true, PropertyNameCaseInsensitive = true };
-			Store s = JsonSerializer.Deserialize<Store> (File.ReadAllText (seedPath), options);
+			Store s = JsonSerializer.Deserialize<Store> (File.ReadAllText (seedPath), Options);
 			foreach (Post p in s.Posts)
 				if (p.DynamicId == 0)
 					p.DynamicId = p.Id;
-			s.nextId = Math.Max (1000, s.Users.Select (u => u.Id).Concat (s.Posts.Select (p => p.Id)).DefaultIfEmpty ().Max () + 1);
+			s.nextId = Math.Max (s.nextId, s.Users.Select (u => u.Id).Concat (s.Posts.Select (p => p.Id)).DefaultIfEmpty ().Max () + 1);
 			foreach (MediaFile f in s.MediaFiles)
 				s.Media [MediaKey (new Uri (f.Url))] = f.Text == null ? Png : Encoding.UTF8.GetBytes (f.Text);
 			return s;
+		}
+
+		public void Save (string path)
+		{
+			File.WriteAllText (path, JsonSerializer.Serialize (this, Options));
 		}
 
 		public static string MediaKey (Uri url)

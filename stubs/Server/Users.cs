@@ -64,8 +64,10 @@ namespace MimiServer
 		string SendCode (string phone, string country, string purpose)
 		{
 			Data.Codes.RemoveAll (c => c.Phone == phone && c.Country == country && c.Purpose == purpose);
-			string code = Rand.Next (100000, 1000000).ToString ();
+			string code = Data.FixedSmsCode != "" ? Data.FixedSmsCode : Rand.Next (100000, 1000000).ToString ();
 			Data.Codes.Add (new SmsCode { Phone = phone, Country = country, Code = code, Purpose = purpose, Sent = DateTime.Now });
+			// the SMS gateway stand-in: the message the phone would receive
+			Console.WriteLine ("SMS to " + country + " " + phone + ": your Mimi code is " + code);
 			return code;
 		}
 
@@ -322,14 +324,15 @@ namespace MimiServer
 			return Data.Users.Where (u => u.Business > 0).Take (Number (req, 50)).Select (u => UserJson (u, me)).ToList ();
 		}
 
-		/// <summary>The users asked for, in the order asked (an unknown id gives an object with only its id).</summary>
+		/// <summary>The users asked for, in the order asked (an unknown id is left out).</summary>
 		object MapRecommendUsers (Request req)
 		{
 			User me = Caller (req);
 			List<object> rows = new List<object> ();
 			foreach (string id in (req ["userIds"] ?? "").Split (new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)) {
 				User u = Data.FindUser (id.Trim ());
-				rows.Add (u == null ? Obj ("id", id.Trim ()) : UserJson (u, me));
+				if (u != null)
+					rows.Add (UserJson (u, me));
 			}
 			return rows;
 		}

@@ -506,8 +506,13 @@ namespace UnityEngine
 	{
 		internal byte[] data;
 
+		/// A file packed in the bundle (a name with an extension) is a TextAsset of the bundle's bytes; any other name is a prefab,
+		/// made as Resources makes one (its app script from the player's table under "AssetBundle/<name>").
 		public Object LoadAsset (string name)
 		{
+			if (!System.IO.Path.HasExtension (name)) {
+				return Resources.Load ("AssetBundle/" + name, typeof (GameObject));
+			}
 			return new TextAsset (data) { name = name };
 		}
 

@@ -17,6 +17,8 @@ namespace UnityEngine
 		public static bool QuitRequested;
 		public static Action<string> SceneBuilder;
 		public static Func<string, Type> PrefabScript;
+		/// Gives a prefab template the inner objects its unwritten file holds (after its script is added); null for none.
+		public static Action<string, GameObject> PrefabBuilder;
 
 		static readonly ConcurrentQueue<Action> posted = new ConcurrentQueue<Action> ();
 		static int pending;
@@ -286,7 +288,10 @@ namespace UnityEngine
 				Ended (mb);
 			}
 			c.destroyed = true;
-			c.gameObject.components.Remove (c);
+			// a script made with new (not added to an object) has no object to leave
+			if (c.gameObject != null) {
+				c.gameObject.components.Remove (c);
+			}
 			removedSome = true;
 		}
 
@@ -328,18 +333,19 @@ namespace UnityEngine
 		/// Runs one frame: posted actions, Start, Update, Invoke timers, coroutines, LateUpdate, end-of-frame coroutines, destroys, a scene load; then time advances by Step.
 		public static void Frame ()
 		{
+			MonoBehaviour[] snap = behaviours.ToArray ();
+			foreach (MonoBehaviour mb in snap) {
+				if (!mb.started && !mb.destroyed && mb.isActiveAndEnabled) {
+					StartBehaviour (mb);
+				}
+			}
+			// finished requests call back after the Starts, as in Unity (BestHTTP delivers them in an Update)
 			Action a;
 			for (int n = posted.Count; n > 0 && posted.TryDequeue (out a); n--) {
 				try {
 					a ();
 				} catch (Exception e) {
 					Debug.LogException (e);
-				}
-			}
-			MonoBehaviour[] snap = behaviours.ToArray ();
-			foreach (MonoBehaviour mb in snap) {
-				if (!mb.started && !mb.destroyed && mb.isActiveAndEnabled) {
-					StartBehaviour (mb);
 				}
 			}
 			foreach (MonoBehaviour mb in snap) {
@@ -730,7 +736,8 @@ namespace UnityEngine
 						if (live != null) {
 							f.SetValue (c, live);
 						} else if (!ft.IsAssignableFrom (c.GetType ()) && GameObject.CanAdd (ft)) {
-							f.SetValue (c, FieldChild (c, f.Name).gameObject.GetComponent (ft));
+							GameObject child = FieldChild (c, f.Name).gameObject;
+							f.SetValue (c, child.GetComponent (ft) ?? child.AddComponent (ft));
 						}
 					} else if (GameObject.CanAdd (ft)) {
 						f.SetValue (c, FieldChild (c, f.Name).gameObject.GetComponent (ft));

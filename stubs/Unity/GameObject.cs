@@ -1,6 +1,8 @@
 // Stand-in for Unity (UnityEngine): GameObject, Component, Behaviour (components, activation, lookup)
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -80,11 +82,26 @@ namespace UnityEngine
 			if (type == typeof (Transform)) {
 				return transformField;
 			}
-			Component c = (Component)Activator.CreateInstance (type, true);
+			// a script without a parameterless constructor is made as Unity makes it: its own constructors do not run
+			Component c = type.GetConstructor (AnyInstance, Type.EmptyTypes) != null ? (Component)Activator.CreateInstance (type, true) : Uninitialized (type);
 			c.gameObject = this;
 			components.Add (c);
 			EngineLoop.Attached (c, true);
 			return c;
+		}
+
+		const BindingFlags AnyInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+		/// An object of type made by the parameterless constructor of its nearest base class that has one.
+		static Component Uninitialized (Type type)
+		{
+			object o = RuntimeHelpers.GetUninitializedObject (type);
+			Type b = type.BaseType;
+			while (b.GetConstructor (AnyInstance, Type.EmptyTypes) == null) {
+				b = b.BaseType;
+			}
+			b.GetConstructor (AnyInstance, Type.EmptyTypes).Invoke (o, null);
+			return (Component)o;
 		}
 
 		internal Component Find (Type type)

@@ -285,7 +285,7 @@ namespace UnityEngine
 				Array copy = (Array)arr.Clone ();
 				if (arr.Rank == 1) {
 					for (int i = 0; i < copy.Length; i++) {
-						copy.SetValue (Remap (copy.GetValue (i), map), i);
+						copy.SetValue (CopyValue (copy.GetValue (i), map), i);
 					}
 				}
 				return copy;
@@ -294,7 +294,15 @@ namespace UnityEngine
 			if (t.IsGenericType && t.GetGenericTypeDefinition () == typeof (List<>)) {
 				IList copy = (IList)Activator.CreateInstance (t);
 				foreach (object item in (IList)v) {
-					copy.Add (Remap (item, map));
+					copy.Add (CopyValue (item, map));
+				}
+				return copy;
+			}
+			// an app's [Serializable] class is a value in Unity: each clone gets its own copy
+			if (t.IsClass && t.IsDefined (typeof (SerializableAttribute), false) && t.Assembly != typeof (object).Assembly && !(v is Object)) {
+				object copy = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject (t);
+				foreach (FieldInfo f in t.GetFields (BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) {
+					f.SetValue (copy, CopyValue (f.GetValue (v), map));
 				}
 				return copy;
 			}

@@ -62,6 +62,9 @@ namespace UnityEngine
 			if (script != null && typeof (Component).IsAssignableFrom (script)) {
 				prefab.AddComponent (script);
 			}
+			if (EngineLoop.PrefabBuilder != null) {
+				EngineLoop.PrefabBuilder (path, prefab);
+			}
 			return prefab;
 		}
 

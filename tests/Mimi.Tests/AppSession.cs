@@ -19,6 +19,8 @@ namespace Mimi.Tests
 
 		public readonly Backend Server = Backend.Start ();
 		public readonly string DataPath = Path.Combine (Path.GetTempPath (), "mimi-test-" + Guid.NewGuid ().ToString ("N"));
+		/// More settings (environment variables) for the player, e.g. MIMI_CAMERA.
+		public readonly Dictionary<string, string> Settings = new Dictionary<string, string> ();
 
 		/// The commands that log in on the Login screen and wait for scene Main.
 		public static string[] LogIn (string name, string password)
@@ -34,6 +36,9 @@ namespace Mimi.Tests
 			};
 			start.Environment ["MIMI_DATA"] = DataPath;
 			start.Environment ["http_proxy"] = Server.ProxyUrl;
+			foreach (KeyValuePair<string, string> setting in Settings) {
+				start.Environment [setting.Key] = setting.Value;
+			}
 			using (Process player = Process.Start (start)) {
 				var error = player.StandardError.ReadToEndAsync ();
 				var output = player.StandardOutput.ReadToEndAsync ();
