@@ -113,6 +113,8 @@ public class Model_Sup : ModelSupervise
 			//one model at a time
 			Clear ();
 			GameObject modelObj = Instantiate (info.Model.LoadAsset (mcu.Name)) as GameObject;
+			//the post's Model content: class id#model id#name
+			modelObj.name = mcu.ClassID + "#" + mcu.ID + "#" + mcu.Name;
 			info.Model.Unload (false);
 			modelObj.transform.parent = _UnitModelObjParent;
 			modelObj.transform.localPosition = new Vector3 (0f, 0f, -1f);

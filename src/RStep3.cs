@@ -126,6 +126,11 @@ public class RStep3 : RStepSupervise
             File.WriteAllBytes(contentPath + uid + ".bytes", assistant._Audio);
             resList.Add(new ReleaseInfo(contentPath + uid + ".bytes", zero, zero, one, MimiContentType.Audio));
         }
+        if (assistant._Model)
+        {
+            Transform model = assistant._Model.transform;
+            resList.Add(new ReleaseInfo(assistant._Model.name, model.localPosition.ToString(), model.localEulerAngles.ToString(), model.localScale.ToString(), MimiContentType.Model));
+        }
         Texture2D marker = assistant._Marker.MK != null ? assistant._Marker.MK : assistant._Marker.MP;
         File.WriteAllBytes(markerPath + uid + ".png", marker.EncodeToPNG());
 

@@ -136,6 +136,19 @@ namespace UnityEngine
 			set { localRotationField = value; }
 		}
 
+		/// Euler angles of localRotation in Unity's order (z, x, y), each in [0, 360).
+		public Vector3 localEulerAngles {
+			get {
+				Quaternion q = localRotationField;
+				double ex = System.Math.Asin (System.Math.Max (-1.0, System.Math.Min (1.0, 2.0 * (q.w * q.x - q.y * q.z))));
+				double ey = System.Math.Atan2 (2.0 * (q.w * q.y + q.x * q.z), 1.0 - 2.0 * (q.x * q.x + q.y * q.y));
+				double ez = System.Math.Atan2 (2.0 * (q.w * q.z + q.x * q.y), 1.0 - 2.0 * (q.x * q.x + q.z * q.z));
+				System.Func<double, float> deg = r => (float)((r * 180.0 / System.Math.PI % 360.0 + 360.0) % 360.0);
+				return new Vector3 (deg (ex), deg (ey), deg (ez));
+			}
+			set { localRotationField = Quaternion.Euler (value); }
+		}
+
 		public Vector3 localScale {
 			get { return localScaleField; }
 			set { localScaleField = value; }

@@ -84,7 +84,7 @@ namespace Mimi.Tests
 		}
 
 		/// A picture full of detail (random pixels) as a PNG file: a good marker.
-		static string DetailedPicture (string folder)
+		internal static string DetailedPicture (string folder)
 		{
 			var pixels = new byte[64 * (1 + 64 * 3)];
 			new Random (1).NextBytes (pixels);
@@ -127,7 +127,7 @@ namespace Mimi.Tests
 				Assert.Contains ("> show Release/step2_2\nstep2_2\n  _MediaCtrl", screen);
 				Assert.Contains ("_PlayObj\n  time \"3\"\"", screen);
 				Assert.Contains ("> show Release/step2_4\nstep2_4\n", screen);
-				Assert.Contains ("ModelCamera\n  _ModelTran\n    cat(Clone)\n", screen);
+				Assert.Contains ("ModelCamera\n  _ModelTran\n    1#11#cat\n", screen);
 			}
 		}
 	}

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using Microsoft.Data.Sqlite;
 using MimiServer;
 using Xunit;
 
@@ -83,7 +82,7 @@ namespace Mimi.Tests
 				Assert.Equal ("199", app.PlayerPref ("MimiUser"));
 				Assert.Equal ("marbury", app.PlayerPref ("LoginName"));
 				Assert.Contains (app.PlayerPref ("UserToken"), app.Server.Data.FindUser (199).Tokens);
-				Assert.Equal ("marbury", Scalar (app, "select username from User where id = 199"));
+				Assert.Equal ("marbury", app.Sql ("select username from User where id = 199"));
 			}
 		}
 
@@ -230,16 +229,6 @@ namespace Mimi.Tests
 				MimiServer.User u = app.Server.Data.Users.Single (x => x.Username == "qqfan");
 				Assert.Equal (u.Id, Assert.Single (app.Server.Data.Bindings).UserId);
 				Assert.Equal (u.Id.ToString (), app.PlayerPref ("MimiUser"));
-			}
-		}
-
-		static string Scalar (AppSession app, string sql)
-		{
-			using (var db = new SqliteConnection ("Data Source=" + app.DataPath + "/data/dbmimi_v5.db")) {
-				db.Open ();
-				var cmd = db.CreateCommand ();
-				cmd.CommandText = sql;
-				return (cmd.ExecuteScalar () ?? "").ToString ();
 			}
 		}
 	}

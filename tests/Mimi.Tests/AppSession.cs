@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
+using Microsoft.Data.Sqlite;
 using MimiServer;
 using Xunit;
 
@@ -46,6 +47,23 @@ namespace Mimi.Tests
 				player.StandardInput.Close ();
 				Assert.True (player.WaitForExit (120000), "the player did not end");
 				return output.Result + error.Result;
+			}
+		}
+
+		/// The rows of a query on the app's local database: columns joined by "|", rows by ",".
+		public string Sql (string query)
+		{
+			using (var db = new SqliteConnection ("Data Source=" + DataPath + "/data/dbmimi_v5.db")) {
+				db.Open ();
+				var cmd = db.CreateCommand ();
+				cmd.CommandText = query;
+				var rows = new List<string> ();
+				using (SqliteDataReader r = cmd.ExecuteReader ()) {
+					while (r.Read ()) {
+						rows.Add (string.Join ("|", Enumerable.Range (0, r.FieldCount).Select (i => r.GetValue (i).ToString ())));
+					}
+				}
+				return string.Join (",", rows);
 			}
 		}
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Microsoft.Data.Sqlite;
 using MimiServer;
 using Xunit;
 
@@ -12,23 +11,6 @@ namespace Mimi.Tests
 		static string[] OnDiscovery (params string[] commands)
 		{
 			return AppSession.ToLogin.Concat (AppSession.LogIn ("marbury", "marbury199")).Concat (new[] { "tap Main/Discovery", "wait 3" }).Concat (commands).ToArray ();
-		}
-
-		/// The first column of a query on the app's local database, comma-joined.
-		static string Sql (AppSession app, string query)
-		{
-			using (var db = new SqliteConnection ("Data Source=" + app.DataPath + "/data/dbmimi_v5.db")) {
-				db.Open ();
-				var cmd = db.CreateCommand ();
-				cmd.CommandText = query;
-				var rows = new List<string> ();
-				using (SqliteDataReader r = cmd.ExecuteReader ()) {
-					while (r.Read ()) {
-						rows.Add (r.GetValue (0).ToString ());
-					}
-				}
-				return string.Join (",", rows);
-			}
 		}
 
 		[Fact]
@@ -46,7 +28,7 @@ namespace Mimi.Tests
 				Assert.Contains ("推荐附近的用户需要获取您的位置", screen);
 				Assert.Contains ("Discovery > UserRecommendation", screen);
 				Assert.Equal ("1", app.PlayerPref ("GPSJurisdiction199"));
-				Assert.Equal ("200,201", Sql (app, "select User from Recommend where Type='company' order by User"));
+				Assert.Equal ("200,201", app.Sql ("select User from Recommend where Type='company' order by User"));
 			}
 		}
 
@@ -75,7 +57,7 @@ namespace Mimi.Tests
 				Assert.Contains ("get_centeredObject\n10 (UnityEngine.GameObject)", screen);
 				Assert.Contains ("get_centeredObject\n13 (UnityEngine.GameObject)", screen);
 				Assert.Contains ("_UrlLab \"http://shop.example.com/sale\"", screen);
-				Assert.Equal ("10,13", Sql (app, "select id from Advertisement where type='Activity' order by id"));
+				Assert.Equal ("10,13", app.Sql ("select id from Advertisement where type='Activity' order by id"));
 			}
 		}
 

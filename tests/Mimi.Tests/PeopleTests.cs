@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Microsoft.Data.Sqlite;
 using Xunit;
 
 namespace Mimi.Tests
@@ -29,22 +28,6 @@ namespace Mimi.Tests
 			return new[] { "type FindValueInput " + text, "tap FindFriendsBtn", "wait 2", "show SearchFriend" };
 		}
 
-		static string Sql (AppSession app, string query)
-		{
-			using (var db = new SqliteConnection ("Data Source=" + app.DataPath + "/data/dbmimi_v5.db")) {
-				db.Open ();
-				var cmd = db.CreateCommand ();
-				cmd.CommandText = query;
-				var rows = new List<string> ();
-				using (SqliteDataReader r = cmd.ExecuteReader ()) {
-					while (r.Read ()) {
-						rows.Add (string.Join ("|", Enumerable.Range (0, r.FieldCount).Select (i => r.GetValue (i).ToString ())));
-					}
-				}
-				return string.Join (",", rows);
-			}
-		}
-
 		[Fact]
 		public void SearchFindsUsersByMimiIdOrNickname ()
 		{
@@ -70,7 +53,7 @@ namespace Mimi.Tests
 				Assert.Contains ("北京，我来了", screen);
 				Assert.True (app.Server.Data.IsFollowing (300, 199));
 				Assert.Single (app.Server.Data.Follows, f => f.UserId == 300);
-				Assert.Equal ("300|199|1|", Sql (app, "select * from FriendShip where Friend=199"));
+				Assert.Equal ("300|199|1|", app.Sql ("select * from FriendShip where Friend=199"));
 				// after a restart the page knows the follow from the server: a tap unfollows
 				screen = app.Run (new[] { "wait 6" }.Concat (ToSearch).Concat (Search ("马布里")).Concat (new[] { "tap " + Pager + "SearchFriend/Parent/199", "wait 3", "show fansCount", "tap " + Pager + "OtherPeople/FollowBtn", "wait 2" }).ToArray ());
 				Assert.Contains ("fansCount \"1\"", screen);
@@ -99,7 +82,7 @@ namespace Mimi.Tests
 				Assert.Contains ("_NickName \"露西\"", shows [0]);
 				Assert.Contains ("_NickName \"露西\"", shows [1]);
 				Assert.Contains ("_NickName \"露西\"", shows [4]);
-				Assert.Equal ("21", Sql (app, "select count(*) from FriendShip where User=199 and Relationship=1"));
+				Assert.Equal ("21", app.Sql ("select count(*) from FriendShip where User=199 and Relationship=1"));
 				Assert.False (data.IsFollowing (199, 300));
 			}
 		}
@@ -158,7 +141,7 @@ namespace Mimi.Tests
 				Assert.StartsWith ("http://head.media-store.example/", me.Head);
 				Assert.NotEqual ("http://head.media-store.example/199.mimi", me.Head);
 				Assert.True (app.Server.Data.Media.ContainsKey (new System.Uri (me.Head).Host + new System.Uri (me.Head).AbsolutePath));
-				Assert.Equal ("2|40|ma@example.com|" + me.Head, Sql (app, "select sex, age, email, head from User where id=199"));
+				Assert.Equal ("2|40|ma@example.com|" + me.Head, app.Sql ("select sex, age, email, head from User where id=199"));
 				Assert.Contains (shown, app.Run (new[] { "wait 6" }.Concat (open).Concat (new[] { "show UserInfo" }).ToArray ()));
 			}
 		}
@@ -175,7 +158,7 @@ namespace Mimi.Tests
 				Assert.Contains ("SearchFriend > OtherPeople\n", screen);
 				Assert.Contains ("_UserNameLab \"露西\"\n  _RemarksLab \"小露\"", screen);
 				Assert.Equal ("小露", app.Server.Data.RemarkOf (199, 300));
-				Assert.Equal ("1|%E5%B0%8F%E9%9C%B2", Sql (app, "select Relationship, friendRemark from FriendShip where User=199 and Friend=300"));
+				Assert.Equal ("1|%E5%B0%8F%E9%9C%B2", app.Sql ("select Relationship, friendRemark from FriendShip where User=199 and Friend=300"));
 				screen = app.Run ("wait 6", "tap MainManagerController/Common/BtnFriend", "wait 2", "tap " + Pager + "Friend/_ToggleS/Follows", "wait 2", "show FollowsPanel");
 				Assert.Contains ("_NickName \"小露\"", screen);
 			}

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Microsoft.Data.Sqlite;
 using MimiServer;
 using Xunit;
 
@@ -54,16 +53,6 @@ namespace Mimi.Tests
 			}
 		}
 
-		static string Db (AppSession app, string sql)
-		{
-			using (var db = new SqliteConnection ("Data Source=" + app.DataPath + "/data/dbmimi_v5.db")) {
-				db.Open ();
-				var cmd = db.CreateCommand ();
-				cmd.CommandText = sql;
-				return Convert.ToString (cmd.ExecuteScalar ());
-			}
-		}
-
 		[Fact]
 		public void DetailsListPagedCommentsLikesAndForwards ()
 		{
@@ -99,7 +88,7 @@ namespace Mimi.Tests
 				screen = app.Run ("wait 6", "call MimiItem.MimiItem_Review", "wait 3", "tap " + Card + "502/_BottomActionTran/Praise", "wait 2", "tap btnPraise", "wait 6", "show " + Card + "502/_BottomActionTran/Praise");
 				Assert.Contains ("Label \"0\"", screen.Substring (screen.LastIndexOf ("show ")));
 				Assert.DoesNotContain (app.Server.Data.Likes, l => l.PostId == 502);
-				Assert.Equal ("0", Db (app, "SELECT count(*) FROM News WHERE type = 'Praise'"));
+				Assert.Equal ("0", app.Sql ("SELECT count(*) FROM News WHERE type = 'Praise'"));
 			}
 		}
 
@@ -131,7 +120,7 @@ namespace Mimi.Tests
 				string screen = app.Run ("wait 6", "call MimiItem.MimiItem_GetMore", "wait", "tap 删除", "wait", "call DialogBox.OnConfirmBtnClicked", "wait 2", "show " + Feed);
 				Assert.DoesNotContain ("北京，我来了", screen.Substring (screen.IndexOf ("show ")));
 				Assert.True (data.Posts.Single (p => p.Id == 501).Deleted);
-				Assert.Equal ("0", Db (app, "SELECT status FROM Mimi WHERE ID = 501"));
+				Assert.Equal ("0", app.Sql ("SELECT status FROM Mimi WHERE ID = 501"));
 			}
 		}
 
@@ -216,8 +205,36 @@ namespace Mimi.Tests
 				Assert.Matches ("<type>Video</type>\\s*<content>http://video.media-store.example/", xml);
 				Assert.Contains ("> scene\nMain\n", screen);
 				Assert.Contains ("我的新帖[-][url=201]", screen);
-				Assert.Equal ("0", Db (app, "SELECT count(*) FROM UploadingMimi"));
-				Assert.Equal ("1", Db (app, "SELECT count(*) FROM Mimi WHERE ID = " + post.Id));
+				Assert.Equal ("0", app.Sql ("SELECT count(*) FROM UploadingMimi"));
+				Assert.Equal ("1", app.Sql ("SELECT count(*) FROM Mimi WHERE ID = " + post.Id));
+			}
+		}
+
+		[Fact]
+		public void PublishAMarkerPostWithAModelStandsAtTheTopOfHomeAndShowsTheModelInAR ()
+		{
+			using (var app = new AppSession ()) {
+				Store data = app.Server.Data;
+				// step 1 the camera's marker, step 2 the cat model (downloaded, then chosen), its preview, the marker, the title
+				app.Settings ["MIMI_CAMERA"] = ARTests.DetailedPicture (app.DataPath);
+				const string Unit = "tap Release/step2_3/_Model_Sup/_UnitParent/1/1_11";
+				string screen = app.Run (LoggedIn ("tap Main/Mimi", "wait", "tap normal", "wait 3", "tap Release/step1/_Btn_Capture", "wait 2", "tap Release/_Btn_Next", "wait 2",
+					"call RStep2.On_BtnModel_Clicked", "wait 3", "tap Release/step2_3/_Model_Sup/_ClassParent/1", "wait 3", Unit, "wait 3", Unit, "wait 3", "tap Release/_Btn_Next", "wait 3",
+					"call RStep2_4.OnFinished", "wait 2", "tap Release/_Btn_Next", "wait 2", "type Release/step3/_TitleInput 我的猫", "tap Release/step3/_Btn_Release", "wait 8", "scene", "show " + Feed));
+				Post post = data.Posts.Single (p => p.Title == "我的猫");
+				Assert.Equal ("mimi", post.Type);
+				Assert.True (data.Media.ContainsKey (Store.MediaKey (new Uri (post.DiscernImg))) && post.DiscernImg.StartsWith ("http://discernimg.media-store.example/"));
+				string xml = System.Text.Encoding.UTF8.GetString (data.Media [Store.MediaKey (new Uri (post.Content))]);
+				Assert.Matches ("<type>Model</type>\\s*<content>1#11#cat</content>", xml);
+				Assert.Contains ("> scene\nMain\n", screen);
+				Assert.Contains ("我的猫", screen.Substring (screen.IndexOf ("show " + Feed)));
+				// the next start: the post is the first card; opened in AR its model is fetched by id and shown on the marker
+				System.IO.File.Delete (System.IO.Path.Combine (app.DataPath, "mimi/Model/model/1/11_v1mod.mimi"));
+				screen = app.Run ("wait 6", "show " + Feed, "tap " + Feed + post.Id + "/_MarkerTexTran/0", "wait 3", "track 0", "wait 3", "show ARObj/TargetObj");
+				Assert.Contains ("> show " + Feed + "\nMiMi\n  " + post.Id + "\n", screen);
+				Assert.Contains ("TargetObj\n  0\n    Model\n", screen);
+				Assert.Contains (app.Server.Calls, c => c.Contains ("queryModelsById"));
+				Assert.True (System.IO.File.Exists (System.IO.Path.Combine (app.DataPath, "mimi/Model/model/1/11_v1mod.mimi")));
 			}
 		}
 
@@ -231,7 +248,7 @@ namespace Mimi.Tests
 				var tokens = me.Tokens.ToList ();
 				me.Tokens.Clear ();
 				app.Run (new[] { "wait 6" }.Concat (Publish ("第一帖", false)).Concat (Publish ("第二帖", false)).ToArray ());
-				Assert.Equal ("2", Db (app, "SELECT count(*) FROM UploadingMimi"));
+				Assert.Equal ("2", app.Sql ("SELECT count(*) FROM UploadingMimi"));
 				me.Tokens.AddRange (tokens);
 				string screen = app.Run ("wait 6", "tap MainManagerController/Pager/Home/WarningTranObj", "wait", "pages", "show FailMimi",
 					"call FailMimiItem.OnItemClicked", "wait", "tap 删除", "wait", "call DialogBox.OnConfirmBtnClicked", "wait",
@@ -242,7 +259,7 @@ namespace Mimi.Tests
 				Assert.Contains ("第二帖", list.Substring (0, list.IndexOf ("> call")));
 				Assert.EndsWith ("> pages\nHome\n> quit\n", screen.Replace ("\r", ""));
 				Assert.Single (app.Server.Data.Posts, p => p.Title == "第一帖" || p.Title == "第二帖");
-				Assert.Equal ("0", Db (app, "SELECT count(*) FROM UploadingMimi"));
+				Assert.Equal ("0", app.Sql ("SELECT count(*) FROM UploadingMimi"));
 			}
 		}
 
