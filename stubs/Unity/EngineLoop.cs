@@ -687,7 +687,7 @@ namespace UnityEngine
 					continue;
 				}
 				foreach (FieldInfo f in k.GetFields (BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-					if (f.IsInitOnly || f.IsNotSerialized || !f.IsPublic && !f.IsDefined (typeof (SerializeField), false)) {
+					if (f.IsInitOnly || f.IsDefined (typeof (NonSerializedAttribute), false) || !f.IsPublic && !f.IsDefined (typeof (SerializeField), false)) {
 						continue;
 					}
 					Type ft = f.FieldType;

@@ -247,7 +247,7 @@ namespace UnityEngine
 						continue;
 					}
 					// an app script's fields that Unity does not serialise keep their initial values, as in Unity
-					if (app && (f.IsNotSerialized || !f.IsPublic && !f.IsDefined (typeof (SerializeField), false))) {
+					if (app && (f.IsDefined (typeof (NonSerializedAttribute), false) || !f.IsPublic && !f.IsDefined (typeof (SerializeField), false))) {
 						continue;
 					}
 					list.Add (f);
