@@ -1,6 +1,7 @@
 // Replacement for NGUI: EventDelegate, the callback lists of the widgets (add, set, remove and execute).
 using System.Collections.Generic;
 
+[System.Serializable]
 public class EventDelegate
 {
 	public delegate void Callback ();

@@ -306,6 +306,12 @@ namespace UnityEngine
 				}
 				return copy;
 			}
+			// a callback on an object of the copied hierarchy calls the copy's object, as Unity's serialised delegates do
+			Delegate d = v as Delegate;
+			Object target;
+			if (d != null && d.Target is Object && map.TryGetValue ((Object)d.Target, out target)) {
+				return Delegate.CreateDelegate (t, target, d.Method);
+			}
 			return Remap (v, map);
 		}
 	}
