@@ -210,7 +210,7 @@ namespace Mimi.Tests
 					new[] { "tap btn_submit", "wait", "show CodeInput" }));
 				Assert.Contains ("_TipText \"验证码已过期，请重新获取\"", screen);
 				Assert.Contains ("error \"验证码已过期！\"", screen);
-				Assert.Empty (app.Server.Data.Users.Where (u => u.Username == "newbie1"));
+				Assert.DoesNotContain (app.Server.Data.Users, u => u.Username == "newbie1");
 				Assert.Equal ("marbury199", app.Server.Data.FindUser (199).Password);
 			}
 		}
