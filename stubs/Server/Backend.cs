@@ -99,6 +99,15 @@ namespace MimiServer
 			routes ["/mimi/" + path] = handler;
 		}
 
+		/// A route that answers only a caller whose token is right (HTTP 401 otherwise); the handler gets the caller.
+		void Route (string path, Func<Request, User, object> handler)
+		{
+			Route (path, req => {
+				User me = Caller (req);
+				return me == null ? Unauthorized () : handler (req, me);
+			});
+		}
+
 		async void AcceptLoop ()
 		{
 			while (!stopped) {

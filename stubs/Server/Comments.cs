@@ -18,11 +18,8 @@ namespace MimiServer
 			Route ("comment/refreshForward", req => News (req, "3"));
 		}
 
-		object AddComment (Request req)
+		object AddComment (Request req, User me)
 		{
-			User me = Caller (req);
-			if (me == null)
-				return Unauthorized ();
 			Post p = Data.FindPost (req.Long ("dynamicId"));
 			if (p == null)
 				return Obj ("result", "0");
@@ -31,11 +28,8 @@ namespace MimiServer
 			return Obj ("result", "1", "commentId", c.Id.ToString ());
 		}
 
-		object SaveReComment (Request req)
+		object SaveReComment (Request req, User me)
 		{
-			User me = Caller (req);
-			if (me == null)
-				return Unauthorized ();
 			Post p = Data.FindPost (req.Long ("dynamicId"));
 			if (p == null)
 				return Obj ("result", "0");
@@ -45,11 +39,8 @@ namespace MimiServer
 			return Obj ("result", "1", "commentId", c.Id.ToString ());
 		}
 
-		object AddLike (Request req)
+		object AddLike (Request req, User me)
 		{
-			User me = Caller (req);
-			if (me == null)
-				return Unauthorized ();
 			Post p = Data.FindPost (req.Long ("dynamicId"));
 			if (p == null)
 				return Obj ("result", "0");
@@ -58,11 +49,8 @@ namespace MimiServer
 			return Obj ("result", "1");
 		}
 
-		object DelLike (Request req)
+		object DelLike (Request req, User me)
 		{
-			User me = Caller (req);
-			if (me == null)
-				return Unauthorized ();
 			long id = req.Long ("dynamicId");
 			Data.Likes.RemoveAll (l => l.PostId == id && l.UserId == me.Id);
 			return Obj ("result", "1");

@@ -190,11 +190,8 @@ namespace MimiServer
 			return Obj ("count", near.Count.ToString (), "datas", datas);
 		}
 
-		object DeleteDynamic (Request req)
+		object DeleteDynamic (Request req, User me)
 		{
-			User me = Caller (req);
-			if (me == null)
-				return Unauthorized ();
 			Post p = Data.FindPost (req.Long ("dynamicId"));
 			if (p == null || p.UserId != me.Id)
 				return "0";
@@ -202,11 +199,8 @@ namespace MimiServer
 			return "1";
 		}
 
-		object FavoriteDynamic (Request req)
+		object FavoriteDynamic (Request req, User me)
 		{
-			User me = Caller (req);
-			if (me == null)
-				return Unauthorized ();
 			Post p = Data.FindPost (req.Long ("dynamicId"));
 			if (p == null)
 				return Obj ("result", "0");
@@ -215,21 +209,15 @@ namespace MimiServer
 			return Obj ("result", "1");
 		}
 
-		object DeleteFavorite (Request req)
+		object DeleteFavorite (Request req, User me)
 		{
-			User me = Caller (req);
-			if (me == null)
-				return Unauthorized ();
 			long id = req.Long ("dynamicId");
 			Data.Favorites.RemoveAll (f => f.UserId == me.Id && f.PostId == id);
 			return Obj ("result", "1");
 		}
 
-		object ReportDynamic (Request req)
+		object ReportDynamic (Request req, User me)
 		{
-			User me = Caller (req);
-			if (me == null)
-				return Unauthorized ();
 			Data.Reports.Add (new Report { Id = Data.NewId (), UserId = me.Id, PostId = req.Long ("dynamicId"), CreateTime = DateTime.Now });
 			return Obj ("result", "1");
 		}
@@ -244,11 +232,8 @@ namespace MimiServer
 			return Obj ("slogan", Data.ShareSlogan.Replace ("{author}", s.Author), "str", s.Str);
 		}
 
-		object AddScoreForShare (Request req)
+		object AddScoreForShare (Request req, User me)
 		{
-			User me = Caller (req);
-			if (me == null)
-				return Unauthorized ();
 			ScoreRecord r = DoTask (me, "Share");
 			return Obj ("result", r != null ? "1" : "0");
 		}

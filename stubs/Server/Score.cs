@@ -53,11 +53,8 @@ namespace MimiServer
 		}
 
 		/// <summary>Daily sign-in (the task with tobj "1"), with the consecutive-day bonus when signed yesterday.</summary>
-		object DoSign (Request req)
+		object DoSign (Request req, User me)
 		{
-			User me = Caller (req);
-			if (me == null)
-				return Unauthorized ();
 			Dictionary<string, string> task = Data.Tasks.FirstOrDefault (t => t ["tobj"] == "1");
 			bool yesterday = task != null && Data.ScoreRecords.Any (r => r.UserId == me.Id && r.TaskId == task ["tid"] && r.Obj == "1" && r.Date.Date == DateTime.Now.Date.AddDays (-1));
 			ScoreRecord rec = DoTask (me, "1", yesterday ? double.Parse (Data.Rule ("continuAttendScore", "0"), CultureInfo.InvariantCulture) : 0);
@@ -71,20 +68,14 @@ namespace MimiServer
 			return Obj ("taskList", Data.Tasks.Where (t => t ["ttype"] == req ["taskType"]).ToList ());
 		}
 
-		object AddScore (Request req)
+		object AddScore (Request req, User me)
 		{
-			User me = Caller (req);
-			if (me == null)
-				return Unauthorized ();
 			ScoreRecord r = DoTask (me, req ["type"] ?? "");
 			return Obj ("result", r != null ? "1" : "0");
 		}
 
-		object QueryUserSumScore (Request req)
+		object QueryUserSumScore (Request req, User me)
 		{
-			User me = Caller (req);
-			if (me == null)
-				return Unauthorized ();
 			// ranking: place among the users who have points ("null" before any); isSign: signed in today
 			double mine = Data.ScoreOf (me.Id);
 			string ranking = Data.ScoreRecords.Any (r => r.UserId == me.Id) ? (1 + Data.ScoreRecords.Select (r => r.UserId).Distinct ().Count (u => Data.ScoreOf (u) > mine)).ToString () : "null";
@@ -94,11 +85,8 @@ namespace MimiServer
 		}
 
 		/// <summary>A user's score records, newest first, paged by srid; each row carries its month's totals.</summary>
-		object ScoreRecords (Request req)
+		object ScoreRecords (Request req, User me)
 		{
-			User me = Caller (req);
-			if (me == null)
-				return Unauthorized ();
 			string optype = req ["optype"] ?? "";
 			IEnumerable<ScoreRecord> mine = Data.ScoreRecords.Where (r => r.UserId == me.Id);
 			List<object> rows = new List<object> ();
@@ -125,20 +113,14 @@ namespace MimiServer
 			return int.Parse (goods ["limit"]) - Data.Exchanges.Count (e => e.UserId == u.Id && e.GoodsId == goods ["gid"]);
 		}
 
-		object GetGoodsState (Request req)
+		object GetGoodsState (Request req, User me)
 		{
-			User me = Caller (req);
-			if (me == null)
-				return Unauthorized ();
 			Dictionary<string, string> goods = Data.Goods.FirstOrDefault (g => g ["gid"] == req ["goodsId"]);
 			return goods == null ? "null" : (object)Obj ("goodsConvertibilityTimes", TimesLeft (goods, me).ToString ());
 		}
 
-		object DoExchange (Request req)
+		object DoExchange (Request req, User me)
 		{
-			User me = Caller (req);
-			if (me == null)
-				return Unauthorized ();
 			Dictionary<string, string> goods = Data.Goods.FirstOrDefault (g => g ["gid"] == req ["srTaskId"]);
 			if (goods == null)
 				return Obj ("resultCode", "1", "resultMsg", "商品不存在");
@@ -168,11 +150,8 @@ namespace MimiServer
 		}
 
 		/// <summary>Duiba's auto-login URL: uid, credits, appKey, timestamp and the md5 sign of the values sorted by name with appSecret.</summary>
-		object DuibaLoginUrl (Request req)
+		object DuibaLoginUrl (Request req, User me)
 		{
-			User me = Caller (req);
-			if (me == null)
-				return Unauthorized ();
 			SortedDictionary<string, string> p = new SortedDictionary<string, string> (StringComparer.Ordinal) {
 				{ "uid", me.Id.ToString () }, { "credits", Num (Data.ScoreOf (me.Id)) }, { "appKey", Data.Duiba ["appKey"] },
 				{ "timestamp", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds ().ToString () }, { "appSecret", Data.Duiba ["appSecret"] } };

@@ -170,19 +170,13 @@ namespace MimiServer
 			return Obj ("result", "1");
 		}
 
-		object QueryAllAuthorization (Request req)
+		object QueryAllAuthorization (Request req, User me)
 		{
-			User me = Caller (req);
-			if (me == null)
-				return Unauthorized ();
 			return Data.Bindings.Where (b => b.UserId == me.Id).Select (b => Obj ("type", b.Type)).ToList ();
 		}
 
-		object DelAuthorization (Request req)
+		object DelAuthorization (Request req, User me)
 		{
-			User me = Caller (req);
-			if (me == null)
-				return Unauthorized ();
 			int n = Data.Bindings.RemoveAll (b => b.UserId == me.Id && b.Type == req ["type"]);
 			return Obj ("result", n > 0 ? "1" : "0");
 		}
@@ -261,11 +255,8 @@ namespace MimiServer
 			return Obj ("result", "1");
 		}
 
-		object DelFollow (Request req)
+		object DelFollow (Request req, User me)
 		{
-			User me = Caller (req);
-			if (me == null)
-				return Unauthorized ();
 			long friend = req.Long ("friendId");
 			Data.Follows.RemoveAll (f => f.UserId == me.Id && f.FriendId == friend);
 			return Obj ("result", "1");
@@ -308,11 +299,8 @@ namespace MimiServer
 		}
 
 		/// <summary>Ordinary users the caller does not follow yet, the most followed first.</summary>
-		object RecommendUsers (Request req)
+		object RecommendUsers (Request req, User me)
 		{
-			User me = Caller (req);
-			if (me == null)
-				return Unauthorized ();
 			return Data.Users.Where (u => u.Id != me.Id && u.Business == 0 && !Data.IsFollowing (me.Id, u.Id))
 				.OrderByDescending (u => Data.Follows.Count (f => f.FriendId == u.Id)).ThenByDescending (u => u.Id)
 				.Take (Number (req, 50)).Select (u => UserJson (u, me)).ToList ();
@@ -360,11 +348,8 @@ namespace MimiServer
 			return rows;
 		}
 
-		object UpdateFriendRemark (Request req)
+		object UpdateFriendRemark (Request req, User me)
 		{
-			User me = Caller (req);
-			if (me == null)
-				return Unauthorized ();
 			Data.Remarks [me.Id + ":" + req.Long ("friendId")] = req ["friendRemark"] ?? "";
 			return Obj ("result", "1");
 		}
