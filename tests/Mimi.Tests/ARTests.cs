@@ -11,7 +11,7 @@ namespace Mimi.Tests
 	{
 		static string[] LoggedIn (params string[] commands)
 		{
-			return AppSession.ToLogin.Concat (AppSession.LogIn ("marbury", "marbury199")).Concat (new[] { "wait 5" }).Concat (commands).ToArray ();
+			return AppSession.LoggedIn (new[] { "wait 5" }.Concat (commands).ToArray ());
 		}
 
 		const string Card500 = "MainManagerController/Pager/Home/ScrollView/Grid/_ScrollListObj/MiMi/500/_MarkerTexTran/0";

@@ -9,7 +9,7 @@ namespace Mimi.Tests
 	{
 		const string Code = "246810";
 
-		static readonly string[] LoggedIn = Steps (AppSession.ToLogin, AppSession.LogIn ("marbury", "marbury199"));
+		static readonly string[] LoggedIn = AppSession.LoggedIn ();
 		static readonly string[] ToSetting = { "call MainManagerController.NewPage Setting", "wait" };
 		static readonly string[] LogOut = { "call MimiSettingManager.OnLogout", "wait", "call DialogBox.OnConfirmBtnClicked", "wait 2", "scene" };
 

@@ -29,6 +29,12 @@ namespace Mimi.Tests
 			return new[] { "call LoginController.OnToLoginBtnClicked", "wait", "type _UserInput " + name, "type _PasswordInput " + password, "call LoginController.OnLoginBtnClicked", "wait 3" };
 		}
 
+		/// A first start through the Guide to Login, logged in as the seed's user marbury, then the commands.
+		public static string[] LoggedIn (params string[] then)
+		{
+			return ToLogin.Concat (LogIn ("marbury", "marbury199")).Concat (then).ToArray ();
+		}
+
 		public string Run (params string[] commands)
 		{
 			var start = new ProcessStartInfo ("dotnet", "\"" + Path.Combine (AppContext.BaseDirectory, "Player.dll") + "\"") {

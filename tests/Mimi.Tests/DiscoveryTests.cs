@@ -10,7 +10,7 @@ namespace Mimi.Tests
 		/// Logs marbury in, opens the Discovery tab, then runs the commands.
 		static string[] OnDiscovery (params string[] commands)
 		{
-			return AppSession.ToLogin.Concat (AppSession.LogIn ("marbury", "marbury199")).Concat (new[] { "tap Main/Discovery", "wait 3" }).Concat (commands).ToArray ();
+			return AppSession.LoggedIn (new[] { "tap Main/Discovery", "wait 3" }.Concat (commands).ToArray ());
 		}
 
 		[Fact]

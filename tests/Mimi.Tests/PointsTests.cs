@@ -12,7 +12,7 @@ namespace Mimi.Tests
 		/// Logs in (the seed gives marbury 80 points) and opens the points page.
 		static string[] OnPointsPage (params string[] then)
 		{
-			return AppSession.ToLogin.Concat (AppSession.LogIn ("marbury", "marbury199")).Concat (new[] { "tap Main/Integral", "wait 3" }).Concat (then).ToArray ();
+			return AppSession.LoggedIn (new[] { "tap Main/Integral", "wait 3" }.Concat (then).ToArray ());
 		}
 
 		static int SignRecords (Store data)

@@ -10,11 +10,6 @@ namespace Mimi.Tests
 		const string Feed = "MainManagerController/Pager/Home/ScrollView/Grid/_ScrollListObj/MiMi/";
 		const string Card = "MainManagerController/Pager/Details/Parent/";
 
-		static string[] LoggedIn (params string[] then)
-		{
-			return AppSession.ToLogin.Concat (AppSession.LogIn ("marbury", "marbury199")).Concat (then).ToArray ();
-		}
-
 		static Post AddPost (Store data, long user, string title, DateTime time)
 		{
 			long id = data.NewId ();
@@ -40,7 +35,7 @@ namespace Mimi.Tests
 				for (int i = 1; i <= 20; i++) {
 					AddPost (data, 199, "p" + i + "帖", new DateTime (2016, 6, 1).AddDays (i));
 				}
-				string screen = app.Run (LoggedIn ("show " + Feed, "call HomeMimiController.PullUp", "wait 2", "call HomeMimiController.PullDown", "wait 2", "show " + Feed));
+				string screen = app.Run (AppSession.LoggedIn ("show " + Feed, "call HomeMimiController.PullUp", "wait 2", "call HomeMimiController.PullDown", "wait 2", "show " + Feed));
 				string first = screen.Substring (0, screen.IndexOf ("PullUp"));
 				Assert.Contains ("p1帖", first);
 				Assert.DoesNotContain ("密密官方活动", first);
@@ -64,7 +59,7 @@ namespace Mimi.Tests
 				data.Likes.Add (new MimiServer.Like { Id = data.NewId (), PostId = 501, UserId = 201, CreateTime = DateTime.Now });
 				Post forward = AddPost (data, 200, "转给大家", DateTime.Now);
 				forward.ForwardId = 501;
-				string screen = app.Run (LoggedIn ("call MimiItem.MimiItem_Review", "wait 3", "show RManager", "call DNewsManager.PullUp", "wait 2", "show RManager",
+				string screen = app.Run (AppSession.LoggedIn ("call MimiItem.MimiItem_Review", "wait 3", "show RManager", "call DNewsManager.PullUp", "wait 2", "show RManager",
 					"tap " + Card + "501/_BottomActionTran/Praise", "wait 2", "show PManager", "tap " + Card + "501/_BottomActionTran/Forward", "wait 2", "show FManager"));
 				string first = screen.Substring (0, screen.IndexOf ("PullUp"));
 				Assert.Contains ("评12条", first);
@@ -81,7 +76,7 @@ namespace Mimi.Tests
 			using (var app = new AppSession ()) {
 				app.Server.Data.Follows.Add (new Follow { Id = app.Server.Data.NewId (), UserId = 199, FriendId = 200 });
 				string praise = Feed + "502/_BottomActionTran/Praise";
-				string screen = app.Run (LoggedIn ("tap " + praise, "show " + praise, "wait 6"));
+				string screen = app.Run (AppSession.LoggedIn ("tap " + praise, "show " + praise, "wait 6"));
 				Assert.Contains ("Label \"1\"", screen.Substring (screen.IndexOf ("show " + praise)));
 				Assert.Contains (app.Server.Data.Likes, l => l.PostId == 502 && l.UserId == 199);
 				// in the details the likes tab lists mine (kept in the local news); unliking there removes both
@@ -96,7 +91,7 @@ namespace Mimi.Tests
 		public void CommentRaisesTheCountAndIsListedInDetails ()
 		{
 			using (var app = new AppSession ()) {
-				string screen = app.Run (LoggedIn ("tap " + Feed + "501/_BottomActionTran/Review", "wait", "type _ContentInput 写得好", "tap _SubmitBtn", "wait 2",
+				string screen = app.Run (AppSession.LoggedIn ("tap " + Feed + "501/_BottomActionTran/Review", "wait", "type _ContentInput 写得好", "tap _SubmitBtn", "wait 2",
 					"pages", "show " + Feed + "501/_BottomActionTran/Review", "call MimiItem.MimiItem_Review", "wait 3", "show RManager"));
 				Assert.Contains ("> pages\nHome\n", screen);
 				Assert.Contains ("Label \"1\"", screen.Substring (screen.IndexOf ("show " + Feed)));
@@ -112,7 +107,7 @@ namespace Mimi.Tests
 				Store data = app.Server.Data;
 				data.Follows.Add (new Follow { Id = data.NewId (), UserId = 199, FriendId = 200 });
 				// the newest card is the official's (502), then mine (501)
-				app.Run (LoggedIn ("call MimiItem.MimiItem_GetMore", "wait", "tap 收藏", "wait", "call MimiItem.MimiItem_GetMore", "wait", "tap 举报", "wait"));
+				app.Run (AppSession.LoggedIn ("call MimiItem.MimiItem_GetMore", "wait", "tap 收藏", "wait", "call MimiItem.MimiItem_GetMore", "wait", "tap 举报", "wait"));
 				Assert.Contains (data.Favorites, f => f.UserId == 199 && f.PostId == 502);
 				Assert.Contains (data.Reports, r => r.UserId == 199 && r.PostId == 502);
 				// without the official's posts, mine (501) is the newest card
@@ -130,7 +125,7 @@ namespace Mimi.Tests
 			using (var app = new AppSession ()) {
 				Store data = app.Server.Data;
 				data.Follows.Add (new Follow { Id = data.NewId (), UserId = 199, FriendId = 201 });
-				string screen = app.Run (LoggedIn ("tap " + Feed + "500/_BottomActionTran/Forward", "wait", "type _ContentInput 转发一下", "call ForwardController.OnRemindBtnClicked", "wait 2",
+				string screen = app.Run (AppSession.LoggedIn ("tap " + Feed + "500/_BottomActionTran/Forward", "wait", "type _ContentInput 转发一下", "call ForwardController.OnRemindBtnClicked", "wait 2",
 					"tap MainManagerController/Pager/Remind/Parent/201/_SelectedToggle", "call Remind.OnSubmitBtnClicked", "wait", "tap MainManagerController/Pager/Forward/_SubmitBtn", "wait 3",
 					"pages", "show " + Feed));
 				Post forward = data.Posts.Single (p => p.ForwardId == 500);
@@ -147,7 +142,7 @@ namespace Mimi.Tests
 		public void ShareFromDetailsSharesAndAddsTheSharePoints ()
 		{
 			using (var app = new AppSession ()) {
-				app.Run (LoggedIn ("call MimiItem.MimiItem_Review", "wait 3", "tap btnShare", "wait", "tap wechat", "wait 3"));
+				app.Run (AppSession.LoggedIn ("call MimiItem.MimiItem_Review", "wait 3", "tap btnShare", "wait", "tap wechat", "wait 3"));
 				Share share = Assert.Single (app.Server.Data.Shares);
 				Assert.Equal (new[] { "北京，我来了", "http://discernimg.media-store.example/seed/199-2.png?imageView2/2/w/376", "Picture" }, new[] { share.Title, share.Video, share.Type });
 				Assert.Contains (app.Server.Data.ScoreRecords, r => r.UserId == 199 && r.Obj == "Share");
@@ -165,7 +160,7 @@ namespace Mimi.Tests
 				data.Favorites.Add (new Favorite { Id = data.NewId (), UserId = 199, PostId = 500 });
 				data.Favorites.Add (new Favorite { Id = data.NewId (), UserId = 199, PostId = 502 });
 				const string Me = "MainManagerController/Pager/Me/";
-				string screen = app.Run (LoggedIn ("tap Main/Me", "wait 2", "tap " + Me + "_ToggleS/MyMiMi", "call MimiScrollViewManager.OnDragFinished", "wait 2", "show " + Me + "MyMiMiPanel",
+				string screen = app.Run (AppSession.LoggedIn ("tap Main/Me", "wait 2", "tap " + Me + "_ToggleS/MyMiMi", "call MimiScrollViewManager.OnDragFinished", "wait 2", "show " + Me + "MyMiMiPanel",
 					// the list asks twice at once (opened, then pulled): each favourite is shown once
 					"tap " + Me + "_ToggleS/MyCollection", "call MimiScrollViewManager.OnDragFinished", "wait 2", "show " + Me + "MyCollectionPanel",
 					"call MimiItem.MimiItem_GetMore", "wait", "tap 删除收藏", "wait 2", "call MimiItem.OnShowUserInfo 密密官方 200", "wait 3", "show OtherPeople"));
@@ -196,7 +191,7 @@ namespace Mimi.Tests
 			using (var app = new AppSession ()) {
 				Store data = app.Server.Data;
 				data.Follows.Add (new Follow { Id = data.NewId (), UserId = 199, FriendId = 201 });
-				string screen = app.Run (LoggedIn (Publish ("我的新帖", true).Concat (new[] { "scene", "show " + Feed }).ToArray ()));
+				string screen = app.Run (AppSession.LoggedIn (Publish ("我的新帖", true).Concat (new[] { "scene", "show " + Feed }).ToArray ()));
 				Post post = data.Posts.Single (p => p.Title == "我的新帖");
 				Assert.Equal (new[] { "mimi_Camera", "201", "GPS-22.543099,114.057868", "114.057868" }, new[] { post.Type, string.Join (",", post.Remind), post.Address, post.Longitude });
 				Assert.StartsWith ("http://discernimg.media-store.example/", post.DiscernImg);
@@ -218,7 +213,7 @@ namespace Mimi.Tests
 				// step 1 the camera's marker, step 2 the cat model (downloaded, then chosen), its preview, the marker, the title
 				app.Settings ["MIMI_CAMERA"] = ARTests.DetailedPicture (app.DataPath);
 				const string Unit = "tap Release/step2_3/_Model_Sup/_UnitParent/1/1_11";
-				string screen = app.Run (LoggedIn ("tap Main/Mimi", "wait", "tap normal", "wait 3", "tap Release/step1/_Btn_Capture", "wait 2", "tap Release/_Btn_Next", "wait 2",
+				string screen = app.Run (AppSession.LoggedIn ("tap Main/Mimi", "wait", "tap normal", "wait 3", "tap Release/step1/_Btn_Capture", "wait 2", "tap Release/_Btn_Next", "wait 2",
 					"call RStep2.On_BtnModel_Clicked", "wait 3", "tap Release/step2_3/_Model_Sup/_ClassParent/1", "wait 3", Unit, "wait 3", Unit, "wait 3", "tap Release/_Btn_Next", "wait 3",
 					"call RStep2_4.OnFinished", "wait 2", "tap Release/_Btn_Next", "wait 2", "type Release/step3/_TitleInput 我的猫", "tap Release/step3/_Btn_Release", "wait 8", "scene", "show " + Feed));
 				Post post = data.Posts.Single (p => p.Title == "我的猫");
@@ -242,7 +237,7 @@ namespace Mimi.Tests
 		public void FailedUploadsAreListedResentAndDeleted ()
 		{
 			using (var app = new AppSession ()) {
-				app.Run (LoggedIn ());
+				app.Run (AppSession.LoggedIn ());
 				// the server refuses the post (the session's token is no longer valid): both stay unsent
 				MimiServer.User me = app.Server.Data.FindUser (199);
 				var tokens = me.Tokens.ToList ();
@@ -269,7 +264,7 @@ namespace Mimi.Tests
 			using (var app = new AppSession ()) {
 				app.Server.Data.Posts.Single (p => p.Id == 502).Deleted = true;
 				// the radar map still shows the official's post; the user taps it
-				string screen = app.Run (LoggedIn ("tap Main/Discovery", "wait 2", "call DiscoveryPage.On_RadarBtn_Clicked", "wait 3", "call LBSPlugin.PickMimi 502", "wait 0.5",
+				string screen = app.Run (AppSession.LoggedIn ("tap Main/Discovery", "wait 2", "call DiscoveryPage.On_RadarBtn_Clicked", "wait 3", "call LBSPlugin.PickMimi 502", "wait 0.5",
 					"pages", "show TipUI(Clone)", "wait 2", "pages"));
 				Assert.Contains ("> pages\nDiscovery > MiRadar > Details\n> show TipUI(Clone)\nTipUI(Clone)\n  _TipText \"该咪咪已被删除\"", screen);
 				Assert.Contains ("> wait 2\n> pages\nDiscovery > MiRadar\n", screen);

@@ -1,4 +1,3 @@
-using System.Linq;
 using Xunit;
 
 namespace Mimi.Tests
@@ -20,7 +19,7 @@ namespace Mimi.Tests
 		public void LoggedInUserStartsOnTheHomePage ()
 		{
 			using (var app = new AppSession ()) {
-				Assert.Contains ("> scene\nMain\n", app.Run (AppSession.ToLogin.Concat (AppSession.LogIn ("marbury", "marbury199")).Concat (new[] { "scene" }).ToArray ()));
+				Assert.Contains ("> scene\nMain\n", app.Run (AppSession.LoggedIn ("scene")));
 				Assert.Equal ("199", app.PlayerPref ("MimiUser"));
 				Assert.Contains ("> pages\nHome\n", app.Run ("wait 6", "pages"));
 			}
