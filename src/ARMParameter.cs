@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// Parameters of an AR session: the Mimi or activity it shows and the handles of its page
+/// AR会话参数：要显示的米米或活动，以及所在页面的回调
 /// </summary>
 public class ARMParameter
 {
@@ -14,6 +14,6 @@ public class ARMParameter
 	public MiPackage MPack;
 	public DateTime StartTime;
 	public DateTime EndTime;
-	//Other parameters by name: MimiType, UID, the *Handle callbacks, flags
+	//其他按名称存放的参数：MimiType、UID、各*Handle回调、标志位
 	public Dictionary<string, object> OParm;
 }

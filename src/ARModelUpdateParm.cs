@@ -1,5 +1,5 @@
 /// <summary>
-/// A model download whose URL is asked from the server before it runs
+/// 模型下载参数（下载前先向服务器请求下载地址）
 /// </summary>
 public class ARModelUpdateParm
 {

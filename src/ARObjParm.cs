@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// What ARSupervise.CreateObj builds: a downloaded content and where it goes
+/// ARSupervise.CreateObj 的创建参数：已下载的内容及其摆放位置
 /// </summary>
 public class ARObjParm
 {

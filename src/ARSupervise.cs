@@ -2,26 +2,26 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// The AR session: validate the mimi → open the AR camera and parse the package → AR overlay → load the markers and content
+/// AR会话：验证米米 → 打开AR相机并解析资源包 → AR界面 → 加载识别图和内容
 /// </summary>
 public class ARSupervise
 {
 	public static ARSupervise			_Instance;
-	public ARMParameter					_ARMParameter;				//AR parameters
-	public List<ARTrackObjData>			_ARTrackObjData = new List<ARTrackObjData> ();	//tracking data of each marker
-	public TrackingState				TrackState { get; set; }	//Full: a full-screen video holds tracking to one marker
+	public ARMParameter					_ARMParameter;				//AR参数
+	public List<ARTrackObjData>			_ARTrackObjData = new List<ARTrackObjData> ();	//每张识别图的追踪数据
+	public TrackingState				TrackState { get; set; }	//Full：全屏视频播放时只追踪一张识别图
 
 	private ARInit_Sup					_ARInit;
 	private ARProgramInit_Sup			_ARProgramInit;
 	private ARUI_Sup					_ARUI;
 	private ARProgram_Sup				_ARProgram;
-	private GameObject					_ARObj;						//parent of the AR objects
+	private GameObject					_ARObj;						//AR物体的父物体
 
 	/// <summary>
-	/// A new AR session
+	/// 新建AR会话
 	/// </summary>
-	/// <param name="parm">AR parameters</param>
-	/// <param name="start">start it now</param>
+	/// <param name="parm">AR参数</param>
+	/// <param name="start">是否立即开始</param>
 	public ARSupervise (ARMParameter parm, bool start)
 	{
 		_Instance = this;
@@ -32,7 +32,7 @@ public class ARSupervise
 	}
 
 	/// <summary>
-	/// Validation done: 1 passed (the AR page is open), 0 the mimi is gone or the network failed (tip shown, page returned), -1 navigation not entered
+	/// 验证完成：1 通过（AR页面已打开），0 米米已不存在或网络失败（已提示并返回页面），-1 未进入导航
 	/// </summary>
 	private void On_ARInit_Finished (int result)
 	{
@@ -42,7 +42,7 @@ public class ARSupervise
 	}
 
 	/// <summary>
-	/// Runs from the AR camera on (validation passed)
+	/// 从打开AR相机开始运行（验证已通过）
 	/// </summary>
 	private void Run ()
 	{
@@ -63,7 +63,7 @@ public class ARSupervise
 		}
 		parmDict.Add ("TrackData", _ARTrackObjData);
 
-		//the overlay makes each marker's tracking data, then the markers are loaded
+		//AR界面生成每张识别图的追踪数据，然后加载识别图
 		_ARUI = _ARObj.GetComponentInChildren<ARUI_Sup> ();
 		_ARUI.Initialize (_ARMParameter, parmDict, (uiResult) => {
 			if (uiResult != 1) {
@@ -85,7 +85,7 @@ public class ARSupervise
 	}
 
 	/// <summary>
-	/// Runs again on coming back to the AR page (leaving it stopped the session)
+	/// 返回AR页面时重新运行（离开页面时会话已停止）
 	/// </summary>
 	public void Return ()
 	{
@@ -93,7 +93,7 @@ public class ARSupervise
 	}
 
 	/// <summary>
-	/// Stops: the sub-supervisors and downloads stop, the camera closes, the AR objects are destroyed
+	/// 停止：停止各子管理器和下载，关闭相机，销毁AR物体
 	/// </summary>
 	public void Stop ()
 	{
@@ -127,7 +127,7 @@ public class ARSupervise
 	}
 
 	/// <summary>
-	/// Closes the full-screen video and tracks every marker again
+	/// 关闭全屏视频，重新追踪所有识别图
 	/// </summary>
 	public void CloseVideo ()
 	{
@@ -136,9 +136,9 @@ public class ARSupervise
 	}
 
 	/// <summary>
-	/// Makes the content object of a download, places it on its marker and hands it to a TrackDataController
+	/// 根据下载内容生成物体，放到对应识别图上并交给TrackDataController
 	/// </summary>
-	/// <returns>the content object</returns>
+	/// <returns>生成的内容物体</returns>
 	public GameObject CreateObj (ARObjParm parm, ARTrackObjData trackData)
 	{
 		DownloaderInfo info = parm.Info;
@@ -194,7 +194,7 @@ public class ARSupervise
 	}
 
 	/// <summary>
-	/// Height of the camera's view at a distance (the scale of a full-screen video)
+	/// 相机在指定距离处的视野高度（用于全屏视频的缩放）
 	/// </summary>
 	public float GetCameraFieldSize (float zDistance)
 	{
@@ -216,7 +216,7 @@ public class ARSupervise
 		GameObject obj = new GameObject ("Audio");
 		obj.AddComponent<AudioSource> ().clip = clip;
 
-		//sound wave animation while playing, with the length under it
+		//播放时的声波动画，下方显示时长
 		GameObject tip = new GameObject ("sequence");
 		tip.transform.parent = obj.transform;
 		tip.AddComponent<UISprite> ();

@@ -2,14 +2,14 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The objects of one tracked marker
+/// 一张被追踪识别图的相关物体
 /// </summary>
 public class ARTrackObjData
 {
 	public GameObject TrackObj;
 	public GameObject PreviewObj;
 	public Dictionary<string, GameObject> DataObj;
-	//-2 failed, -1 not loaded, 0 loading, 1 done
+	//-2 失败，-1 未加载，0 加载中，1 完成
 	public int InitTrackDataState;
 	public DownloadSupervise DownloaderObj;
 	public ARSidebar Slidebar;

@@ -1,9 +1,9 @@
 /// <summary>
-/// A place: its description and coordinates
+/// 地点：描述及经纬度坐标
 /// </summary>
 public struct AddressData
 {
-	//No place: empty texts, as they are stored and sent
+	//无地点：各字段为空字符串（存储和发送时即如此）
 	public static readonly AddressData Empty = new AddressData { Details = string.Empty, Longitude = string.Empty, Latitude = string.Empty };
 
 	public string Details;

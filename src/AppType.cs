@@ -1,5 +1,5 @@
 /// <summary>
-/// The app's release channel
+/// 应用的发布渠道
 /// </summary>
 public enum AppType
 {

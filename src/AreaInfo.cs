@@ -1,5 +1,5 @@
 /// <summary>
-/// An area of the points mall
+/// 积分商城的专区
 /// </summary>
 public class AreaInfo
 {
@@ -8,8 +8,8 @@ public class AreaInfo
 	public string Content;
 	public string Icon;
 	public string CreateTime;
-	//Points needed to enter
+	//进入所需积分
 	public float ConstraintScore;
-	//"#rrggbb"
+	//标题颜色，格式"#rrggbb"
 	public string TitleColor;
 }

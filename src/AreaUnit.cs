@@ -1,5 +1,5 @@
 /// <summary>
-/// Goods of a mall area
+/// 商城专区中的商品
 /// </summary>
 public class AreaUnit
 {
@@ -13,7 +13,7 @@ public class AreaUnit
 	public string Score;
 	public string StartTime;
 	public string EndTime;
-	//Physical goods need a shipping address
+	//实物商品需要填写收货地址
 	public bool IsEntity;
 	public int ExchangeTimes;
 }

@@ -1,9 +1,9 @@
 /// <summary>
-/// Result of a third-party authorization
+/// 第三方授权结果
 /// </summary>
 public class AuthorizeParm
 {
-	//Platform code: "0" WeChat, "1" QQ
+	//平台代码："0" 微信，"1" QQ
 	public string Type;
 	public string Token;
 	public string OpenID;

@@ -1,11 +1,11 @@
 using System;
 
 /// <summary>
-/// Parameters of binding a third-party account to a Mimi account
+/// 将第三方账号绑定到Mimi账号的参数
 /// </summary>
 public class BindAccountParm
 {
-	//true: bind to the signed-in user; false: bind with user name and password
+	//true：绑定到当前登录用户；false：通过用户名和密码绑定
 	public bool FromUserID;
 	public MThirdPartyPlatform MPlatform;
 	public string AuthorizeToken;

@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// Parameters of creating a Mimi item in a list
+/// 在列表中创建米米条目的参数
 /// </summary>
 public class CMimiParameter
 {

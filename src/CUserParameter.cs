@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Parameters of creating a user item: the user and the widgets that show it
+/// 创建用户条目的参数：用户及显示该用户的控件
 /// </summary>
 public class CUserParameter
 {

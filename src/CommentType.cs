@@ -1,5 +1,5 @@
 /// <summary>
-/// Kind of comment; the number is the server's "commentType"
+/// 评论类型；数值即服务器的"commentType"
 /// </summary>
 public enum CommentType
 {

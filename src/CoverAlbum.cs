@@ -1,5 +1,5 @@
 /// <summary>
-/// A photo of a Miss Asia contestant's album
+/// 亚洲小姐选手相册中的一张照片
 /// </summary>
 public class CoverAlbum
 {

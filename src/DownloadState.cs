@@ -1,5 +1,5 @@
 /// <summary>
-/// State of a content download
+/// 内容下载状态
 /// </summary>
 public enum DownloadState
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// A Mimi kept locally because its upload failed
+/// 上传失败而保存在本地的米米
 /// </summary>
 public class FailMimiData
 {

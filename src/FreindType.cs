@@ -1,5 +1,5 @@
 /// <summary>
-/// Which list the friends page shows
+/// 好友页面显示的列表
 /// </summary>
 public enum FreindType
 {

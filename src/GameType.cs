@@ -1,5 +1,5 @@
 /// <summary>
-/// AR games; the number is the activity content's "smallClass"
+/// AR游戏；数值即活动内容的"smallClass"
 /// </summary>
 public enum GameType
 {

@@ -5,19 +5,19 @@ using System.Text;
 using UnityEngine;
 
 /// <summary>
-/// App-wide settings and helpers
+/// 全局设置与工具方法
 /// </summary>
 public static class Globe
 {
-	//Set by InitController for the app's channel
+	//由InitController根据应用渠道设置
 	public static string AppKey;
 	public static string VersionInterface;
 	public static string RecommendUserInterface;
 
-	//Version of the model library the app can load
+	//应用可加载的模型库版本
 	public static string ModelVersion = "1";
 
-	//Seconds a login may take
+	//登录超时秒数
 	public static int LoginOverTime = 15;
 
 	public static Color AppColor { get { return MMUtils._MColor.App; } }
@@ -27,7 +27,7 @@ public static class Globe
 	public static Color AppNGrayColor { get { return MMUtils._MColor.NGray; } }
 
 	/// <summary>
-	/// Encodes a form field as the server decodes it
+	/// 按服务器的解码方式编码表单字段
 	/// </summary>
 	public static string strEncode (string str)
 	{
@@ -35,7 +35,7 @@ public static class Globe
 	}
 
 	/// <summary>
-	/// Encodes a text (quotes, emoji) to keep it in a SQL text literal; strUnEncode reads it back
+	/// 编码文本（引号、表情），以便存入SQL文本字面量；用strUnEncode还原
 	/// </summary>
 	public static string str_Encode (string str)
 	{
@@ -48,7 +48,7 @@ public static class Globe
 	}
 
 	/// <summary>
-	/// URL-encodes a text
+	/// 对文本进行URL编码
 	/// </summary>
 	public static string StringToUrlCode (string str)
 	{
@@ -56,7 +56,7 @@ public static class Globe
 	}
 
 	/// <summary>
-	/// Reads users from a JSON list of {id, nickname}
+	/// 从{id, nickname}的JSON列表中读取用户
 	/// </summary>
 	public static List<RemindUserData> GetUserFromJsonList (List<object> list)
 	{
@@ -72,7 +72,7 @@ public static class Globe
 	}
 
 	/// <summary>
-	/// NGUI text of "@nickname" links, one for each user
+	/// 生成NGUI文本：每个用户一个"@nickname"链接
 	/// </summary>
 	public static string GetTextFromUserData (List<RemindUserData> users)
 	{
@@ -84,7 +84,7 @@ public static class Globe
 	}
 
 	/// <summary>
-	/// Bytes of all files under a directory
+	/// 目录下所有文件的总字节数
 	/// </summary>
 	public static long GetDirectoryLength (string dir)
 	{
@@ -99,7 +99,7 @@ public static class Globe
 	}
 
 	/// <summary>
-	/// Screen rect of an NGUI widget
+	/// NGUI控件在屏幕上的矩形区域
 	/// </summary>
 	public static Rect NGUIObjectToRect (GameObject go)
 	{
@@ -111,7 +111,7 @@ public static class Globe
 	}
 
 	/// <summary>
-	/// Fits the widget to its texture's aspect inside its present size
+	/// 在控件当前尺寸内按贴图宽高比适配控件
 	/// </summary>
 	public static void SetUITexureStretch (UITexture uitex)
 	{
@@ -119,7 +119,7 @@ public static class Globe
 	}
 
 	/// <summary>
-	/// Fits the widget to its texture's aspect inside the view size
+	/// 在视图尺寸内按贴图宽高比适配控件
 	/// </summary>
 	public static void SetUITexureStretch (UITexture uitex, Vector2 viewSize)
 	{
@@ -129,7 +129,7 @@ public static class Globe
 	}
 
 	/// <summary>
-	/// Gives the widget its texture's own size
+	/// 将控件设为贴图的原始尺寸
 	/// </summary>
 	public static void SetUITexureStretchWithoutSize (UITexture uitex)
 	{

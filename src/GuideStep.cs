@@ -1,5 +1,5 @@
 /// <summary>
-/// Novice-guide steps; the name is the guide's key
+/// 新手引导步骤；名称即引导的键
 /// </summary>
 public enum GuideStep
 {

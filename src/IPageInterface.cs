@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The page stack that MainManagerController.Page gives
+/// MainManagerController.Page 提供的页面栈
 /// </summary>
 public interface IPageInterface
 {

@@ -2,13 +2,13 @@ using UnityEngine;
 using System;
 
 /// <summary>
-/// Tracked object of an LBS mimi: at the place, the content appears in front of the VR camera, which turns with the gyroscope
+/// LBS米米的追踪物体：到达地点后，内容显示在VR相机前方，相机随陀螺仪转动
 /// </summary>
 public class LBSTrackableScript : MonoBehaviour
 {
-	public GameObject _VRTarget;				//the VR camera
-	public float _Distance = 5f;				//distance of the content from the camera
-	public event Action<bool, string> _OnTrack;	//tracking changes (tracked, name)
+	public GameObject _VRTarget;				//VR相机
+	public float _Distance = 5f;				//内容与相机的距离
+	public event Action<bool, string> _OnTrack;	//追踪状态变化（是否追踪到，名称）
 	public bool _ThisTracking = false;
 
 	void OnEnable ()
@@ -36,7 +36,7 @@ public class LBSTrackableScript : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Puts the content back in front of the VR camera
+	/// 将内容重新放到VR相机前方
 	/// </summary>
 	public void OnResetPos ()
 	{

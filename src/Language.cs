@@ -1,5 +1,5 @@
 /// <summary>
-/// Display language; its number is kept in PlayerPrefs
+/// 显示语言；其数值保存在PlayerPrefs中
 /// </summary>
 public enum Language
 {

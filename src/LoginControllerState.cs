@@ -1,5 +1,5 @@
 /// <summary>
-/// Panels of the login scene
+/// 登录场景的各个面板
 /// </summary>
 public enum LoginControllerState
 {

@@ -1,5 +1,5 @@
 /// <summary>
-/// Kind of advert banner; the number is the server's "type", the name the cache folder
+/// 广告横幅类型；数值即服务器的"type"，名称即缓存文件夹
 /// </summary>
 public enum MAdvertisementType
 {

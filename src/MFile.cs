@@ -1,5 +1,5 @@
 /// <summary>
-/// A file kept under Path + Name, downloaded from Url
+/// 保存在 Path + Name 下的文件，从 Url 下载
 /// </summary>
 public class MFile
 {

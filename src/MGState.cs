@@ -1,5 +1,5 @@
 /// <summary>
-/// State of a task fetch
+/// 任务获取状态
 /// </summary>
 public enum MGState
 {

@@ -1,26 +1,26 @@
 using UnityEngine;
 
 /// <summary>
-/// Marker quality bar
+/// 识别图质量条
 /// </summary>
 public class MakerSlider : MonoBehaviour
 {
-	public UISprite _Fill;		//the bar
+	public UISprite _Fill;		//进度条
 
 	private float _Value = 0f;
 
 	/// <summary>
-	/// Current value (0..1)
+	/// 当前值（0..1）
 	/// </summary>
 	public float Value {
 		get { return _Value; }
 	}
 
 	/// <summary>
-	/// Sets the quality: the bar's length is the value; gray when the quality is 0 (not usable as a marker)
+	/// 设置质量：进度条长度即value；质量为0（不能用作识别图）时显示灰色
 	/// </summary>
-	/// <param name="value">0..1</param>
-	/// <param name="quality">quality 0..3</param>
+	/// <param name="value">取值0..1</param>
+	/// <param name="quality">质量0..3</param>
 	public void SetValue (float value, int quality)
 	{
 		_Value = value;

@@ -2,11 +2,11 @@ using UnityEngine;
 using System;
 
 /// <summary>
-/// Marker quality camera: each frame judges the picture in the view box as a marker (quality 0..3)
+/// 识别图质量相机：每帧评估取景框内画面作为识别图的质量（0..3）
 /// </summary>
 public class MarkerCamera : MonoBehaviour
 {
-	//size of the AR SDK's camera frame
+	//AR SDK相机画面的尺寸
 	private const int CameraWidth = 640;
 	private const int CameraHeight = 480;
 
@@ -14,7 +14,7 @@ public class MarkerCamera : MonoBehaviour
 	private Action<int> _OnQuality;
 
 	/// <summary>
-	/// The AR script of this camera
+	/// 此相机上的AR脚本
 	/// </summary>
 	public ARScript arScript {
 		get { return GetComponent<ARScriptWrapper> ().arScript; }
@@ -30,7 +30,7 @@ public class MarkerCamera : MonoBehaviour
 		if (_OnQuality == null) {
 			return;
 		}
-		//size of the view box on the camera frame
+		//取景框在相机画面上的尺寸
 		Rect area = _Box._ViewBoxRect;
 		int width = (int)(area.width / Screen.width * CameraWidth);
 		int height = (int)(area.height / Screen.height * CameraHeight);
@@ -38,7 +38,7 @@ public class MarkerCamera : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Sets the view box and the quality callback
+	/// 设置取景框和质量回调
 	/// </summary>
 	public void SetData (CuttingBox box, Action<int> onQuality)
 	{
@@ -47,7 +47,7 @@ public class MarkerCamera : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Swaps the front and back camera
+	/// 切换前后摄像头
 	/// </summary>
 	public void switchCamera ()
 	{

@@ -1,5 +1,5 @@
 /// <summary>
-/// Where a captured marker comes from
+/// 识别图的来源
 /// </summary>
 public enum MarkerSource
 {

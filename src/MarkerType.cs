@@ -1,5 +1,5 @@
 /// <summary>
-/// Variant of a marker texture
+/// 识别图贴图的种类
 /// </summary>
 public enum MarkerType
 {

@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// A button of the pull-up menu
+/// 上拉菜单中的按钮
 /// </summary>
 public class Menu
 {

@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// The AR content package of a Mimi or an activity (Content is null while nothing is loaded)
+/// 米米或活动的AR内容包（未加载时Content为null）
 /// </summary>
 public struct MiPackage
 {
-	//The MMType of the package
+	//资源包的MMType
 	public string Type;
 	public List<MiPackageContent> Content;
 

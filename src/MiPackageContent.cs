@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// A marker of a package and the contents it shows
+/// 资源包中的一张识别图及其显示的内容
 /// </summary>
 public class MiPackageContent
 {
@@ -18,6 +18,6 @@ public class MiPackageContent
 	public DateTime StartTime;
 	public DateTime EndTime;
 	public List<MiPackageContentList> CList;
-	//Height / width of the marker
+	//识别图的高/宽比
 	public float MarkerRatio;
 }

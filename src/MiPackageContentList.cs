@@ -1,18 +1,18 @@
 using UnityEngine;
 
 /// <summary>
-/// A content shown on a marker
+/// 识别图上显示的一项内容
 /// </summary>
 public class MiPackageContentList
 {
-	//Picture, Audio, Video, FullVideo, Model, CarveImage, Game...
+	//类型：Picture, Audio, Video, FullVideo, Model, CarveImage, Game...
 	public string Type;
-	//URL; for a model "class#id#name"
+	//地址；模型为"class#id#name"
 	public string Content;
 	public string LocalContentPath;
 	public string LocalContentName;
 	public string FileName;
-	//Game id
+	//游戏id
 	public string Extend;
 	public Vector3 Position;
 	public Vector3 Scale;

@@ -1,5 +1,5 @@
 /// <summary>
-/// Signs the user in and out of the analytics
+/// 统计中用户的登录与登出
 /// </summary>
 public static class MimiAnalytics
 {

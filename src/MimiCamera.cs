@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 
 /// <summary>
-/// Mimi's camera: opens the device camera for a use (AR tracking / recording / marker quality)
+/// Mimi相机：按用途打开设备相机（AR追踪 / 录像 / 识别图质量）
 /// </summary>
 public class MimiCamera : MonoBehaviour
 {
@@ -28,12 +28,12 @@ public class MimiCamera : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The camera the AR content is seen through (on this object)
+	/// 观看AR内容所用的相机（在本物体上）
 	/// </summary>
 	public Camera cam { get; private set; }
 
 	/// <summary>
-	/// The opened camera (a child carrying the AR SDK's script), null when closed
+	/// 当前打开的相机（挂有AR SDK脚本的子物体），关闭时为null
 	/// </summary>
 	public Camera ThisCamera { get; private set; }
 
@@ -47,11 +47,11 @@ public class MimiCamera : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Opens the AR camera
+	/// 打开AR相机
 	/// </summary>
-	/// <param name="finished">1 opened, 0 failed</param>
-	/// <param name="layer">layer of the camera</param>
-	/// <param name="cullingMask">layers it renders</param>
+	/// <param name="finished">1 打开成功，0 失败</param>
+	/// <param name="layer">相机所在层</param>
+	/// <param name="cullingMask">相机渲染的层</param>
 	public void openARCamera (Action<int> finished, int layer, int cullingMask)
 	{
 		OpenCamera (CameraType.AR);
@@ -61,7 +61,7 @@ public class MimiCamera : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Opens the recording camera
+	/// 打开录像相机
 	/// </summary>
 	public void openRecordCamera (Action<int> finished)
 	{
@@ -70,7 +70,7 @@ public class MimiCamera : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Opens the marker quality camera
+	/// 打开识别图质量相机
 	/// </summary>
 	public void openQualifyCamera (Action<int> finished)
 	{
@@ -79,7 +79,7 @@ public class MimiCamera : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Closes the camera
+	/// 关闭相机
 	/// </summary>
 	public void closeCamera ()
 	{

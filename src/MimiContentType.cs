@@ -1,8 +1,8 @@
-//IxsalixContentType, the old name DownloadSupervise uses, is the same type
+//IxsalixContentType 是 DownloadSupervise 使用的旧名称，与本类型相同
 global using IxsalixContentType = MimiContentType;
 
 /// <summary>
-/// Kind of content; the name is also a content type of the package XML and a Qiniu bucket
+/// 内容类型；名称同时也是资源包XML中的内容类型和七牛空间名
 /// </summary>
 public enum MimiContentType
 {

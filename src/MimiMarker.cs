@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The marker textures of a Mimi, kept once loaded
+/// 米米的识别图贴图，加载后缓存
 /// </summary>
 public class MimiMarker
 {

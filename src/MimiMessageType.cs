@@ -1,5 +1,5 @@
 /// <summary>
-/// Kind of push message; its number is the Message table's type
+/// 推送消息类型；数值即Message表中的type
 /// </summary>
 public enum MimiMessageType
 {

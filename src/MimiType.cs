@@ -1,5 +1,5 @@
 /// <summary>
-/// Kind of Mimi list
+/// 米米列表类型
 /// </summary>
 public enum MimiType
 {

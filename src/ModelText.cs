@@ -1,14 +1,14 @@
 using UnityEngine;
 
 /// <summary>
-/// A text on a model (the countdown)
+/// 模型上的文字（倒计时）
 /// </summary>
 public class ModelText : MonoBehaviour
 {
 	private UILabel _Label;
 
 	/// <summary>
-	/// Makes the label
+	/// 创建文字标签
 	/// </summary>
 	public void Init (UIFont font)
 	{
@@ -23,7 +23,7 @@ public class ModelText : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Shows the text
+	/// 显示文字
 	/// </summary>
 	public void SetText (string text)
 	{

@@ -1,18 +1,18 @@
 using UnityEngine;
 
 /// <summary>
-/// Controls a model (on the prefab in a model package): play/pause its animation, the next animation, its own GUI
+/// 模型控制（挂在模型包的预制体上）：播放/暂停动画、下一个动画、模型自带GUI
 /// </summary>
 public class Model_Controller : MonoBehaviour
 {
-	public GameObject _GUI;								//the model's own GUI (when the model is previewed alone)
-	public Animation _Animation;						//the model's animation
-	public string[] _AnimationNames = new string[0];	//animations taken in turn
+	public GameObject _GUI;								//模型自带的GUI（单独预览模型时）
+	public Animation _Animation;						//模型动画
+	public string[] _AnimationNames = new string[0];	//依次播放的动画
 
 	private int _AnimationIndex = 0;
 
 	/// <summary>
-	/// Whether the model's own GUI shows
+	/// 是否显示模型自带的GUI
 	/// </summary>
 	public bool ShowGUI {
 		get { return _GUI.activeSelf; }
@@ -20,7 +20,7 @@ public class Model_Controller : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Plays (goes on from the pause)
+	/// 播放（从暂停处继续）
 	/// </summary>
 	public void Play ()
 	{
@@ -31,7 +31,7 @@ public class Model_Controller : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Pauses
+	/// 暂停
 	/// </summary>
 	public void Pause ()
 	{
@@ -39,7 +39,7 @@ public class Model_Controller : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Plays the next animation
+	/// 播放下一个动画
 	/// </summary>
 	public void PlayNextAnimation ()
 	{

@@ -1,10 +1,10 @@
 /// <summary>
-/// A button of a page of the more menu
+/// 更多菜单某一页中的按钮
 /// </summary>
 public class MoreData
 {
 	public string Sprite;
-	//Name of the button object (wechat, moment, qq, qqzone...)
+	//按钮物体的名称（wechat, moment, qq, qqzone...）
 	public string Name;
 	public string Label;
 	public EventDelegate.Callback OnClick;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// A page of the more menu
+/// 更多菜单中的一页
 /// </summary>
 public class MoreMenuPage
 {

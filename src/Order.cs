@@ -1,5 +1,5 @@
 /// <summary>
-/// Shipping address of a physical reward
+/// 实物奖品的收货地址
 /// </summary>
 public class Order
 {

@@ -1,5 +1,5 @@
 /// <summary>
-/// Pages that MainManagerController opens; the name is the page's
+/// MainManagerController 打开的页面；名称即页面名
 /// </summary>
 public enum PageTable
 {

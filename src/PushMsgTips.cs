@@ -1,5 +1,5 @@
 /// <summary>
-/// Red-dot reminders; a child's number is its parent's number plus 1 to 9
+/// 红点提醒；子项的数值为父项数值加1到9
 /// </summary>
 public enum PushMsgTips
 {

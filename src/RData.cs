@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// What the release wizard has gathered
+/// 发布向导已收集的数据
 /// </summary>
 public class RData
 {

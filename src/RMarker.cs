@@ -1,18 +1,18 @@
 using UnityEngine;
 
 /// <summary>
-/// The marker captured in the release wizard
+/// 发布向导中拍摄的识别图
 /// </summary>
 public struct RMarker
 {
 	public static readonly RMarker Empty;
 
-	//Cropped marker
+	//裁剪后的识别图
 	public Texture2D MK;
-	//Full photo
+	//完整照片
 	public Texture2D MP;
 	public Vector3 MPScale;
-	//Rect of the view box
+	//取景框区域
 	public Rect MVRect;
 	public float MHeight;
 	public MarkerSource Type;

@@ -1,5 +1,5 @@
 /// <summary>
-/// Steps of the release wizard; the name is also the novice-guide key
+/// 发布向导的步骤；名称同时也是新手引导的键
 /// </summary>
 public enum RStep
 {

@@ -3,17 +3,17 @@ using System;
 using System.IO;
 
 /// <summary>
-/// Records the camera's picture; when done, answers the video file and the orientation
+/// 录制相机画面；完成后返回视频文件和屏幕方向
 /// </summary>
 public class RecorderController : MonoBehaviour
 {
 	/// <summary>
-	/// Recording done (video file, screen orientation)
+	/// 录制完成（视频文件，屏幕方向）
 	/// </summary>
 	public Action<string, int> RecordFinshed;
 
 	/// <summary>
-	/// Starts recording
+	/// 开始录制
 	/// </summary>
 	public void StartToRecord ()
 	{
@@ -22,7 +22,7 @@ public class RecorderController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Stops recording
+	/// 停止录制
 	/// </summary>
 	public void StopRecord ()
 	{

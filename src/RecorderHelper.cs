@@ -1,12 +1,12 @@
 using UnityEngine;
 
 /// <summary>
-/// Helper on the recording camera: swaps the front and back camera while recording
+/// 录像相机上的辅助脚本：录制时切换前后摄像头
 /// </summary>
 public class RecorderHelper : MonoBehaviour
 {
 	/// <summary>
-	/// Swaps the front and back camera
+	/// 切换前后摄像头
 	/// </summary>
 	public void switchCamera ()
 	{

@@ -1,5 +1,5 @@
 /// <summary>
-/// Kind of queued server request
+/// 排队的服务器请求类型
 /// </summary>
 public enum RequestType
 {

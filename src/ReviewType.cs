@@ -1,5 +1,5 @@
 /// <summary>
-/// Kind of interaction on a Mimi; the number is the server's type code
+/// 米米的互动类型；数值即服务器的类型代码
 /// </summary>
 public enum ReviewType
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Frame animation: while playing, the sprite steps through its frames (prefix + number from 1) each interval
+/// 序列帧动画：播放时精灵每隔一段时间切换一帧（前缀 + 从1开始的序号）
 /// </summary>
 public class SequenceFrame : MonoBehaviour
 {
@@ -18,7 +18,7 @@ public class SequenceFrame : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Starts playing
+	/// 开始播放
 	/// </summary>
 	public void Play ()
 	{
@@ -28,7 +28,7 @@ public class SequenceFrame : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Stops on the last frame
+	/// 停止播放并停在最后一帧
 	/// </summary>
 	public void Stop ()
 	{

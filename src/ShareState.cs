@@ -1,5 +1,5 @@
 /// <summary>
-/// State of a share
+/// 分享状态
 /// </summary>
 public enum ShareState
 {

@@ -1,5 +1,5 @@
 /// <summary>
-/// Kind of shared content; the name is also the Qiniu type
+/// 分享内容类型；名称同时也是七牛的类型
 /// </summary>
 public enum ShareType
 {

@@ -1,5 +1,5 @@
 /// <summary>
-/// A special event of the discovery page
+/// 发现页的专题活动
 /// </summary>
 public class SpecialEventsInfo
 {
@@ -7,7 +7,7 @@ public class SpecialEventsInfo
 	public string Icon;
 	public string Name;
 	public string Cover;
-	//"SpecialEvent" or "Missasia"
+	//类别："SpecialEvent" 或 "Missasia"
 	public string Category;
 	public string UpdateTime;
 }

@@ -1,5 +1,5 @@
 /// <summary>
-/// Steps of the registration page
+/// 注册页面的步骤
 /// </summary>
 public enum Step
 {

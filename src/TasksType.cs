@@ -1,5 +1,5 @@
 /// <summary>
-/// Kind of points task; the name is a button name, the number the server's "taskType"
+/// 积分任务类型；名称即按钮名，数值即服务器的"taskType"
 /// </summary>
 public enum TasksType
 {

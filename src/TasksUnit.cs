@@ -1,5 +1,5 @@
 /// <summary>
-/// A points task or a points record
+/// 积分任务或积分记录
 /// </summary>
 public class TasksUnit
 {

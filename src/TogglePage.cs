@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// A tab of ToggleSupervise: its button and panel
+/// ToggleSupervise 的一个标签页：按钮及面板
 /// </summary>
 [Serializable]
 public class TogglePage

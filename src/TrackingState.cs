@@ -1,5 +1,5 @@
 /// <summary>
-/// How tracked AR content is shown
+/// 追踪到的AR内容的显示方式
 /// </summary>
 public enum TrackingState
 {

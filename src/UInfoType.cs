@@ -1,5 +1,5 @@
 /// <summary>
-/// Which profile field is edited
+/// 正在编辑的个人资料字段
 /// </summary>
 public enum UInfoType
 {

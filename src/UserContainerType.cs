@@ -1,5 +1,5 @@
 /// <summary>
-/// Kind of user list container
+/// 用户列表容器类型
 /// </summary>
 public enum UserContainerType
 {

@@ -1,5 +1,5 @@
 /// <summary>
-/// Kind of user row
+/// 用户条目类型
 /// </summary>
 public enum UserType
 {

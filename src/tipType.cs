@@ -1,5 +1,5 @@
 /// <summary>
-/// Ids of tip texts in Resources/Xml/ShowText
+/// Resources/Xml/ShowText 中提示文字的id
 /// </summary>
 public enum tipType
 {
