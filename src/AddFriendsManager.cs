@@ -52,6 +52,7 @@ public class AddFriendsManager : MonoBehaviour
 			refuserlist = Json.Deserialize (response.DataAsText) as List<object>;
 		} else {
 			int i=0;
+			refuserlist=new List<object>();
 			DataTable temp=DBHelper.Instance.GetRecomend("user");
 			for(i=0;i<temp.Rows.Count;i++){
 				refuserlist.Add(temp[i]);

@@ -1,12 +1,14 @@
 using UnityEngine;
 
 /// <summary>
-/// A carve image: an alpha video sticker with its sound
+/// 抠像：带透明通道的视频贴纸及其声音
 /// </summary>
 public struct MCarveImage
 {
 	public GameObject Obj;
-	//Path of the movie
+	//视频路径
 	public string Video;
 	public AudioClip Audio;
+	//发布内容中的CarveImage：类别id#单元id#名称
+	public string Name;
 }

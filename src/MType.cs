@@ -1,8 +1,9 @@
 /// <summary>
-/// Kind of model library; the name goes into paths, keys and the server's "types"
+/// 模型库类型：名称用于路径、键名及服务器的"types"
 /// </summary>
 public enum MType
 {
 	model,
-	carveImage
+	carveImage,
+	expression
 }

@@ -10,6 +10,7 @@ public class MePage : MonoBehaviour
 	public UILabel mimiCount;               //我的Mimi数
 	public UILabel attentionCount;          //我的关注量
 	public UILabel fansCount;               //我的粉丝量
+	public ToggleSupervise _ToggleS;        //我的米米、我的收藏两个标签
 
 	private static MePage _MePage;
 
@@ -27,6 +28,13 @@ public class MePage : MonoBehaviour
 	void Awake ()
 	{
 		_MePage = this;
+	}
+
+	void Start ()
+	{
+		// 打开页面时显示我的米米，并获取最新的米米
+		_ToggleS.Init ();
+		GetDownPullByUser ("10", "0", User._User.Me.ID);
 	}
 
 	void OnEnable ()

@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// A Mimi (post) as the lists show it
+/// 列表中显示的米米数据
 /// </summary>
 public class MimiData
 {
 	public string ID;
 	public string OriginalID;
-	//Local id of a post not yet uploaded, "-1" otherwise
+	//未上传米米的本地id，否则为"-1"
 	public string UID;
 	public string UserID;
 	public RemindUserData OriginalUser;

@@ -412,7 +412,7 @@ public class MimiScrollViewManager : MonoBehaviour {
                         }
 
 
-                        DBHelper.Instance.AddCollection(dict["favoriteId"].ToString(), dict["userId"].ToString(), dict["ID"].ToString());
+                        DBHelper.Instance.AddCollection(dict["favoriteId"].ToString(), User._User.Me.ID, dict["ID"].ToString());
 
 
 
@@ -790,7 +790,7 @@ public class MimiScrollViewManager : MonoBehaviour {
             if (PullUpLoadingObj)
                 PullUpLoadingObj.SetActive(true);
 
-            string maxid = itemList.Count > 0 ? itemList[itemList.Count - 1].gameObject.name : "0";
+            string maxid = itemList[itemList.Count - 1].gameObject.name;
 
             switch (_Type)
             {

@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// A Miss Asia contestant
+/// 亚洲小姐参赛者信息
 /// </summary>
-public class MissAsiaInfo
+public struct MissAsiaInfo
 {
-	//Contestant record id
+	//参赛记录id
 	public string ID;
-	//Her Mimi user id
+	//参赛者的密密用户id
 	public string UserID;
 	public string Name;
 	public string Head;

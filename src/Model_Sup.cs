@@ -3,13 +3,13 @@ using System;
 using System.Text;
 
 /// <summary>
-/// Picker of a model or a carve-image video
+/// 模型或抠像视频的选择器
 /// </summary>
 public class Model_Sup : ModelSupervise
 {
 
 	/// <summary>
-	/// Picked (type, the model object or the carve image MCarveImage)
+	/// 选中回调（类型，模型物体或抠像MCarveImage）
 	/// </summary>
 	public Action<MType, object> _UnitModel_SelectedFinished;
 
@@ -24,14 +24,14 @@ public class Model_Sup : ModelSupervise
 		Get_TypeClass ();
 	}
 
-	//------------------------------------- widget callbacks -------------------------------
+	//-------------------------------------控件事件回调-------------------------------
 	/// <summary>
-	/// Drag of the class list ended
+	/// 类别列表拖拽结束回调
 	/// </summary>
 	public override void On_ClassScrollDrag_Finished ()
 	{
 		base.On_ClassScrollDrag_Finished ();
-		//dragged past the end: load more
+		//拖拽超出末端：加载更多
 		Vector3 consatrain = _ClassScrollView.panel.CalculateConstrainOffset (
 			                     _ClassScrollView.bounds.min, _ClassScrollView.bounds.max);
 		if (consatrain.sqrMagnitude > 0f && consatrain.x > 100f) {
@@ -40,7 +40,7 @@ public class Model_Sup : ModelSupervise
 	}
 
 	/// <summary>
-	/// Class list scrolling
+	/// 类别列表滚动过程回调
 	/// </summary>
 	public override void On_ClassScroolling ()
 	{
@@ -52,7 +52,7 @@ public class Model_Sup : ModelSupervise
 	}
 
 	/// <summary>
-	/// Drag of the unit list ended
+	/// 单元列表拖拽结束回调
 	/// </summary>
 	public override void On_UnitScrollDrag_Finished ()
 	{
@@ -65,7 +65,7 @@ public class Model_Sup : ModelSupervise
 	}
 
 	/// <summary>
-	/// Unit list scrolling
+	/// 单元列表滚动过程回调
 	/// </summary>
 	public override void On_UnitScroolling ()
 	{
@@ -77,13 +77,13 @@ public class Model_Sup : ModelSupervise
 	}
 
 	/// <summary>
-	/// A unit was picked: load it from its local package
+	/// 选中单元：从本地资源包加载
 	/// </summary>
-	/// <param name="mcu">the picked unit</param>
+	/// <param name="mcu">选中的单元</param>
 	public override void On_Unit_Selected (MClassUnit mcu)
 	{
 		base.On_Unit_Selected (mcu);
-		//package path (as downloaded)
+		//资源包路径（与下载时一致）
 		StringBuilder path = new StringBuilder (MMUtils._MPath.LocalModelPath);
 		path.Append (_MType.ToString ()); path.Append ("/"); path.Append (mcu.ClassID); path.Append ("/"); path.Append (mcu.ID);
 		if (_MType == MType.model) {
@@ -104,16 +104,16 @@ public class Model_Sup : ModelSupervise
 	}
 
 	/// <summary>
-	/// The package is loaded
+	/// 资源包加载完成
 	/// </summary>
 	private void On_UnitModel_Loaded (MClassUnit mcu, DownloaderInfo info)
 	{
 		object item;
 		if (mcu.Type == MType.model) {
-			//one model at a time
+			//同一时间只保留一个模型
 			Clear ();
 			GameObject modelObj = Instantiate (info.Model.LoadAsset (mcu.Name)) as GameObject;
-			//the post's Model content: class id#model id#name
+			//发布内容中的Model：类别id#模型id#名称
 			modelObj.name = mcu.ClassID + "#" + mcu.ID + "#" + mcu.Name;
 			info.Model.Unload (false);
 			modelObj.transform.parent = _UnitModelObjParent;
@@ -126,6 +126,7 @@ public class Model_Sup : ModelSupervise
 			MCarveImage carve = new MCarveImage ();
 			carve.Video = info.Video;
 			carve.Audio = info.Audio;
+			carve.Name = mcu.ClassID + "#" + mcu.ID + "#" + mcu.Name;
 			item = carve;
 		}
 		if (_UnitModel_SelectedFinished != null) {
@@ -134,7 +135,7 @@ public class Model_Sup : ModelSupervise
 	}
 
 	/// <summary>
-	/// Puts the model back in place
+	/// 模型复位
 	/// </summary>
 	public void On_ModelReset ()
 	{

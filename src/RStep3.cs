@@ -131,6 +131,11 @@ public class RStep3 : RStepSupervise
             Transform model = assistant._Model.transform;
             resList.Add(new ReleaseInfo(assistant._Model.name, model.localPosition.ToString(), model.localEulerAngles.ToString(), model.localScale.ToString(), MimiContentType.Model));
         }
+        if (assistant._CarveImage.HasValue)
+        {
+            Transform carve = assistant._CarveImage.Value.Obj.transform;
+            resList.Add(new ReleaseInfo(assistant._CarveImage.Value.Name, carve.localPosition.ToString(), carve.localEulerAngles.ToString(), carve.localScale.ToString(), MimiContentType.CarveImage));
+        }
         Texture2D marker = assistant._Marker.MK != null ? assistant._Marker.MK : assistant._Marker.MP;
         File.WriteAllBytes(markerPath + uid + ".png", marker.EncodeToPNG());
 

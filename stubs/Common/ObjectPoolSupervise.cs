@@ -1,30 +1,24 @@
-// Replacement for UnityPatterns' ObjectPool (renamed ObjectPoolSupervise by the app): pools of inactive copies of a prefab, spawned and recycled
+// Replacement for the app's object pool (ObjectPoolSupervise), written from its callers (ShowSupervise, DateChoiceSupervise, MimiItem, src/ObjectPoolExtensions.cs):
+// each prefab keeps its idle copies, inactive under the pool's object; Spawn hands one out (or a new copy), Recycle puts it back
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 [StandIn]
 public sealed class ObjectPoolSupervise : MonoBehaviour
 {
 	private static ObjectPoolSupervise _instance;
-	private static readonly List<GameObject> tempList = new List<GameObject> ();
-
-	// prefab -> its pooled (inactive) copies; spawned copy -> its prefab
-	private readonly Dictionary<GameObject, List<GameObject>> pooledObjects = new Dictionary<GameObject, List<GameObject>> ();
-	private readonly Dictionary<GameObject, GameObject> spawnedObjects = new Dictionary<GameObject, GameObject> ();
+	private readonly Dictionary<GameObject, List<GameObject>> idle = new Dictionary<GameObject, List<GameObject>> ();	// prefab -> idle copies
+	private readonly Dictionary<GameObject, GameObject> prefabOf = new Dictionary<GameObject, GameObject> ();	// spawned copy -> its prefab
 
 	public static ObjectPoolSupervise instance
 	{
 		get {
-			if (_instance != null) {
-				return _instance;
+			if (_instance == null) {
+				GameObject obj = new GameObject ("ObjectPool");
+				DontDestroyOnLoad (obj);
+				_instance = obj.AddComponent<ObjectPoolSupervise> ();
 			}
-			_instance = FindObjectOfType<ObjectPoolSupervise> ();
-			if (_instance != null) {
-				return _instance;
-			}
-			var obj = new GameObject ("ObjectPool");
-			DontDestroyOnLoad (obj);
-			_instance = obj.AddComponent<ObjectPoolSupervise> ();
 			return _instance;
 		}
 	}
@@ -36,21 +30,20 @@ public sealed class ObjectPoolSupervise : MonoBehaviour
 
 	public static void CreatePool (GameObject prefab, int initialPoolSize)
 	{
-		if (prefab != null && !instance.pooledObjects.ContainsKey (prefab)) {
-			var list = new List<GameObject> ();
-			instance.pooledObjects.Add (prefab, list);
-			if (initialPoolSize > 0) {
-				bool active = prefab.activeSelf;
-				prefab.SetActive (false);
-				Transform parent = instance.transform;
-				while (list.Count < initialPoolSize) {
-					var obj = (GameObject)Instantiate (prefab);
-					obj.transform.parent = parent;
-					list.Add (obj);
-				}
-				prefab.SetActive (active);
-			}
+		if (prefab == null || instance.idle.ContainsKey (prefab)) {
+			return;
 		}
+		List<GameObject> copies = instance.idle [prefab] = new List<GameObject> ();
+		while (copies.Count < initialPoolSize) {
+			copies.Add (Park ((GameObject)Instantiate (prefab)));
+		}
+	}
+
+	static GameObject Park (GameObject copy)
+	{
+		copy.transform.parent = instance.transform;
+		copy.SetActive (false);
+		return copy;
 	}
 
 	public static T Spawn<T> (T prefab, Transform parent, Vector3 position, Quaternion rotation) where T : Component
@@ -58,33 +51,26 @@ public sealed class ObjectPoolSupervise : MonoBehaviour
 		return Spawn (prefab.gameObject, parent, position, rotation).GetComponent<T> ();
 	}
 
-	// the app calls the one-argument form directly (the original has it only as an extension method)
 	public static GameObject Spawn (GameObject prefab)
 	{
 		return Spawn (prefab, null, Vector3.zero, Quaternion.identity);
 	}
 
-	// takes a pooled copy or makes a new one; a prefab without a pool gets a plain copy
+	// an idle copy, else a new one; a prefab without a pool gets a plain copy
 	public static GameObject Spawn (GameObject prefab, Transform parent, Vector3 position, Quaternion rotation)
 	{
-		List<GameObject> list;
-		GameObject obj = null;
-		bool pooled = instance.pooledObjects.TryGetValue (prefab, out list);
-		while (pooled && obj == null && list.Count > 0) {
-			obj = list[0];
-			list.RemoveAt (0);
-		}
-		if (obj == null) {
-			obj = (GameObject)Instantiate (prefab);
-		}
-		Transform trans = obj.transform;
-		trans.parent = parent;
-		trans.localPosition = position;
-		trans.localRotation = rotation;
-		obj.SetActive (true);
+		List<GameObject> copies;
+		bool pooled = instance.idle.TryGetValue (prefab, out copies);
+		copies?.RemoveAll (c => c == null);
+		GameObject obj = pooled && copies.Count > 0 ? copies [0] : (GameObject)Instantiate (prefab);
 		if (pooled) {
-			instance.spawnedObjects.Add (obj, prefab);
+			copies.Remove (obj);
+			instance.prefabOf [obj] = prefab;
 		}
+		obj.transform.parent = parent;
+		obj.transform.localPosition = position;
+		obj.transform.localRotation = rotation;
+		obj.SetActive (true);
 		return obj;
 	}
 
@@ -93,15 +79,12 @@ public sealed class ObjectPoolSupervise : MonoBehaviour
 		Recycle (obj.gameObject);
 	}
 
-	// back to its pool, inactive; an object that was not spawned from a pool is destroyed
+	// back to its prefab's idle copies; an object no pool spawned is destroyed
 	public static void Recycle (GameObject obj)
 	{
 		GameObject prefab;
-		if (instance.spawnedObjects.TryGetValue (obj, out prefab)) {
-			instance.pooledObjects[prefab].Add (obj);
-			instance.spawnedObjects.Remove (obj);
-			obj.transform.parent = instance.transform;
-			obj.SetActive (false);
+		if (instance.prefabOf.Remove (obj, out prefab)) {
+			instance.idle [prefab].Add (Park (obj));
 		} else {
 			Destroy (obj);
 		}
@@ -114,21 +97,12 @@ public sealed class ObjectPoolSupervise : MonoBehaviour
 
 	public static void RecycleAll (GameObject prefab)
 	{
-		foreach (var item in instance.spawnedObjects) {
-			if (item.Value == prefab) {
-				tempList.Add (item.Key);
-			}
-		}
-		for (int i = 0; i < tempList.Count; ++i) {
-			Recycle (tempList[i]);
-		}
-		tempList.Clear ();
+		GetSpawned (prefab, null, false).ForEach (Recycle);
 	}
 
-	// the app's name for the original's static IsSpawned
 	public bool IsInSpawn (GameObject obj)
 	{
-		return spawnedObjects.ContainsKey (obj);
+		return prefabOf.ContainsKey (obj);
 	}
 
 	public static int CountPooled<T> (T prefab) where T : Component
@@ -138,8 +112,7 @@ public sealed class ObjectPoolSupervise : MonoBehaviour
 
 	public static int CountPooled (GameObject prefab)
 	{
-		List<GameObject> list;
-		return instance.pooledObjects.TryGetValue (prefab, out list) ? list.Count : 0;
+		return GetPooled (prefab, null, false).Count;
 	}
 
 	public static int CountSpawned<T> (T prefab) where T : Component
@@ -149,88 +122,47 @@ public sealed class ObjectPoolSupervise : MonoBehaviour
 
 	public static int CountSpawned (GameObject prefab)
 	{
-		int count = 0;
-		foreach (var instancePrefab in instance.spawnedObjects.Values) {
-			if (prefab == instancePrefab) {
-				++count;
-			}
+		return GetSpawned (prefab, null, false).Count;
+	}
+
+	// the list given (emptied first unless appended to), or a new one
+	static List<T> Fill<T> (List<T> list, bool appendList, IEnumerable<T> items)
+	{
+		list = list ?? new List<T> ();
+		if (!appendList) {
+			list.Clear ();
 		}
-		return count;
+		list.AddRange (items);
+		return list;
 	}
 
 	public static List<GameObject> GetPooled (GameObject prefab, List<GameObject> list, bool appendList)
 	{
-		if (list == null) {
-			list = new List<GameObject> ();
-		}
-		if (!appendList) {
-			list.Clear ();
-		}
-		List<GameObject> pooled;
-		if (instance.pooledObjects.TryGetValue (prefab, out pooled)) {
-			list.AddRange (pooled);
-		}
-		return list;
+		List<GameObject> copies;
+		return Fill (list, appendList, instance.idle.TryGetValue (prefab, out copies) ? copies : Enumerable.Empty<GameObject> ());
 	}
 
 	public static List<T> GetPooled<T> (T prefab, List<T> list, bool appendList) where T : Component
 	{
-		if (list == null) {
-			list = new List<T> ();
-		}
-		if (!appendList) {
-			list.Clear ();
-		}
-		List<GameObject> pooled;
-		if (instance.pooledObjects.TryGetValue (prefab.gameObject, out pooled)) {
-			for (int i = 0; i < pooled.Count; ++i) {
-				list.Add (pooled[i].GetComponent<T> ());
-			}
-		}
-		return list;
+		return Fill (list, appendList, GetPooled (prefab.gameObject, null, false).Select (c => c.GetComponent<T> ()));
 	}
 
 	public static List<GameObject> GetSpawned (GameObject prefab, List<GameObject> list, bool appendList)
 	{
-		if (list == null) {
-			list = new List<GameObject> ();
-		}
-		if (!appendList) {
-			list.Clear ();
-		}
-		foreach (var item in instance.spawnedObjects) {
-			if (item.Value == prefab) {
-				list.Add (item.Key);
-			}
-		}
-		return list;
+		return Fill (list, appendList, instance.prefabOf.Where (kv => kv.Value == prefab).Select (kv => kv.Key));
 	}
 
 	public static List<T> GetSpawned<T> (T prefab, List<T> list, bool appendList) where T : Component
 	{
-		if (list == null) {
-			list = new List<T> ();
-		}
-		if (!appendList) {
-			list.Clear ();
-		}
-		GameObject prefabObj = prefab.gameObject;
-		foreach (var item in instance.spawnedObjects) {
-			if (item.Value == prefabObj) {
-				list.Add (item.Key.GetComponent<T> ());
-			}
-		}
-		return list;
+		return Fill (list, appendList, GetSpawned (prefab.gameObject, null, false).Select (c => c.GetComponent<T> ()));
 	}
 
 	public static void DestroyPooled (GameObject prefab)
 	{
-		List<GameObject> pooled;
-		if (instance.pooledObjects.TryGetValue (prefab, out pooled)) {
-			for (int i = 0; i < pooled.Count; ++i) {
-				Destroy (pooled[i]);
-			}
-			pooled.Clear ();
+		List<GameObject> copies;
+		if (instance.idle.TryGetValue (prefab, out copies)) {
+			copies.ForEach (Destroy);
+			copies.Clear ();
 		}
 	}
 

@@ -54,6 +54,10 @@ namespace MimiPlayer
 					int space = rest.IndexOf (' ');
 					output = space < 0 ? session.Type (rest, "") : session.Type (rest.Substring (0, space), rest.Substring (space + 1));
 					break;
+				case "drag":
+					string[] drag = rest.Split (' ');
+					output = session.Drag (drag [0], float.Parse (drag [drag.Length - 1], CultureInfo.InvariantCulture));
+					break;
 				case "call":
 					string[] parts = rest.Split (new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
 					output = parts.Length == 0 ? "call TYPE.METHOD [ARGS]" : session.Call (parts [0], parts.Skip (1).ToArray ());
@@ -81,7 +85,7 @@ namespace MimiPlayer
 				case "quit":
 					return false;
 				default:
-					output = "Unknown command " + words [0] + " (tap, type, call, wait, show, scene, pages, track, lost, quit)";
+					output = "Unknown command " + words [0] + " (tap, type, drag, call, wait, show, scene, pages, track, lost, quit)";
 					break;
 				}
 			} catch (Exception e) {

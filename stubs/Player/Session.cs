@@ -44,6 +44,22 @@ namespace MimiPlayer
 			EngineLoop.Frame ();
 		}
 
+		/// A finger drags the scroll view at path by dy (up when positive) and lets go: its content moves as NGUI moves it (the view by dy, its panel's clip by -dy).
+		public string Drag (string path, float dy)
+		{
+			GameObject go = Find (path);
+			if (go == null) {
+				return "No object " + path;
+			}
+			UIScrollView view = go.GetComponent<UIScrollView> ();
+			view.onDragStarted?.Invoke ();
+			view.transform.localPosition += new Vector3 (0f, dy, 0f);
+			view.panel.clipOffset -= new Vector2 (0f, dy);
+			view.OnScrolling?.Invoke ();
+			view.onDragFinished?.Invoke ();
+			return "";
+		}
+
 		/// Presses the button at path: its onClick delegates and the OnClick message, with UIButton.current set.
 		public string Tap (string path)
 		{

@@ -41,7 +41,7 @@ namespace MimiServer
 		ScoreRecord DoTask (User u, string tobj, double bonus = 0)
 		{
 			Dictionary<string, string> task = Data.Tasks.FirstOrDefault (t => t ["tobj"] == tobj);
-			if (task == null || Data.ScoreRecords.Any (r => r.UserId == u.Id && r.TaskId == task ["tid"] && r.Obj == tobj && r.Date.Date == DateTime.Now.Date))
+			if (task == null || Data.ScoreRecords.Any (r => r.UserId == u.Id && r.Type == "0" && r.TaskId == task ["tid"] && r.Obj == tobj && r.Date.Date == DateTime.Now.Date))
 				return null;
 			return Award (u, double.Parse (task ["tscore"], CultureInfo.InvariantCulture) + bonus, task ["tid"], task ["tname"], task ["ticon"],
 				task ["ttype"], task ["tobj"], tobj == "1");
@@ -56,7 +56,7 @@ namespace MimiServer
 		object DoSign (Request req, User me)
 		{
 			Dictionary<string, string> task = Data.Tasks.FirstOrDefault (t => t ["tobj"] == "1");
-			bool yesterday = task != null && Data.ScoreRecords.Any (r => r.UserId == me.Id && r.TaskId == task ["tid"] && r.Obj == "1" && r.Date.Date == DateTime.Now.Date.AddDays (-1));
+			bool yesterday = task != null && Data.ScoreRecords.Any (r => r.UserId == me.Id && r.Type == "0" && r.TaskId == task ["tid"] && r.Obj == "1" && r.Date.Date == DateTime.Now.Date.AddDays (-1));
 			ScoreRecord rec = DoTask (me, "1", yesterday ? double.Parse (Data.Rule ("continuAttendScore", "0"), CultureInfo.InvariantCulture) : 0);
 			if (rec == null)
 				return Obj ("resultCode", "1", "resultMsg", "今天已经签到过了");

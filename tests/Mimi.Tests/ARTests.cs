@@ -40,6 +40,7 @@ namespace Mimi.Tests
 				string screen = app.Run (LoggedIn ("tap " + Card500, "wait 3", "track 0", "wait 3", "show ARObj/TargetObj"));
 				Assert.Contains ("TargetObj\n  0\n    Model\n", screen);
 				Assert.True (File.Exists (Path.Combine (app.DataPath, "mimi/Model/model/1/11_v1mod.mimi")));
+				Assert.Contains (app.Server.Calls, c => c.Contains ("queryModelsById"));
 			}
 		}
 
@@ -79,7 +80,7 @@ namespace Mimi.Tests
 				app.Server.Data.ActivityContents.Find (c => c ["id"] == "202") ["startTime"] = DateTime.UtcNow.AddSeconds (50).ToString ("yyyy-MM-dd HH:mm:ss");
 				string screen = app.Run (LoggedIn (ToActivities.Concat (new[] { "tap MainManagerController/Pager/MiActivity/_Parent/2", "wait 3", "tap _Btn_Start", "wait 5", "show ARObj/TargetObj/1", "wait 60", "show ARObj/TargetObj/1" }).ToArray ()));
 				Assert.Matches ("> show ARObj/TargetObj/1\n1\n  _VRTarget\n  model\n    _Animation\n    TimeText\n      Text \"0天 0:0:[1-5]?[0-9]\"", screen);
-				Assert.Matches ("> show ARObj/TargetObj/1\n1\n  _VRTarget\n  0\n(    \\S+\n)*> quit", screen);
+				Assert.Matches ("> show ARObj/TargetObj/1\n1\n  _VRTarget\n  0\n(    \\S+\n)+> quit", screen);
 			}
 		}
 

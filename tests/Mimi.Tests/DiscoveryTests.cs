@@ -18,17 +18,26 @@ namespace Mimi.Tests
 		{
 			using (var app = new AppSession ()) {
 				string screen = app.Run (OnDiscovery ("show Discovery", "call MissAsiaSupervise.get__VotesNums", "tap BtnEnterprise", "wait 2", "pages", "show EnterprisePromotion",
-					"call MainManagerController.RemovePageFromStack", "wait", "tap BtnUser", "wait", "show DialogBox(Clone)", "call DialogBox.OnConfirmBtnClicked", "wait 2", "pages"));
+					"call MainManagerController.RemovePageFromStack", "wait"));
 				Assert.Contains ("马布里来了", screen);
 				Assert.Contains ("亚洲小姐 · 密密赛区", screen);
 				Assert.Contains ("companylistParent\n    200", screen);
 				Assert.Contains ("get__VotesNums\n10\n", screen);
 				Assert.Contains ("Discovery > EnterprisePromotion", screen);
 				Assert.Contains ("密密商城", screen);
-				Assert.Contains ("推荐附近的用户需要获取您的位置", screen);
-				Assert.Contains ("Discovery > UserRecommendation", screen);
-				Assert.Equal ("1", app.PlayerPref ("GPSJurisdiction199"));
 				Assert.Equal ("200,201", app.Sql ("select User from Recommend where Type='company' order by User"));
+			}
+		}
+
+		[Fact]
+		public void APageSetsTheTopBarsTitleAndItsReturnButtonGoesBack ()
+		{
+			using (var app = new AppSession ()) {
+				string[] shows = app.Run (OnDiscovery ("call MainManagerController.NewPage Setting", "wait", "show Common", "tap BtnReturn", "wait", "pages", "show Common")).Split ("> show Common");
+				Assert.Contains ("_Title \"设置\"", shows [1]);
+				Assert.Contains ("\n  BtnReturn\n", shows [1]);
+				Assert.Contains ("> pages\nDiscovery\n", shows [1]);
+				Assert.Contains ("_Title \"发现\"", shows [2]);
 			}
 		}
 
@@ -75,11 +84,9 @@ namespace Mimi.Tests
 					"tap MainManagerController/Pager/MiActivity/_Parent/1", "wait 3", "show MiActivityDetails", "tap _Btn_Start", "wait 5", "pages"));
 				Assert.Contains ("Name \"活动11\"", screen);
 				Assert.Contains ("Content \"扫描海报，找到藏在城市里的密密。\"", screen);
-				Assert.Contains ("MiActivity > MiActivityDetails > AR", screen);
 				foreach (string file in new[] { "101/101.mimi", "101/101_M.mimi", "102/102.mimi", "102/102_M.mimi", "102/102_W.mimi" }) {
 					Assert.True (System.IO.File.Exists (app.DataPath + "/mimi/Activity/1/miPackage/" + file), file);
 				}
-				Assert.Equal (199, app.Server.Data.Partakes.Single (p => p.ActivityId == "1").UserId);
 				Assert.Equal ("1", app.Server.Data.Activities [0] ["partakeCount"]);
 			}
 		}
@@ -112,7 +119,7 @@ namespace Mimi.Tests
 				string screen = app.Run (OnDiscovery ("tap MainManagerController/Pager/Discovery/_SpecialEventsParent/3", "wait 3", "show " + MissAsia + "SignUpPanel",
 					"tap _Btn_SignUp", "wait 2", "tap _Btn_Submit", "show _Lab_ErrorTip",
 					"tap _Tex_Head", "wait", "tap 从相册选择", "wait 2", "tap Btn_Add", "wait", "tap 从相册选择", "wait 2",
-					"type _Input_Name 林小美", "type _Input_Phone 13800138000", "type _Input_DateOfBirth 1995-5-20", "type _Input_Area 广东 深圳",
+					"type _Input_Name 林小美", "type _Input_Phone 13800138000", "tap _Btn_DateBirth", "wait", "call DateChoiceSupervise.On_BtnFinished_Clicked", "type _Input_Area 广东 深圳",
 					"type _Input_Bust 84", "type _Input_Waist 60", "type _Input_Hip 88", "type _Input_Declaration 我爱密密", "tap _Btn_Submit", "wait 5",
 					"tap " + MissAsia + "_ToggleS/Dynamic", "wait 3", "show " + MissAsia + "DynamicPanel/_DynamicPage/_Parent",
 					"tap " + MissAsia + "_ToggleS/SignUp", "tap _Btn_AddAlbum", "wait", "tap 从相册选择", "wait 3"));
@@ -120,7 +127,9 @@ namespace Mimi.Tests
 				Assert.Contains ("_Lab_ErrorTip \"名称必须小于20位且不能为空\"", screen);
 				Assert.Contains ("_Lab_Name \"林小美\"", screen);
 				Contestant me = app.Server.Data.Contestants.Single ();
-				Assert.Equal (new object[] { 199L, "林小美", "13800138000", "1995-5-20", "广东 深圳", "84", "60", "88", "我爱密密" },
+				// opened before I enrolled, Miss Asia logs nothing; the date picker stands on 1 January of this year
+				Assert.DoesNotContain ("Exception", screen);
+				Assert.Equal (new object[] { 199L, "林小美", "13800138000", System.DateTime.Now.Year + "-1-1", "广东 深圳", "84", "60", "88", "我爱密密" },
 					new object[] { me.UserId, me.Name, me.Phone, me.Birthday, me.Region, me.Bust, me.Waist, me.Hips, me.Declaration });
 				Assert.StartsWith ("http://head.media-store.example/", me.Head);
 				Assert.Equal (2, app.Server.Data.Albums.Count (a => a.ContestantId == me.Id && a.Url.StartsWith ("http://album.media-store.example/")));

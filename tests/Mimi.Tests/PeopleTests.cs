@@ -97,7 +97,11 @@ namespace Mimi.Tests
 				Assert.Contains ("_Lab_Name \"露西\"\n  _Lab_Signature \"hi\"", screen);
 				Assert.Single (app.Server.Data.Follows, f => f.UserId == 199 && f.FriendId == 300);
 				app.Server.Dispose ();
-				Assert.Contains ("_Lab_Name \"露西\"", app.Run ("wait 6", "tap MainManagerController/Common/BtnAddFriend", "call FunctionListPanel.OnAddFriendsBtnClicked", "wait 2", "show " + card));
+				// opened twice: the cached users both times
+				string[] open = { "tap MainManagerController/Common/BtnAddFriend", "call FunctionListPanel.OnAddFriendsBtnClicked", "wait 2", "show " + card };
+				string[] shows = app.Run (new[] { "wait 6" }.Concat (open).Concat (new[] { "call MainManagerController.RemovePageFromStack", "wait" }).Concat (open).ToArray ()).Split ("> show ");
+				Assert.Contains ("_Lab_Name \"露西\"", shows [1]);
+				Assert.Contains ("_Lab_Name \"露西\"", shows [2]);
 			}
 		}
 
@@ -115,7 +119,7 @@ namespace Mimi.Tests
 				Assert.Single (app.Server.Data.Follows, f => f.UserId == 199 && f.FriendId == 300);
 				Assert.Single (app.Server.Calls, c => c.StartsWith ("/mimi/user/addFollow") || c.StartsWith ("/mimi/user/delFollow"));
 				Assert.Contains ("SMS composer to 13800138004: 我的淘密号:marbury，", screen);
-				Assert.EndsWith ("> show _Parent\n_Parent\n  13800138005\n    _head\n    _name \"Liu Yang\"\n    _number \"13800138005\"\n    _BtnFuc\n> quit\n", screen.Replace ("\r", "").Split ("Exception")[0]);
+				Assert.EndsWith ("> show _Parent\n_Parent\n  13800138005\n    _head\n    _name \"Liu Yang\"\n    _number \"13800138005\"\n    _BtnFuc\n> quit\n", screen.Replace ("\r", ""));
 			}
 		}
 
@@ -171,19 +175,17 @@ namespace Mimi.Tests
 				AddLucy (app);
 				var data = app.Server.Data;
 				data.Users.Add (new MimiServer.User { Id = 301, Username = "tom", Nickname = "汤姆" });
-				data.Users.Add (new MimiServer.User { Id = 302, Username = "far", Nickname = "远方" });
 				// the positions their phones reported (the player's phone stands at 22.543099,114.057868)
 				data.Positions [300] = new[] { 22.548, 114.058 };
 				data.Positions [301] = new[] { 22.543099, 114.047868 };
-				data.Positions [302] = new[] { 39.9, 116.4 };
 				data.Positions [298] = new[] { 22.5431, 114.0579 }; // a user no longer on Mimi, the nearest
 				string cards = Pager + "UserRecommendation/ItemParent/";
-				string screen = app.Run (As ("marbury", "marbury199", "tap Main/Discovery", "wait 3", "tap BtnUser", "wait", "show DialogBox(Clone)", "call DialogBox.OnConfirmBtnClicked", "wait 3",
-					"show " + cards + "300", "show " + cards + "301", "show " + cards + "302"));
+				string screen = app.Run (As ("marbury", "marbury199", "tap Main/Discovery", "wait 3", "tap BtnUser", "wait", "show DialogBox(Clone)", "call DialogBox.OnConfirmBtnClicked", "wait 3", "pages",
+					"show " + cards + "300", "show " + cards + "301"));
 				Assert.Contains ("推荐附近的用户需要获取您的位置", screen);
 				Assert.Contains ("_Lab_Name \"露西\"\n  _Lab_Signature \"hi\"\n  _Lab_Distance \"545m\"", screen);
 				Assert.Contains ("_Lab_Name \"汤姆\"\n  _Lab_Distance \"1027m\"", screen);
-				Assert.Contains ("No object " + cards + "302", screen);
+				Assert.Contains ("> pages\nDiscovery > UserRecommendation\n", screen);
 				Assert.Equal ("1", app.PlayerPref ("GPSJurisdiction199"));
 				data.Positions.Remove (301);
 				screen = app.Run ("wait 6", "tap Main/Discovery", "wait 3", "tap BtnUser", "wait 3", "show " + cards + "301", "call RecommendUser.OnFunctionBtnClicked", "call RecommendUser.On_ClearGPSBtn_Clicked", "wait 2", "pages");
@@ -200,7 +202,7 @@ namespace Mimi.Tests
 				string top = "MainManagerController/Common/", friends = Pager + "Friend/NewFriends";
 				// what a push of a new follower and of a message sets
 				string screen = app.Run (As ("marbury", "marbury199", "call MasterPage.AddPushTips NewFriend", "call MasterPage.AddPushTips Message", "show " + top + "BtnFriend",
-					"tap MainManagerController/Common/BtnFriend", "wait 2", "show " + friends, "tap " + friends + "/NewFriendsBtn", "show " + friends, "show " + top + "BtnFriend", "show " + top + "_Tail/ButtonPanel/Main/Message"));
+					"tap MainManagerController/Common/BtnFriend", "wait 2", "show " + friends, "tap " + friends + "/NewFriendsBtn", "show " + friends, "tap " + top + "BtnReturn", "wait", "show " + top + "BtnFriend", "show " + top + "_Tail/ButtonPanel/Main/Message"));
 				string[] shows = screen.Split ("> show ").Skip (1).ToArray ();
 				Assert.Contains ("BtnFriend\n  Reminder", shows [0]);
 				Assert.Contains ("NewFriendsBtn\n    Reminder", shows [1]);

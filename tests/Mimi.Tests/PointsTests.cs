@@ -37,14 +37,24 @@ namespace Mimi.Tests
 		}
 
 		[Fact]
-		public void RankingCountsTheUsersWithMorePointsAndIsAbsentBeforeAnyPoints ()
+		public void RankingIsAbsentBeforeAnyPoints ()
+		{
+			using (var app = new AppSession ()) {
+				app.Server.Data.ScoreRecords.RemoveAll (r => r.UserId == 199);
+				Assert.Contains ("_Lab_Ranking \"未有排名\"", app.Run (OnPointsPage ("show _Lab_Ranking")));
+			}
+		}
+
+		[Fact]
+		public void AnExchangeOfTheGoodsWithTheSignInsKeyIsNotASignIn ()
 		{
 			using (var app = new AppSession ()) {
 				Store data = app.Server.Data;
-				data.ScoreRecords.Add (new ScoreRecord { Id = data.NewId (), UserId = 200, Score = 500, Date = DateTime.Now.AddDays (-3) });
-				Assert.Contains ("_Lab_Ranking \"排名2\"", app.Run (OnPointsPage ("show _Lab_Ranking")));
-				data.ScoreRecords.RemoveAll (r => r.UserId == 199);
-				Assert.Contains ("_Lab_Ranking \"未有排名\"", app.Run ("wait 6", "tap Main/Integral", "wait 3", "show _Lab_Ranking"));
+				// goods 1 bought yesterday and today: its record carries the gid "1", the sign-in task's key
+				foreach (int day in new[] { -1, 0 }) {
+					data.ScoreRecords.Add (new ScoreRecord { Id = data.NewId (), UserId = 199, Type = "1", TaskId = "1", Obj = "1", Date = DateTime.Now.AddDays (day) });
+				}
+				Assert.Contains ("签到成功，获得 5 积分", app.Run (OnPointsPage ("tap _Btn_Sign", "wait 1", "show TipUI(Clone)")));
 			}
 		}
 

@@ -160,13 +160,14 @@ namespace Mimi.Tests
 				data.Favorites.Add (new Favorite { Id = data.NewId (), UserId = 199, PostId = 500 });
 				data.Favorites.Add (new Favorite { Id = data.NewId (), UserId = 199, PostId = 502 });
 				const string Me = "MainManagerController/Pager/Me/";
-				string screen = app.Run (AppSession.LoggedIn ("tap Main/Me", "wait 2", "tap " + Me + "_ToggleS/MyMiMi", "call MimiScrollViewManager.OnDragFinished", "wait 2", "show " + Me + "MyMiMiPanel",
-					// the list asks twice at once (opened, then pulled): each favourite is shown once
-					"tap " + Me + "_ToggleS/MyCollection", "call MimiScrollViewManager.OnDragFinished", "wait 2", "show " + Me + "MyCollectionPanel",
+				// opened: my ten newest posts; pulled up: the older ones
+				string screen = app.Run (AppSession.LoggedIn ("tap Main/Me", "wait 2", "show " + Me + "MyMiMiPanel", "drag " + Me + "MyMiMiPanel/ScrollView 10000", "wait 2", "show " + Me + "MyMiMiPanel",
+					"tap " + Me + "_ToggleS/MyCollection", "wait 2", "show " + Me + "MyCollectionPanel",
 					"call MimiItem.MimiItem_GetMore", "wait", "tap 删除收藏", "wait 2", "call MimiItem.OnShowUserInfo 密密官方 200", "wait 3", "show OtherPeople"));
-				string mine = screen.Substring (screen.IndexOf ("show " + Me + "MyMiMiPanel"));
-				Assert.True (At (mine, "p12帖") < At (mine, "p3帖"));
-				Assert.DoesNotContain ("p2帖", mine.Substring (0, mine.IndexOf ("> tap")));
+				string[] mine = screen.Split ("show " + Me + "MyMiMiPanel");
+				Assert.True (At (mine [1], "p12帖") < At (mine [1], "p3帖"));
+				Assert.DoesNotContain ("p2帖", mine [1]);
+				Assert.Contains ("p2帖", mine [2].Substring (0, mine [2].IndexOf ("> tap")));
 				string favourites = screen.Substring (screen.IndexOf ("show " + Me + "MyCollectionPanel"));
 				favourites = favourites.Substring (0, favourites.IndexOf ("> call"));
 				Assert.Single (favourites.Split ("密密官方活动").Skip (1));
@@ -174,6 +175,44 @@ namespace Mimi.Tests
 				Assert.Equal (500, Assert.Single (data.Favorites).PostId);
 				Assert.Contains ("密密官方活动", screen.Substring (screen.IndexOf ("show OtherPeople")));
 			}
+		}
+
+		[Fact]
+		public void MyPostsAndMyCollectionShowTheCachedOnesOffline ()
+		{
+			using (var app = new AppSession ()) {
+				app.Server.Data.Favorites.Add (new Favorite { Id = app.Server.Data.NewId (), UserId = 199, PostId = 502 });
+				const string Me = "MainManagerController/Pager/Me/";
+				string[] open = { "tap Main/Me", "wait 2", "show " + Me + "MyMiMiPanel", "tap " + Me + "_ToggleS/MyCollection", "wait 2", "show " + Me + "MyCollectionPanel" };
+				app.Run (AppSession.LoggedIn (open));
+				app.Server.Dispose ();
+				string[] shows = app.Run (new[] { "wait 6" }.Concat (open).ToArray ()).Split ("> show ");
+				Assert.Contains ("北京，我来了", shows [1]);
+				Assert.Contains ("密密官方活动", shows [2]);
+			}
+		}
+
+		/// The commands that take the camera's marker (step 1) to step 2 of a marker post.
+		static readonly string[] ToStep2 = { "tap Main/Mimi", "wait", "tap normal", "wait 3", "tap Release/step1/_Btn_Capture", "wait 2", "tap Release/_Btn_Next", "wait 2" };
+
+		/// The commands that give the post a title and publish it.
+		static string[] Release (string title)
+		{
+			return new[] { "type Release/step3/_TitleInput " + title, "tap Release/step3/_Btn_Release", "wait 8", "scene", "show " + Feed };
+		}
+
+		/// Publishes a marker post with unit 1_N of step 2's model library (downloaded, then chosen), previewed, then the marker and the title.
+		static string[] PublishWithUnit (string unit, string title)
+		{
+			string tap = "tap Release/step2_3/_Model_Sup/_UnitParent/1/1_" + unit;
+			return AppSession.LoggedIn (ToStep2.Concat (new[] { "call RStep2.On_BtnModel_Clicked", "wait 3", "tap Release/step2_3/_Model_Sup/_ClassParent/1", "wait 3", tap, "wait 3", tap, "wait 3",
+				"tap Release/_Btn_Next", "wait 3", "show Release/step2_4/_UIObjParent", "call RStep2_4.OnFinished", "wait 2", "tap Release/_Btn_Next", "wait 2" }).Concat (Release (title)).ToArray ());
+		}
+
+		/// The content description of a post, as uploaded.
+		static string Content (Store data, Post post)
+		{
+			return System.Text.Encoding.UTF8.GetString (data.Media [Store.MediaKey (new Uri (post.Content))]);
 		}
 
 		/// Publishes a travel video (mimi_Camera: the marker is the camera's first frame) with that title and the phone's place, mentioning 201 when asked.
@@ -196,8 +235,7 @@ namespace Mimi.Tests
 				Assert.Equal (new[] { "mimi_Camera", "201", "GPS-22.543099,114.057868", "114.057868" }, new[] { post.Type, string.Join (",", post.Remind), post.Address, post.Longitude });
 				Assert.StartsWith ("http://discernimg.media-store.example/", post.DiscernImg);
 				// the content description lists the video uploaded to the video host
-				string xml = System.Text.Encoding.UTF8.GetString (data.Media [Store.MediaKey (new Uri (post.Content))]);
-				Assert.Matches ("<type>Video</type>\\s*<content>http://video.media-store.example/", xml);
+				Assert.Matches ("<type>Video</type>\\s*<content>http://video.media-store.example/", Content (data, post));
 				Assert.Contains ("> scene\nMain\n", screen);
 				Assert.Contains ("我的新帖[-][url=201]", screen);
 				Assert.Equal ("0", app.Sql ("SELECT count(*) FROM UploadingMimi"));
@@ -206,30 +244,49 @@ namespace Mimi.Tests
 		}
 
 		[Fact]
-		public void PublishAMarkerPostWithAModelStandsAtTheTopOfHomeAndShowsTheModelInAR ()
+		public void PublishAMarkerPostWithAModelStandsAtTheTopOfHome ()
 		{
 			using (var app = new AppSession ()) {
 				Store data = app.Server.Data;
-				// step 1 the camera's marker, step 2 the cat model (downloaded, then chosen), its preview, the marker, the title
 				app.Settings ["MIMI_CAMERA"] = ARTests.DetailedPicture (app.DataPath);
-				const string Unit = "tap Release/step2_3/_Model_Sup/_UnitParent/1/1_11";
-				string screen = app.Run (AppSession.LoggedIn ("tap Main/Mimi", "wait", "tap normal", "wait 3", "tap Release/step1/_Btn_Capture", "wait 2", "tap Release/_Btn_Next", "wait 2",
-					"call RStep2.On_BtnModel_Clicked", "wait 3", "tap Release/step2_3/_Model_Sup/_ClassParent/1", "wait 3", Unit, "wait 3", Unit, "wait 3", "tap Release/_Btn_Next", "wait 3",
-					"call RStep2_4.OnFinished", "wait 2", "tap Release/_Btn_Next", "wait 2", "type Release/step3/_TitleInput 我的猫", "tap Release/step3/_Btn_Release", "wait 8", "scene", "show " + Feed));
+				string screen = app.Run (PublishWithUnit ("11", "我的猫"));
 				Post post = data.Posts.Single (p => p.Title == "我的猫");
 				Assert.Equal ("mimi", post.Type);
 				Assert.True (data.Media.ContainsKey (Store.MediaKey (new Uri (post.DiscernImg))) && post.DiscernImg.StartsWith ("http://discernimg.media-store.example/"));
-				string xml = System.Text.Encoding.UTF8.GetString (data.Media [Store.MediaKey (new Uri (post.Content))]);
-				Assert.Matches ("<type>Model</type>\\s*<content>1#11#cat</content>", xml);
+				Assert.Matches ("<type>Model</type>\\s*<content>1#11#cat</content>", Content (data, post));
 				Assert.Contains ("> scene\nMain\n", screen);
-				Assert.Contains ("我的猫", screen.Substring (screen.IndexOf ("show " + Feed)));
-				// the next start: the post is the first card; opened in AR its model is fetched by id and shown on the marker
-				System.IO.File.Delete (System.IO.Path.Combine (app.DataPath, "mimi/Model/model/1/11_v1mod.mimi"));
-				screen = app.Run ("wait 6", "show " + Feed, "tap " + Feed + post.Id + "/_MarkerTexTran/0", "wait 3", "track 0", "wait 3", "show ARObj/TargetObj");
 				Assert.Contains ("> show " + Feed + "\nMiMi\n  " + post.Id + "\n", screen);
-				Assert.Contains ("TargetObj\n  0\n    Model\n", screen);
-				Assert.Contains (app.Server.Calls, c => c.Contains ("queryModelsById"));
-				Assert.True (System.IO.File.Exists (System.IO.Path.Combine (app.DataPath, "mimi/Model/model/1/11_v1mod.mimi")));
+			}
+		}
+
+		[Fact]
+		public void PublishACarveImageThatShowsOnTheMarkerInAR ()
+		{
+			using (var app = new AppSession ()) {
+				app.Settings ["MIMI_CAMERA"] = ARTests.DetailedPicture (app.DataPath);
+				string screen = app.Run (PublishWithUnit ("12", "我的贴纸"));
+				Post post = app.Server.Data.Posts.Single (p => p.Title == "我的贴纸");
+				Assert.Contains ("_UIObjParent\n  carveImage(Clone)", screen);
+				Assert.Matches ("<type>CarveImage</type>\\s*<content>1#12#heart</content>", Content (app.Server.Data, post));
+				Assert.Contains ("> show " + Feed + "\nMiMi\n  " + post.Id + "\n", screen);
+				screen = app.Run ("wait 6", "tap " + Feed + post.Id + "/_MarkerTexTran/0", "wait 3", "track 0", "wait 3", "show ARObj/TargetObj");
+				Assert.Contains ("TargetObj\n  0\n    CarveImage\n", screen);
+			}
+		}
+
+		[Fact]
+		public void AStickerPickedOnThePhotoStandsOnItAndThePhotoPublishes ()
+		{
+			using (var app = new AppSession ()) {
+				app.Settings ["MIMI_CAMERA"] = ARTests.DetailedPicture (app.DataPath);
+				const string Stickers = "Release/step2_1/_Expression_Sup/", Sticker = "tap " + Stickers + "_UnitParent/4/4_41";
+				string screen = app.Run (AppSession.LoggedIn (ToStep2.Concat (new[] { "call RStep2.On_BtnRecordVideo_Press", "call RStep2.On_BtnRecordVideo_Release", "wait 2",
+					"call RStep2_1.On_BtnExpression_Clicked", "wait 3", "show " + Stickers + "_ClassParent", Sticker, "wait 3", Sticker, "wait 3", "show Release/step2_1/_PicturePreview",
+					"tap Release/_Btn_Next", "wait 3", "tap Release/_Btn_Next", "wait 2" }).Concat (Release ("我的表情")).ToArray ()));
+				Assert.Contains ("_ClassParent\n  4 (", screen);
+				Assert.Contains ("_UnitModelObjParent\n    ExpressionPreview(Clone)", screen);
+				Post post = app.Server.Data.Posts.Single (p => p.Title == "我的表情");
+				Assert.Matches ("<type>Picture</type>", Content (app.Server.Data, post));
 			}
 		}
 
