@@ -109,12 +109,13 @@ public class Model_Sup : ModelSupervise
 	private void On_UnitModel_Loaded (MClassUnit mcu, DownloaderInfo info)
 	{
 		object item;
+		//发布内容中的Model、CarveImage：类别id#单元id#名称
+		string content = mcu.ClassID + "#" + mcu.ID + "#" + mcu.Name;
 		if (mcu.Type == MType.model) {
 			//同一时间只保留一个模型
 			Clear ();
 			GameObject modelObj = Instantiate (info.Model.LoadAsset (mcu.Name)) as GameObject;
-			//发布内容中的Model：类别id#模型id#名称
-			modelObj.name = mcu.ClassID + "#" + mcu.ID + "#" + mcu.Name;
+			modelObj.name = content;
 			info.Model.Unload (false);
 			modelObj.transform.parent = _UnitModelObjParent;
 			modelObj.transform.localPosition = new Vector3 (0f, 0f, -1f);
@@ -126,7 +127,7 @@ public class Model_Sup : ModelSupervise
 			MCarveImage carve = new MCarveImage ();
 			carve.Video = info.Video;
 			carve.Audio = info.Audio;
-			carve.Name = mcu.ClassID + "#" + mcu.ID + "#" + mcu.Name;
+			carve.Name = content;
 			item = carve;
 		}
 		if (_UnitModel_SelectedFinished != null) {

@@ -37,11 +37,17 @@ namespace MimiServer
 			return r;
 		}
 
+		/// <summary>Whether the user earned the task's points on that day (an exchange record, spent points, is not the task).</summary>
+		bool Earned (User u, Dictionary<string, string> task, DateTime day)
+		{
+			return Data.ScoreRecords.Any (r => r.UserId == u.Id && r.Type == "0" && r.TaskId == task ["tid"] && r.Obj == task ["tobj"] && r.Date.Date == day);
+		}
+
 		/// <summary>Awards the task whose tobj is given, once a day; null when unknown or already done today.</summary>
 		ScoreRecord DoTask (User u, string tobj, double bonus = 0)
 		{
 			Dictionary<string, string> task = Data.Tasks.FirstOrDefault (t => t ["tobj"] == tobj);
-			if (task == null || Data.ScoreRecords.Any (r => r.UserId == u.Id && r.Type == "0" && r.TaskId == task ["tid"] && r.Obj == tobj && r.Date.Date == DateTime.Now.Date))
+			if (task == null || Earned (u, task, DateTime.Now.Date))
 				return null;
 			return Award (u, double.Parse (task ["tscore"], CultureInfo.InvariantCulture) + bonus, task ["tid"], task ["tname"], task ["ticon"],
 				task ["ttype"], task ["tobj"], tobj == "1");
@@ -56,7 +62,7 @@ namespace MimiServer
 		object DoSign (Request req, User me)
 		{
 			Dictionary<string, string> task = Data.Tasks.FirstOrDefault (t => t ["tobj"] == "1");
-			bool yesterday = task != null && Data.ScoreRecords.Any (r => r.UserId == me.Id && r.Type == "0" && r.TaskId == task ["tid"] && r.Obj == "1" && r.Date.Date == DateTime.Now.Date.AddDays (-1));
+			bool yesterday = task != null && Earned (me, task, DateTime.Now.Date.AddDays (-1));
 			ScoreRecord rec = DoTask (me, "1", yesterday ? double.Parse (Data.Rule ("continuAttendScore", "0"), CultureInfo.InvariantCulture) : 0);
 			if (rec == null)
 				return Obj ("resultCode", "1", "resultMsg", "今天已经签到过了");
