@@ -1,4 +1,4 @@
--- Schema of the local database; dbmimi.db is made from this file:
+-- 本地数据库的表结构；dbmimi.db 由此文件生成：
 -- python3 -c "import sqlite3; sqlite3.connect('dbmimi.db').executescript(open('dbmimi.sql').read())"
 CREATE TABLE User(id INTEGER PRIMARY KEY, sex TEXT, username TEXT, email TEXT, nickname TEXT, age TEXT, profiles TEXT, URL TEXT, head TEXT, createTime TEXT, business INTEGER);
 CREATE TABLE Mimi(ID INTEGER PRIMARY KEY, dynamicId INTEGER, userId INTEGER, authorUser TEXT, type TEXT, createtime INTEGER, title TEXT, forwordTitle TEXT, content TEXT, discernImg TEXT, status INTEGER, likes INTEGER, comments INTEGER, forwardNum INTEGER, remindUser TEXT, oldRemindUser TEXT, isExist INTEGER, address TEXT, longitude TEXT, latitude TEXT);

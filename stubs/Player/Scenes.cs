@@ -96,9 +96,10 @@ namespace MimiPlayer
 				break;
 			case "Prefabs/RegionalChoice":
 			case "Prefabs/DateChoice":
-				// each wheel (province, city, area; year, month, day) centres its items in the grid that is its first child
+				// each wheel (province, city, area; year, month, day) is a scroll view that centres its items in the grid, a column, that is its first child
 				foreach (string wheel in path == "Prefabs/DateChoice" ? new[] { "_Tran_Year", "_Tran_Month", "_Tran_Day" } : new[] { "_Tran_Province", "_Tran_City", "_Tran_Area" }) {
-					prefab.transform.Find (wheel + "/Grid");
+					prefab.transform.Find (wheel).gameObject.AddComponent<UIScrollView> ();
+					prefab.transform.Find (wheel + "/Grid").gameObject.AddComponent<UIGrid> ().arrangement = UIGrid.Arrangement.Vertical;
 				}
 				break;
 			case "Pager/IntegralRecord":
@@ -230,6 +231,12 @@ namespace MimiPlayer
 				WomanPage (missAsia._MyShowPage._BFWP);
 				missAsia._MyShowPage._BFWP.ShowEditAlbum = true;
 				break;
+			case "Pager/SignUp":
+				// the form's album: its confirm and cancel show only in delete mode
+				Transform album = prefab.GetComponent<MySignUpPage> ()._Tran_CoverAlbum;
+				album.Find ("btn_Confirm").gameObject.SetActive (false);
+				album.Find ("btn_Cancel").gameObject.SetActive (false);
+				break;
 			case "Pager/BeautifulWoman":
 				WomanPage (prefab.GetComponent<BeautifulWomanPage> ());
 				break;
@@ -251,9 +258,11 @@ namespace MimiPlayer
 			}
 		}
 
-		/// A contestant's page: the votes label carries its icon, the vote button and my votes sit in the foot bar (hidden on my own page).
+		/// A contestant's page: the votes label carries its icon, the vote button and my votes sit in the foot bar (hidden on my own page); the album's confirm and cancel show only in delete mode.
 		static void WomanPage (BeautifulWomanPage page)
 		{
+			page._Btn_ConfirmDelete.gameObject.SetActive (false);
+			page._Btn_CancelDelete.gameObject.SetActive (false);
 			page._Lab_Votes.transform.Find ("Icon");
 			page._Btn_Vote.transform.parent = page._Lab_VotesNum.transform.parent = page.transform.Find ("Foot");
 		}

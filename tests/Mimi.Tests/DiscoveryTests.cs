@@ -17,8 +17,7 @@ namespace Mimi.Tests
 		public void DiscoveryShowsCompaniesEventsAndMissAsiaState ()
 		{
 			using (var app = new AppSession ()) {
-				string screen = app.Run (OnDiscovery ("show Discovery", "call MissAsiaSupervise.get__VotesNums", "tap BtnEnterprise", "wait 2", "pages", "show EnterprisePromotion",
-					"call MainManagerController.RemovePageFromStack", "wait"));
+				string screen = app.Run (OnDiscovery ("show Discovery", "call MissAsiaSupervise.get__VotesNums", "tap BtnEnterprise", "wait 2", "pages", "show EnterprisePromotion"));
 				Assert.Contains ("马布里来了", screen);
 				Assert.Contains ("亚洲小姐 · 密密赛区", screen);
 				Assert.Contains ("companylistParent\n    200", screen);
@@ -117,24 +116,29 @@ namespace Mimi.Tests
 		{
 			using (var app = new AppSession ()) {
 				string screen = app.Run (OnDiscovery ("tap MainManagerController/Pager/Discovery/_SpecialEventsParent/3", "wait 3", "show " + MissAsia + "SignUpPanel",
-					"tap _Btn_SignUp", "wait 2", "tap _Btn_Submit", "show _Lab_ErrorTip",
+					"tap _Btn_SignUp", "wait 2", "show _Tran_CoverAlbum", "tap _Btn_Submit", "show _Lab_ErrorTip",
 					"tap _Tex_Head", "wait", "tap 从相册选择", "wait 2", "tap Btn_Add", "wait", "tap 从相册选择", "wait 2",
-					"type _Input_Name 林小美", "type _Input_Phone 13800138000", "tap _Btn_DateBirth", "wait", "call DateChoiceSupervise.On_BtnFinished_Clicked", "type _Input_Area 广东 深圳",
+					"type _Input_Name 林小美", "type _Input_Phone 13800138000", "tap _Btn_DateBirth", "wait", "drag _Tran_Year 1000", "drag _Tran_Month 400", "drag _Tran_Day 600", "call DateChoiceSupervise.On_BtnFinished_Clicked",
+					"tap _Btn_Area", "wait", "drag _Tran_Province 400", "call RegionalChoiceSupervise.On_BtnFinished_Clicked",
 					"type _Input_Bust 84", "type _Input_Waist 60", "type _Input_Hip 88", "type _Input_Declaration 我爱密密", "tap _Btn_Submit", "wait 5",
 					"tap " + MissAsia + "_ToggleS/Dynamic", "wait 3", "show " + MissAsia + "DynamicPanel/_DynamicPage/_Parent",
 					"tap " + MissAsia + "_ToggleS/SignUp", "tap _Btn_AddAlbum", "wait", "tap 从相册选择", "wait 3"));
 				Assert.Contains ("_DPicturerGroup\n        0 (1x1)\n        1 (1x1)\n        2 (1x1)\n", screen);
+				// the album's confirm and cancel wait for delete mode
+				Assert.Contains ("_Tran_CoverAlbum\n  Album\n  Btn_Add\n  Btn_Delete\n>", screen);
 				Assert.Contains ("_Lab_ErrorTip \"名称必须小于20位且不能为空\"", screen);
 				Assert.Contains ("_Lab_Name \"林小美\"", screen);
 				Contestant me = app.Server.Data.Contestants.Single ();
-				// opened before I enrolled, Miss Asia logs nothing; the date picker stands on 1 January of this year
+				// opened before I enrolled, Miss Asia logs nothing; the wheels dragged by 5, 2 and 3 rows and the provinces by 2 (Province.xml's third, a city of one)
 				Assert.DoesNotContain ("Exception", screen);
-				Assert.Equal (new object[] { 199L, "林小美", "13800138000", System.DateTime.Now.Year + "-1-1", "广东 深圳", "84", "60", "88", "我爱密密" },
+				Assert.Equal (new object[] { 199L, "林小美", "13800138000", (System.DateTime.Now.Year - 5) + "-3-4", "上海市上海市", "84", "60", "88", "我爱密密" },
 					new object[] { me.UserId, me.Name, me.Phone, me.Birthday, me.Region, me.Bust, me.Waist, me.Hips, me.Declaration });
 				Assert.StartsWith ("http://head.media-store.example/", me.Head);
 				Assert.Equal (2, app.Server.Data.Albums.Count (a => a.ContestantId == me.Id && a.Url.StartsWith ("http://album.media-store.example/")));
 				long first = app.Server.Data.Albums.Min (a => a.Id);
-				app.Run ("wait 6", "tap Main/Discovery", "wait 3", "tap MainManagerController/Pager/Discovery/_SpecialEventsParent/3", "wait 3", "tap _Btn_DeleteAlbum", "tap " + MissAsia + "SignUpPanel/_Obj_Show/_MyShowPage/_BFWP/_Tran_CAlbumParent/" + first + "/Delete", "tap _Btn_ConfirmDelete", "wait 2");
+				screen = app.Run ("wait 6", "tap Main/Discovery", "wait 3", "tap MainManagerController/Pager/Discovery/_SpecialEventsParent/3", "wait 3", "show _BFWP", "tap _Btn_DeleteAlbum", "tap " + MissAsia + "SignUpPanel/_Obj_Show/_MyShowPage/_BFWP/_Tran_CAlbumParent/" + first + "/Delete", "tap _Btn_ConfirmDelete", "wait 2", "show _BFWP");
+				// my show's confirm and cancel neither before delete mode nor after it
+				Assert.Equal (3, screen.Split ("  _Btn_AddAlbum\n  _Btn_DeleteAlbum\n  _Tran_CAlbumParent\n").Length);
 				Assert.DoesNotContain (app.Server.Data.Albums, a => a.Id == first);
 				Assert.Single (app.Server.Data.Albums);
 			}

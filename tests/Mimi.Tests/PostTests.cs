@@ -285,6 +285,7 @@ namespace Mimi.Tests
 					"tap Release/_Btn_Next", "wait 3", "tap Release/_Btn_Next", "wait 2" }).Concat (Release ("我的表情")).ToArray ()));
 				Assert.Contains ("_ClassParent\n  4 (", screen);
 				Assert.Contains ("_UnitModelObjParent\n    ExpressionPreview(Clone)", screen);
+				Assert.DoesNotContain ("Exception", screen);
 				Post post = app.Server.Data.Posts.Single (p => p.Title == "我的表情");
 				Assert.Matches ("<type>Picture</type>", Content (app.Server.Data, post));
 			}
