@@ -1,7 +1,7 @@
 // Replacement for NGUI: scrolling (UIScrollView, UIDragScrollView, SpringPanel, UIGrid, UICenterOnChild); positions move, delegates run, nothing is drawn.
 using UnityEngine;
 
-/// A scroll view; no finger drags it here, so it keeps its delegates, computes its content's bounds and is moved by SpringPanel.
+/// A scroll view: it keeps its delegates (the player's drag moves it and calls them), computes its content's bounds and is moved by SpringPanel.
 [StandIn]
 public class UIScrollView : MonoBehaviour
 {
