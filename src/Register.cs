@@ -99,8 +99,6 @@ public class Register : MonoBehaviour
 
     double CodeOverdueTime = 60d;                                   //验证码倒计时时间（验证码多久之后才能再点击获取）
     double CodePeriodTime = 600d;                                   //验证码有效期时间
-
-    string code = string.Empty;                                     //验证码
     #endregion
 
     private void Awake()
@@ -330,7 +328,7 @@ public class Register : MonoBehaviour
             request.AddField("phone", PhoneInput.value.Trim());
             request.AddField("country", PhonePrefixLab.text);
             request.AddField("password", Globe.strEncode(PasswordInput.value));
-            request.AddField("code", code);
+            request.AddField("code", CodeInput.value.Trim());
             request.Send();
         }
         else
@@ -434,7 +432,7 @@ public class Register : MonoBehaviour
     /// </summary>
     public void OnInputCode()
     {
-        CodeCorrect = code.Trim() == CodeInput.value.Trim() && !string.IsNullOrEmpty(CodeInput.value.Trim());
+        CodeCorrect = !string.IsNullOrEmpty(CodeInput.value.Trim());
         CodeCorrectTex.enabled = !CodeCorrect;
         IsStep1Correct();
     }
@@ -498,7 +496,6 @@ public class Register : MonoBehaviour
                             CancelInvoke("OnCodeTimeDown");
                             break;
                         case "1":
-                            code = dic["code"].ToString();
                             Debug.Log("获取成功");
                             break;
                     }

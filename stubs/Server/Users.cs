@@ -85,7 +85,8 @@ namespace MimiServer
 			string phone = req ["phone"] ?? "", country = req ["country"] ?? "86";
 			if (phone.Length == 0 || FindByPhone (phone, country) != null)
 				return Obj ("result", "0");
-			return Obj ("result", "1", "code", SendCode (phone, country, "register"));
+			SendCode (phone, country, "register");
+			return Obj ("result", "1");
 		}
 
 		object GetCodeChange (Request req)
@@ -93,8 +94,8 @@ namespace MimiServer
 			string phone = req ["phone"] ?? "", country = req ["country"] ?? "86";
 			if (FindByPhone (phone, country) == null)
 				return Obj ("result", "0");
-			// The app does not read the code (it arrives by SMS); it is returned too, as this server has no SMS gateway.
-			return Obj ("result", "1", "code", SendCode (phone, country, "change"));
+			SendCode (phone, country, "change");
+			return Obj ("result", "1");
 		}
 
 		object Register (Request req)

@@ -38,7 +38,7 @@ namespace Mimi.Tests
 			return app;
 		}
 
-		/// Register: the code, the app's own checks, the server's errors, step 2 with a head picture, then the app logs in and fetches the home feed.
+		/// Register: the code (the server checks the one typed), the server's errors, step 2 with a head picture, then the app logs in and fetches the home feed.
 		[Fact]
 		public void RegisterThenLogsInToTheHomeFeed ()
 		{
@@ -54,7 +54,7 @@ namespace Mimi.Tests
 					"type NickNameInput Newbie", "type EmailInput new@example.com", "type AgeInput 20", "type InfoInput hello",
 					"tap SexInput", "wait", "tap 女", "wait", "tap btn_submit", "wait 3", "scene", "pages" }));
 				Assert.Matches ("> show CodeTimeTip\nCodeTimeTip \"(60|59|58)\"\"", screen);
-				Assert.Contains ("error \"验证码错误\\n\"", screen);
+				Assert.Contains ("error \"该淘密号已被注册\\n验证码错误或已过期\\n\"", screen);
 				Assert.Contains ("error \"该淘密号已被注册\\n\"", screen);
 				Assert.Contains ("> scene\nMain\n> pages\nHome\n", screen);
 				MimiServer.User u = app.Server.Data.Users.Single (x => x.Username == "newbie1");
