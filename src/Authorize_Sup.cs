@@ -24,13 +24,14 @@ public class Authorize_Sup
                         BestHTTP.HTTPRequest request = new BestHTTP.HTTPRequest(new System.Uri(MMUtils._MPath.WechatLogin), BestHTTP.HTTPMethods.Post, (req, rep) =>
                         {
                             bool opSucceed = false;
+                            System.Collections.Generic.Dictionary<string, object> dic = null;
                             if(req.State == BestHTTP.HTTPRequestStates.Finished && rep.IsSuccess)
                             {
-                                opSucceed = true;
+                                dic = MiniJSON.Json.Deserialize(rep.DataAsText) as System.Collections.Generic.Dictionary<string, object>;
+                                opSucceed = dic != null && dic.ContainsKey("access_token") && dic.ContainsKey("openid");
                             }
                             if(opSucceed)
                             {
-                                System.Collections.Generic.Dictionary<string, object> dic = MiniJSON.Json.Deserialize(rep.DataAsText) as System.Collections.Generic.Dictionary<string, object>;
                                 this.Parm.Token = dic["access_token"].ToString();
                                 this.Parm.OpenID = dic["openid"].ToString();
 
