@@ -67,8 +67,8 @@ public class ThirdPartySupervise
             bapParm.MPlatform = MTP;
             bapParm.UserName = UserName;
             bapParm.Pwd = Pwd;
-            bapParm.AuthorizeToken = authParm.Token;
-            bapParm.AuthorizeOpenID = authParm.OpenID;
+            bapParm.AuthorizeToken = a.Token;
+            bapParm.AuthorizeOpenID = a.OpenID;
             bapParm.Successed = Successed;
             BindAccount(bapParm);
         });
