@@ -171,7 +171,7 @@ public class FriendSupervise : MonoBehaviour
     #region 加载
     public void ReSetScollList(int index)
     {
-        if (Mathf.Abs(index - _CurrentIndex) < ShowNumber * 0.3f || friendsList.Count <= ShowNumber)
+        if (IsFindResult || Mathf.Abs(index - _CurrentIndex) < ShowNumber * 0.3f || friendsList.Count <= ShowNumber)
         {
             return;
         }
@@ -240,6 +240,7 @@ public class FriendSupervise : MonoBehaviour
             if (!b)
             {
                 ShowSupervise._Instance.ShowTip(4);
+                OnPullActionEnd();
             }
             else
             {
@@ -259,6 +260,8 @@ public class FriendSupervise : MonoBehaviour
         catch (Exception ex)
         {
             Debug.Log("加载失败：" + ex.Message);
+            ShowSupervise._Instance.ShowTip(6);
+            OnPullActionEnd();
         }
         IsGettingData = false;
     }
