@@ -53,7 +53,7 @@ public class MobileContactsManager : MonoBehaviour
     }
     void ReSetScollList(int index)
     {
-		if ((Mathf.Abs(index - currentIndex) < itemCount * 0.3f)|| (friendsList.Count<=itemCount))
+		if ((Mathf.Abs(index - currentIndex) < itemCount * 0.3f)|| (friendsList.Count<=itemCount) || (FindFriendsInput && !string.IsNullOrEmpty(FindFriendsInput.value.Trim())))
             return;
         currentIndex = index;
         int Count = friendsList.Count;
