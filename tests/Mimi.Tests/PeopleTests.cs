@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -76,14 +78,22 @@ namespace Mimi.Tests
 				string tabs = Pager + "Friend/_ToggleS/", screen = app.Run (As ("marbury", "marbury199", "tap MainManagerController/Common/BtnFriend", "wait 2", "show FriendsPanel",
 					"tap " + tabs + "Fans", "wait 2", "show FansPanel", "tap " + tabs + "Follows", "wait 2", "show FollowsPanel", "call FriendSupervise.PullUp", "wait 2", "show FollowsPanel",
 					"type " + Pager + "Friend/FollowsPanel/FindFriendsInput 露", "call FriendSupervise.OnFindBtnClicked", "show FollowsPanel",
+					"drag " + Pager + "Friend/FollowsPanel/_ScrollviewSuperviseCtrl/scrollView 3000", "wait 2", "show FollowsPanel",
 					"tap " + Pager + "Friend/FollowsPanel/Parent/300/_FollowBtn", "wait 2"));
 				string[] shows = screen.Split ("> show ").Skip (1).ToArray ();
-				Assert.Equal (new[] { 1, 1, 20, 22, 1 }, shows.Select (s => s.Split ("_NickName").Length - 1));
+				Assert.Equal (new[] { 1, 1, 20, 22, 1, 1 }, shows.Select (s => s.Split ("_NickName").Length - 1));
 				Assert.Contains ("_NickName \"露西\"", shows [0]);
 				Assert.Contains ("_NickName \"露西\"", shows [1]);
 				Assert.Contains ("_NickName \"露西\"", shows [4]);
+				Assert.Contains ("_NickName \"露西\"", shows [5]);
 				Assert.Equal ("21", app.Sql ("select count(*) from FriendShip where User=199 and Relationship=1"));
 				Assert.False (data.IsFollowing (199, 300));
+				// offline, a pull to refresh fails with its tip and the list springs back
+				app.Server.Dispose ();
+				screen = app.Run ("wait 6", "tap MainManagerController/Common/BtnFriend", "wait 2", "tap " + tabs + "Follows", "wait 2",
+					"drag " + Pager + "Friend/FollowsPanel/_ScrollviewSuperviseCtrl/scrollView -2000", "wait 3", "show TipUI(Clone)", "show FollowsPanel");
+				Assert.Contains ("_TipText \"网络连接失败，请检查网络后重试\"", screen);
+				Assert.DoesNotContain ("pullDownTipObj", screen);
 			}
 		}
 
@@ -110,10 +120,15 @@ namespace Mimi.Tests
 		{
 			using (var app = new AppSession ()) {
 				AddLucy (app);
+				// the stand-in's address book and eight more, so that the list is longer than the rows it keeps shown while it scrolls
+				string book = app.Settings ["MIMI_CONTACTS"] = Path.Combine (app.DataPath, "contacts.json");
+				Directory.CreateDirectory (app.DataPath);
+				File.WriteAllText (book, File.ReadAllText (Path.Combine (AppContext.BaseDirectory, "Device", "contacts.json")).TrimEnd ().TrimEnd (']')
+					+ string.Concat (Enumerable.Range (0, 8).Select (i => ",{\"name\": \"Friend " + i + "\", \"phone\": \"1390000000" + i + "\"}")) + "]");
 				string list = Pager + "MobileContacts/_Parent/";
 				string screen = app.Run (As ("marbury", "marbury199", "tap MainManagerController/Common/BtnAddFriend", "call FunctionListPanel.OnAddFriendsBtnClicked", "wait 2",
 					"call AddFriendsManager.OnMobileContacts", "wait 2", "show MobileContacts", "tap " + list + "300/_BtnFuc", "wait 2", "tap " + list + "13800138004/_BtnFuc",
-					"type " + Pager + "MobileContacts/FindFriendsInput Liu Yang", "call MobileContactsManager.SearchMobileContacts", "show _Parent"));
+					"type " + Pager + "MobileContacts/FindFriendsInput Liu Yang", "call MobileContactsManager.SearchMobileContacts", "drag " + Pager + "MobileContacts/UISV 600", "wait", "show _Parent"));
 				Assert.Contains ("300\n      _head (2x2)\n      _name \"露西\"", screen);
 				Assert.Contains ("_name \"Chen Jing\"", screen);
 				Assert.Single (app.Server.Data.Follows, f => f.UserId == 199 && f.FriendId == 300);
