@@ -68,6 +68,8 @@ public class BindAccountManager : MonoBehaviour {
 				msplatform.IsBinded=userList.Find(o=>(o as Dictionary<string,object>)["type"].ToString()==msplatform.Type)!=null;
 				Set_BindAccount(msplatform,msplatform.IsBinded);
 			}
+		} else {
+			ShowSupervise._Instance.ShowTip(4);
 		}
 	}
 	/// <summary>
