@@ -408,13 +408,17 @@ public class BeautifulWomanPage : MonoBehaviour
     private void On_SendVoteToServer()
     {
         if (VotesCount == 0) return;
-        BestHTTP.HTTPRequest request = new BestHTTP.HTTPRequest(new Uri(MMUtils._MPath.SpecialEvents + "doVotes"), BestHTTP.HTTPMethods.Post, On_SendVoteToServer_Finished);
+        //送出的票数与参赛者随请求带到回调，计数清零免得再次隐藏时重发
+        int votes = VotesCount;
+        MissAsiaInfo maInfo = MAInfo;
+        VotesCount = 0;
+        BestHTTP.HTTPRequest request = new BestHTTP.HTTPRequest(new Uri(MMUtils._MPath.SpecialEvents + "doVotes"), BestHTTP.HTTPMethods.Post, (req, resp) => On_SendVoteToServer_Finished(req, resp, maInfo, votes));
         request.AddField("mimilId", User._User.Me.ID);
-        request.AddField("muid", MAInfo.ID);
-        request.AddField("votes", VotesCount.ToString());
+        request.AddField("muid", maInfo.ID);
+        request.AddField("votes", votes.ToString());
         request.Send();
     }
-    private void On_SendVoteToServer_Finished(BestHTTP.HTTPRequest req, BestHTTP.HTTPResponse resp)
+    private void On_SendVoteToServer_Finished(BestHTTP.HTTPRequest req, BestHTTP.HTTPResponse resp, MissAsiaInfo maInfo, int votes)
     {
         bool isOk = false;
         if (req.State == BestHTTP.HTTPRequestStates.Finished && resp.IsSuccess && resp.DataAsText != "null")
@@ -427,18 +431,20 @@ public class BeautifulWomanPage : MonoBehaviour
             Dictionary<string, object> dictionary = MiniJSON.Json.Deserialize(resp.DataAsText) as Dictionary<string, object>;
             if (dictionary["resultCode"].ToString().Equals("0"))
             {
-                MissAsiaSupervise.GetInstance().On_ChangeMissAsiaInfo(0, MAInfo);
+                MissAsiaSupervise.GetInstance().On_ChangeMissAsiaInfo(0, maInfo);
             }
             else
             {
                 ShowSupervise._Instance.ShowTip(dictionary["resultMsg"].ToString());
-                MissAsiaSupervise.GetInstance()._VotesNums += VotesCount;
+                MissAsiaSupervise.GetInstance()._VotesNums += votes;
+                if (MAInfo.ID == maInfo.ID) MAInfo.SumVotes -= votes;
             }
         }
         else
         {
             ShowSupervise._Instance.ShowTip(70);
-            MissAsiaSupervise.GetInstance()._VotesNums += VotesCount;
+            MissAsiaSupervise.GetInstance()._VotesNums += votes;
+            if (MAInfo.ID == maInfo.ID) MAInfo.SumVotes -= votes;
         }
     }
 }

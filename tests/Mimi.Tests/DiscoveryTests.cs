@@ -156,12 +156,15 @@ namespace Mimi.Tests
 				string screen = app.Run (OnDiscovery ("tap MainManagerController/Pager/Discovery/_SpecialEventsParent/3", "wait 3", "tap " + MissAsia + "_ToggleS/Vote", "wait 2",
 					"call VotePage.PullUp", "wait 2", "show " + MissAsia + "VotePanel/_VotePage/_AllParent", "type _Input_Search 王", "call VotePage.On_InputSearch_Submit", "wait 2",
 					"show " + MissAsia + "VotePanel/_VotePage/_SearchParent", "tap " + MissAsia + "VotePanel/_VotePage/_SearchParent/906/_Btn_Item", "wait 3",
-					"tap _Btn_Vote", "tap _Btn_Vote", "tap _Btn_Vote", "show TipUI(Clone)", "show _Lab_VotesNum", "tap _Btn_Follow", "wait 2", "call MainManagerController.RemovePageFromStack", "wait 2"));
+					"tap _Btn_Vote", "tap _Btn_Vote", "tap _Btn_Vote", "show TipUI(Clone)", "show _Lab_VotesNum", "tap _Btn_Follow", "wait 2",
+					// a page over hers sends my votes; back on her page and away again sends nothing more
+					"call MainManagerController.NewPage Setting", "wait 2", "call MainManagerController.RemovePageFromStack", "wait", "call MainManagerController.RemovePageFromStack", "wait 2", "call MissAsiaSupervise.get__VotesNums"));
 				Assert.Contains ("_Lab_Name \"选手5\"", screen);
 				Assert.Contains ("_Lab_Rank \"NO.6\"", screen);
 				Assert.Matches ("_SearchParent\n  906\n", screen);
 				Assert.Contains ("_Lab_VotesNum \"0\"", screen);
 				Assert.Contains ("您的票数已用完", screen);
+				Assert.Contains ("get__VotesNums\n0\n", screen);
 				Vote vote = app.Server.Data.Votes.Single (v => v.Id != 1);
 				Assert.Equal (new long[] { 199, 906, 2 }, new long[] { vote.VoterId, vote.ContestantId, vote.Votes });
 				Assert.Contains (app.Server.Data.Follows, f => f.UserId == 199 && f.FriendId == 201);
