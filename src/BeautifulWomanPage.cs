@@ -234,7 +234,8 @@ public class BeautifulWomanPage : MonoBehaviour
             Transform tran = _Tran_CAlbumParent.GetChild(i);
             tran.localPosition = new Vector3(distance, 0, 0);
             distance += tran.GetComponent<UITexture>().width + spacing;
-            tran.gameObject.SetActive(true);
+            //空置的格子(-1)保持隐藏
+            tran.gameObject.SetActive(tran.name != "-1");
             tran.GetChild(0).gameObject.SetActive(false);
         }
         _Btn_ConfirmDelete.gameObject.SetActive(false);
@@ -264,11 +265,14 @@ public class BeautifulWomanPage : MonoBehaviour
         _Btn_AddAlbum.gameObject.SetActive(true);
         _Btn_DeleteAlbum.gameObject.SetActive(true);
         DeleteAlbumList.Clear();
-        //还原相册排序
+        //还原相册排序：删掉的相册与空置的格子已隐藏，只排显示着的
+        float distance = 0;
         for (int i = 0; i < _Tran_CAlbumParent.childCount; i++)
         {
             Transform tran = _Tran_CAlbumParent.GetChild(i);
-            tran.gameObject.SetActive(true);
+            if (!tran.gameObject.activeSelf) continue;
+            tran.localPosition = new Vector3(distance, 0, 0);
+            distance += tran.GetComponent<UITexture>().width + spacing;
             tran.GetChild(0).gameObject.SetActive(false);
         }
     }
