@@ -286,7 +286,7 @@ public class MySignUpPage : MonoBehaviour
             _Lab_ErrorTip.text = string.Empty;
         }
         NameCorrect = IsMatchValue(MMUtils._MRegex.name, _Input_Name.value.Trim());
-        NameCorrectTex.enabled = !NameCorrect;
+        NameCorrectTex.enabled = NameCorrect;
     }
     #endregion
 
@@ -329,7 +329,7 @@ public class MySignUpPage : MonoBehaviour
             _Lab_ErrorTip.text = string.Empty;
         }
         PhoneCorrect = IsMatchValue(MMUtils._MRegex.phoneNum, _Input_Phone.value.Trim());
-        PhoneCorrectTex.enabled = !PhoneCorrect;
+        PhoneCorrectTex.enabled = PhoneCorrect;
     }
     #endregion
 
@@ -436,7 +436,9 @@ public class MySignUpPage : MonoBehaviour
     {
         GameObject albumItem = UIButton.current.transform.parent.gameObject;
         albumItem.SetActive(false);
-        int index = int.Parse(albumItem.name);
+        //删除过的相片名字不再是位置，按实际位置找
+        int index = 0;
+        while (_Tran_AlbumParent.GetChild(index) != albumItem.transform) index++;
         float width = albumItem.GetComponent<UITexture>().width + spacing;
 
         for (int i = index + 1; i < _Tran_AlbumParent.childCount; i++)
