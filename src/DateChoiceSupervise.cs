@@ -93,6 +93,12 @@ public class DateChoiceSupervise : MonoBehaviour
 
     void GetDayList(int month)
     {
+        //只显示所选年月的天数
+        int days = DateTime.DaysInMonth(CurrentYear, month);
+        for (int i = 0; i < Tran_DParent.childCount; i++)
+        {
+            Tran_DParent.GetChild(i).gameObject.SetActive(i < days);
+        }
         if (IsGetedDay)
         {
             UICOC_Day.CenterOn(Tran_DParent.GetChild(0));

@@ -70,6 +70,12 @@ public class RegionalChoiceSupervise : MonoBehaviour
             _Tran_Province.localPosition = new Vector3(-360f, _Tran_Province.localPosition.y, 0f);
             _Tran_City.localPosition = new Vector3(0f, _Tran_City.localPosition.y, 0f);
             _Tran_Area.gameObject.SetActive(true);
+            //停用地区时选的城市还没有地区列表
+            if (CurrentCity.Area.Count == 0)
+            {
+                CurrentArea = new RegionalArea();
+                GetAreaList(CurrentCity.ID);
+            }
         }
 
         if (reset)

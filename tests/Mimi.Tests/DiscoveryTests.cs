@@ -170,5 +170,22 @@ namespace Mimi.Tests
 				Assert.Contains (app.Server.Data.Follows, f => f.UserId == 199 && f.FriendId == 201);
 			}
 		}
+
+		[Fact]
+		public void PickersOfferTheDaysOfTheMonthAndTheAreasOfTheCityPicked ()
+		{
+			using (var app = new AppSession ()) {
+				const string P = "MainManagerController/Pager/";
+				string screen = app.Run (OnDiscovery ("tap " + P + "Discovery/_SpecialEventsParent/3", "wait 3", "tap _Btn_SignUp", "wait 2",
+					"tap _Btn_DateBirth", "wait", "drag _Tran_Month 200", "wait", "drag _Tran_Day 6000", "wait", "call DateChoiceSupervise.On_BtnFinished_Clicked", "show _Input_DateOfBirth",
+					// the form's picker has no areas: Guangzhou, the first province's second city; then the mall's order page, whose picker has areas, opens on it
+					"tap _Btn_Area", "wait", "drag _Tran_City 200", "wait", "call RegionalChoiceSupervise.On_BtnFinished_Clicked",
+					"tap Main/Integral", "wait 3", "tap " + P + "Integral/_APage_Hot/_Tran_Parent/1/_Btn_Item", "wait 2", "tap " + P + "AreaDetails/_Btn_Exchange", "wait",
+					"tap " + P + "Order/_Tran_InputPanel/Area", "wait", "call RegionalChoiceSupervise.On_BtnFinished_Clicked", "show " + P + "Order/_Tran_InputPanel/Area"));
+				int year = System.DateTime.Now.Year;
+				Assert.Contains ("_Input_DateOfBirth [" + year + "-2-" + System.DateTime.DaysInMonth (year, 2) + "]", screen);
+				Assert.Contains ("AreaInput [广东省广州市天河区]", screen);
+			}
+		}
 	}
 }
