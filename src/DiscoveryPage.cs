@@ -177,6 +177,7 @@ public class DiscoveryPage : Page
     void SetDataList(DataTable data, Transform parent, ref List<object> reflist, string type)
     {
         FromDB = true;
+        reflist = new List<object>();
         Dictionary<string, object> tDict = null;
 
         int count = parent.childCount;
@@ -390,6 +391,7 @@ public class DiscoveryPage : Page
             Dictionary<string, object> dict = Json.Deserialize(resp.DataAsText) as Dictionary<string, object>;
             List<object> list = dict["missasiaActivitys"] as List<object>;
             MissasiaActivity_EventTran(list);
+            _Scrollview_SpecialEvent.enabled = _SpecialEventsList.Count > 1;
 
             Dictionary<string, object> dict_reginfo = dict["enrollInfo"] as Dictionary<string, object>;
             MissAsiaSupervise.GetInstance()._IsSignUp = dict_reginfo["resultCode"].ToString().Equals("1");

@@ -142,6 +142,7 @@ public class MiActivity : MonoBehaviour
 		else
 		{
 			ShowSupervise._Instance.ShowTip(4);
+			OnPullActionEnd();
 		}
 	}
     
@@ -174,6 +175,8 @@ public class MiActivity : MonoBehaviour
 			bool isNeedUpgrade = (dr.Count > 0 && dr["updateDate"].ToString() != dict["updateDate"].ToString())|| (dr.Count == 0);
 			if (mactivity == null || isNeedUpgrade)
 			{
+				//已更新的活动替换旧条目
+				ActivityList.Remove(mactivity);
                 mactivity = new MMAcitivty(dict["id"].ToString(), dict["name"].ToString(), dict["partakeCount"].ToString(),
                                                     DateTime.Parse(dict["startTime"].ToString()), DateTime.Parse(dict["stopTime"].ToString()), dict["coverImage"].ToString(),
                                                     dict["updateDate"].ToString());
@@ -316,7 +319,7 @@ public class MiActivity : MonoBehaviour
     public void On_Data_Refresh(MMAcitivty mActivity)
     {
         MMAcitivty ma = ActivityList.Find(o => o.ID == mActivity.ID);
-        ma = mActivity;
+        ActivityList[ActivityList.IndexOf(ma)] = ma = mActivity;
         StringBuilder pather = new StringBuilder(MMUtils._MPath.LocalActivity);
         pather.Append(ma.ID);
         pather.Append("/image/");

@@ -44,7 +44,7 @@ namespace MimiPlayer
 			EngineLoop.Frame ();
 		}
 
-		/// A finger drags the scroll view at path by dy (up when positive) and lets go: its content moves as NGUI moves it (the view by dy, its panel's clip by -dy).
+		/// A finger drags the scroll view at path by dy (up when positive) and lets go: its content moves as NGUI moves it (the view by dy, its panel's clip by -dy); a disabled view does not move.
 		public string Drag (string path, float dy)
 		{
 			GameObject go = Find (path);
@@ -52,6 +52,9 @@ namespace MimiPlayer
 				return "No object " + path;
 			}
 			UIScrollView view = go.GetComponent<UIScrollView> ();
+			if (!view.enabled) {
+				return path + " is disabled";
+			}
 			view.onDragStarted?.Invoke ();
 			view.transform.localPosition += new Vector3 (0f, dy, 0f);
 			view.panel.clipOffset -= new Vector2 (0f, dy);

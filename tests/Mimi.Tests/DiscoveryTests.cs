@@ -17,7 +17,10 @@ namespace Mimi.Tests
 		public void DiscoveryShowsCompaniesEventsAndMissAsiaState ()
 		{
 			using (var app = new AppSession ()) {
-				string screen = app.Run (OnDiscovery ("show Discovery", "call MissAsiaSupervise.get__VotesNums", "tap BtnEnterprise", "wait 2", "pages", "show EnterprisePromotion"));
+				// one bulletin and the Miss Asia event: two cards, so the list of events scrolls
+				app.Server.Data.Bulletins.RemoveAt (1);
+				string screen = app.Run (OnDiscovery ("show Discovery", "drag MainManagerController/Pager/Discovery/_Scrollview_SpecialEvent 500", "call MissAsiaSupervise.get__VotesNums", "tap BtnEnterprise", "wait 2", "pages", "show EnterprisePromotion"));
+				Assert.DoesNotContain ("is disabled", screen);
 				Assert.Contains ("马布里来了", screen);
 				Assert.Contains ("亚洲小姐 · 密密赛区", screen);
 				Assert.Contains ("companylistParent\n    200", screen);
@@ -46,10 +49,14 @@ namespace Mimi.Tests
 			using (var app = new AppSession ()) {
 				app.Run (OnDiscovery ());
 				app.Server.Dispose ();
-				string screen = app.Run ("wait 6", "tap Main/Discovery", "wait 3", "show MainManagerController/Pager/Discovery/companylistParent", "tap BtnEnterprise", "wait 2", "show EnterprisePromotion");
+				// Discovery opened twice, then activities, whose pull for more fails too
+				string screen = app.Run ("wait 6", "tap Main/Discovery", "wait 3", "tap Main/Home", "wait", "tap Main/Discovery", "wait 3", "show MainManagerController/Pager/Discovery/companylistParent", "tap BtnEnterprise", "wait 2", "show EnterprisePromotion",
+					"call MainManagerController.RemovePageFromStack", "wait", "tap BtnActivity", "wait 2", "drag MainManagerController/Pager/MiActivity/_ScrollviewSuperviseCtrl/scrollView 10000", "wait 3", "show MainManagerController/Pager/MiActivity/_ScrollviewSuperviseCtrl");
 				Assert.Contains ("companylistParent\n  200 (", screen);
 				Assert.Contains ("\n  201 (", screen);
-				Assert.Contains ("_Lab_Name \"密密商城\"", screen);
+				Assert.Single (screen.Split ("_Lab_Name \"密密商城\"").Skip (1));
+				// the list springs back and its "loading more" sign goes
+				Assert.DoesNotContain ("pullUpTipObj", screen);
 			}
 		}
 
