@@ -22,6 +22,8 @@ public class IntegralRecordUnit : MonoBehaviour
 	private float CurrentListHeight = 0f;
 	private int CurrentIndex = 0;
 	private string CurrentMonth = string.Empty;
+	//在途的请求，重置后到达的旧回复不再追加
+	private BestHTTP.HTTPRequest DataRequest;
 
 	
 	
@@ -87,6 +89,7 @@ public class IntegralRecordUnit : MonoBehaviour
 		}
 		
 		IsGetingData = false;
+		DataRequest = null;
 		Inited = false;
 		CurrentListHeight = 0;
 		CurrentIndex = 0;
@@ -104,7 +107,7 @@ public class IntegralRecordUnit : MonoBehaviour
 		
 		IsGetingData = true;
 		
-		BestHTTP.HTTPRequest request = new BestHTTP.HTTPRequest(new Uri(MMUtils._MPath.Integral + "getQueryScoreRecordMouthByUserid"), BestHTTP.HTTPMethods.Post, On_GetData_Finshed);
+		BestHTTP.HTTPRequest request = DataRequest = new BestHTTP.HTTPRequest(new Uri(MMUtils._MPath.Integral + "getQueryScoreRecordMouthByUserid"), BestHTTP.HTTPMethods.Post, On_GetData_Finshed);
 		
 		request.AddField("userId", User._User.Me.ID);
 
@@ -135,7 +138,8 @@ public class IntegralRecordUnit : MonoBehaviour
 
 	private void On_GetData_Finshed(BestHTTP.HTTPRequest req, BestHTTP.HTTPResponse resp)
 	{
-		
+		if(req != DataRequest) return;
+
 		bool isSuccess = false;
 		
 		if(req.State==BestHTTP.HTTPRequestStates.Finished && resp.IsSuccess)

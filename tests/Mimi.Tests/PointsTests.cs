@@ -76,13 +76,14 @@ namespace Mimi.Tests
 		public void PointsHistoryGroupsByMonthPagesOnAndFiltersUsedPoints ()
 		{
 			using (var app = new AppSession ()) {
-				string screen = app.Run (OnPointsPage ("tap _Btn_Score", "wait 2", "tap _Btn_Record", "wait 2", "show _Unit_All",
+				// opened, left before the first page came and opened again: the first page once
+				string screen = app.Run (OnPointsPage ("tap _Btn_Score", "wait 2", "tap _Btn_Record", "call MainManagerController.RemovePageFromStack", "tap _Btn_Record", "wait 2", "show _Unit_All",
 					"call IntegralRecordUnit.PullUp", "wait 2", "show _Unit_All", "tap Use", "wait 2", "show _Unit_Use"));
 				string[] shows = screen.Split ("> show ");
 				// first page: the ten newest under their months' totals, then the rest on pulling up
 				Assert.Contains ("获取：[-][FF89BBFF]60[-]  [8C8C8CFF]使用：[-][FF89BBFF]20", shows [1]);
 				Assert.Contains ("获取：[-][FF89BBFF]40[-]  [8C8C8CFF]使用：[-][FF89BBFF]0", shows [1]);
-				Assert.Contains ("\"2026-10-20 15:00:00\"", shows [1]);
+				Assert.Single (shows [1].Split ("\"2026-10-20 15:00:00\"").Skip (1));
 				Assert.DoesNotContain ("2026-10-10", shows [1]);
 				Assert.Contains ("\"2026-10-08 09:00:00\"", shows [2]);
 				Assert.Contains ("_Lab_Tip \"-20\"", shows [3]);
