@@ -204,6 +204,8 @@ public class Advertisement : MonoBehaviour
         fileName.Append(".mimi");
         if (isNeedUpgrade || !System.IO.File.Exists(pathder.ToString() + fileName.ToString()))
         {
+            //缓存的旧图删掉才会下载新图，下载失败时下次刷新再下
+            if (System.IO.File.Exists(pathder.ToString() + fileName.ToString())) System.IO.File.Delete(pathder.ToString() + fileName.ToString());
             new Task(PhotoController.Instance.LoadTexture(itemDict["picture"].ToString() + AdvertisementZoomStr, pathder.ToString(), fileName.ToString(), item.GetComponent<UITexture>(), delegate
             {
                 Globe.SetUITexureStretch(item.GetComponent<UITexture>(), _ViewVec);
@@ -245,6 +247,8 @@ public class Advertisement : MonoBehaviour
         fileName.Append(".mimi");
         if (isNeedUpgrade || !System.IO.File.Exists(pathder.ToString() + fileName.ToString()))
         {
+            //缓存的旧图删掉才会下载新图，下载失败时下次刷新再下
+            if (System.IO.File.Exists(pathder.ToString() + fileName.ToString())) System.IO.File.Delete(pathder.ToString() + fileName.ToString());
             new Task(PhotoController.Instance.LoadTexture(itemDict["picture"].ToString() + AdvertisementZoomStr, pathder.ToString(), fileName.ToString(), item.Obj.GetComponent<UITexture>(), delegate
             {
                 Globe.SetUITexureStretch(item.Obj.GetComponent<UITexture>(), _ViewVec);
@@ -288,6 +292,8 @@ public class Advertisement : MonoBehaviour
         int showCount = _adverObj.Count;
         if (showCount < 2)
         {
+            //不足两个不显示点，删掉旧点
+            for (int i = 0; i < _PointParent.childCount; i++) Destroy(_PointParent.GetChild(i).gameObject);
             return;
         }
         float posX = -(showCount / 2) * _PointDWidth + (showCount % 2 == 0 ? _PointDWidth / 2 : 0);

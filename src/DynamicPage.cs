@@ -77,7 +77,7 @@ public class DynamicPage : MonoBehaviour
                 info.UserID = userDict["mimilId"].ToString();
                 info.Name = userDict["name"].ToString();
                 info.Birthday = DateTime.Parse(userDict["birthday"].ToString());
-                info.Age = DateTime.Now.Year - info.Birthday.Year;
+                info.Age = DateTime.Now.Year - info.Birthday.Year - (DateTime.Today < info.Birthday.AddYears(DateTime.Now.Year - info.Birthday.Year) ? 1 : 0);
                 info.Head = userDict["head"].ToString();
                 info.Area = userDict["region"].ToString();
                 info.Phone = userDict["phone"].ToString();

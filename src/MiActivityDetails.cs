@@ -549,7 +549,8 @@ public class MiActivityDetails : MonoBehaviour//活动详情
             return;
         }
         Invoke("On_SetLoadingProgress", 0.2f);//防止进度条在0.2s内跳变
-        Downloader.Stop();
+        //下拉刷新发现更新时已停下并清空了下载
+        if (Downloader != null) Downloader.Stop();
         Downloader = null;
     }
     void On_SetLoadingProgress()

@@ -90,7 +90,7 @@ public class MissAsiaSupervise : MonoBehaviour
         info.UserID = infodict["mimilId"].ToString();
         info.Name = infodict["name"].ToString();
         info.Birthday = DateTime.Parse(infodict["birthday"].ToString());
-        info.Age = DateTime.Now.Year - info.Birthday.Year;
+        info.Age = DateTime.Now.Year - info.Birthday.Year - (DateTime.Today < info.Birthday.AddYears(DateTime.Now.Year - info.Birthday.Year) ? 1 : 0);
         info.Head = infodict["head"].ToString();
         info.Area = infodict["region"].ToString();
         info.Phone = infodict["phone"].ToString();

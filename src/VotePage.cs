@@ -135,7 +135,7 @@ public class VotePage : UnityEngine.MonoBehaviour
                 maInfo.UserID = dic["mimilId"].ToString();
                 maInfo.Name = dic["name"].ToString();
                 maInfo.Birthday = System.DateTime.Parse(dic["birthday"].ToString());
-                maInfo.Age = System.DateTime.Now.Year - maInfo.Birthday.Year;
+                maInfo.Age = System.DateTime.Now.Year - maInfo.Birthday.Year - (System.DateTime.Today < maInfo.Birthday.AddYears(System.DateTime.Now.Year - maInfo.Birthday.Year) ? 1 : 0);
                 maInfo.Head = dic["head"].ToString();
                 maInfo.Area = dic["region"].ToString();
                 maInfo.Phone = dic["phone"].ToString();
@@ -234,7 +234,7 @@ public class VotePage : UnityEngine.MonoBehaviour
             this.IsGetingData = true;
 
             BestHTTP.HTTPRequest request = new BestHTTP.HTTPRequest(new System.Uri(MMUtils._MPath.SpecialEvents + "getMissasiaTop"), BestHTTP.HTTPMethods.Post, this.Get_MissasiaTop_Finished);
-            request.AddField("name", this._Input_Search.value);
+            request.AddField("name", value);
             request.Send();
         }
     }
