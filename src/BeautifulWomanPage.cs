@@ -305,6 +305,7 @@ public class BeautifulWomanPage : MonoBehaviour
         {
             isOk = true;
         }
+        if (!isOk) ShowSupervise._Instance.ShowTip(4);
     }
     private void DPicture_Download(int index)
     {
