@@ -234,7 +234,8 @@ public class BeautifulWomanPage : MonoBehaviour
             Transform tran = _Tran_CAlbumParent.GetChild(i);
             tran.localPosition = new Vector3(distance, 0, 0);
             distance += tran.GetComponent<UITexture>().width + spacing;
-            tran.gameObject.SetActive(true);
+            //空置的格子(-1)保持隐藏
+            tran.gameObject.SetActive(tran.name != "-1");
             tran.GetChild(0).gameObject.SetActive(false);
         }
         _Btn_ConfirmDelete.gameObject.SetActive(false);
@@ -264,11 +265,14 @@ public class BeautifulWomanPage : MonoBehaviour
         _Btn_AddAlbum.gameObject.SetActive(true);
         _Btn_DeleteAlbum.gameObject.SetActive(true);
         DeleteAlbumList.Clear();
-        //还原相册排序
+        //还原相册排序：删掉的相册与空置的格子已隐藏，只排显示着的
+        float distance = 0;
         for (int i = 0; i < _Tran_CAlbumParent.childCount; i++)
         {
             Transform tran = _Tran_CAlbumParent.GetChild(i);
-            tran.gameObject.SetActive(true);
+            if (!tran.gameObject.activeSelf) continue;
+            tran.localPosition = new Vector3(distance, 0, 0);
+            distance += tran.GetComponent<UITexture>().width + spacing;
             tran.GetChild(0).gameObject.SetActive(false);
         }
     }
@@ -301,6 +305,7 @@ public class BeautifulWomanPage : MonoBehaviour
         {
             isOk = true;
         }
+        if (!isOk) ShowSupervise._Instance.ShowTip(4);
     }
     private void DPicture_Download(int index)
     {
@@ -408,13 +413,17 @@ public class BeautifulWomanPage : MonoBehaviour
     private void On_SendVoteToServer()
     {
         if (VotesCount == 0) return;
-        BestHTTP.HTTPRequest request = new BestHTTP.HTTPRequest(new Uri(MMUtils._MPath.SpecialEvents + "doVotes"), BestHTTP.HTTPMethods.Post, On_SendVoteToServer_Finished);
+        //送出的票数与参赛者随请求带到回调，计数清零免得再次隐藏时重发
+        int votes = VotesCount;
+        MissAsiaInfo maInfo = MAInfo;
+        VotesCount = 0;
+        BestHTTP.HTTPRequest request = new BestHTTP.HTTPRequest(new Uri(MMUtils._MPath.SpecialEvents + "doVotes"), BestHTTP.HTTPMethods.Post, (req, resp) => On_SendVoteToServer_Finished(req, resp, maInfo, votes));
         request.AddField("mimilId", User._User.Me.ID);
-        request.AddField("muid", MAInfo.ID);
-        request.AddField("votes", VotesCount.ToString());
+        request.AddField("muid", maInfo.ID);
+        request.AddField("votes", votes.ToString());
         request.Send();
     }
-    private void On_SendVoteToServer_Finished(BestHTTP.HTTPRequest req, BestHTTP.HTTPResponse resp)
+    private void On_SendVoteToServer_Finished(BestHTTP.HTTPRequest req, BestHTTP.HTTPResponse resp, MissAsiaInfo maInfo, int votes)
     {
         bool isOk = false;
         if (req.State == BestHTTP.HTTPRequestStates.Finished && resp.IsSuccess && resp.DataAsText != "null")
@@ -427,18 +436,20 @@ public class BeautifulWomanPage : MonoBehaviour
             Dictionary<string, object> dictionary = MiniJSON.Json.Deserialize(resp.DataAsText) as Dictionary<string, object>;
             if (dictionary["resultCode"].ToString().Equals("0"))
             {
-                MissAsiaSupervise.GetInstance().On_ChangeMissAsiaInfo(0, MAInfo);
+                MissAsiaSupervise.GetInstance().On_ChangeMissAsiaInfo(0, maInfo);
             }
             else
             {
                 ShowSupervise._Instance.ShowTip(dictionary["resultMsg"].ToString());
-                MissAsiaSupervise.GetInstance()._VotesNums += VotesCount;
+                MissAsiaSupervise.GetInstance()._VotesNums += votes;
+                if (MAInfo.ID == maInfo.ID) MAInfo.SumVotes -= votes;
             }
         }
         else
         {
             ShowSupervise._Instance.ShowTip(70);
-            MissAsiaSupervise.GetInstance()._VotesNums += VotesCount;
+            MissAsiaSupervise.GetInstance()._VotesNums += votes;
+            if (MAInfo.ID == maInfo.ID) MAInfo.SumVotes -= votes;
         }
     }
 }

@@ -17,7 +17,10 @@ namespace Mimi.Tests
 		public void DiscoveryShowsCompaniesEventsAndMissAsiaState ()
 		{
 			using (var app = new AppSession ()) {
-				string screen = app.Run (OnDiscovery ("show Discovery", "call MissAsiaSupervise.get__VotesNums", "tap BtnEnterprise", "wait 2", "pages", "show EnterprisePromotion"));
+				// one bulletin and the Miss Asia event: two cards, so the list of events scrolls
+				app.Server.Data.Bulletins.RemoveAt (1);
+				string screen = app.Run (OnDiscovery ("show Discovery", "drag MainManagerController/Pager/Discovery/_Scrollview_SpecialEvent 500", "call MissAsiaSupervise.get__VotesNums", "tap BtnEnterprise", "wait 2", "pages", "show EnterprisePromotion"));
+				Assert.DoesNotContain ("is disabled", screen);
 				Assert.Contains ("马布里来了", screen);
 				Assert.Contains ("亚洲小姐 · 密密赛区", screen);
 				Assert.Contains ("companylistParent\n    200", screen);
@@ -46,10 +49,14 @@ namespace Mimi.Tests
 			using (var app = new AppSession ()) {
 				app.Run (OnDiscovery ());
 				app.Server.Dispose ();
-				string screen = app.Run ("wait 6", "tap Main/Discovery", "wait 3", "show MainManagerController/Pager/Discovery/companylistParent", "tap BtnEnterprise", "wait 2", "show EnterprisePromotion");
+				// Discovery opened twice, then activities, whose pull for more fails too
+				string screen = app.Run ("wait 6", "tap Main/Discovery", "wait 3", "tap Main/Home", "wait", "tap Main/Discovery", "wait 3", "show MainManagerController/Pager/Discovery/companylistParent", "tap BtnEnterprise", "wait 2", "show EnterprisePromotion",
+					"call MainManagerController.RemovePageFromStack", "wait", "tap BtnActivity", "wait 2", "drag MainManagerController/Pager/MiActivity/_ScrollviewSuperviseCtrl/scrollView 10000", "wait 3", "show MainManagerController/Pager/MiActivity/_ScrollviewSuperviseCtrl");
 				Assert.Contains ("companylistParent\n  200 (", screen);
 				Assert.Contains ("\n  201 (", screen);
-				Assert.Contains ("_Lab_Name \"密密商城\"", screen);
+				Assert.Single (screen.Split ("_Lab_Name \"密密商城\"").Skip (1));
+				// the list springs back and its "loading more" sign goes
+				Assert.DoesNotContain ("pullUpTipObj", screen);
 			}
 		}
 
@@ -156,15 +163,35 @@ namespace Mimi.Tests
 				string screen = app.Run (OnDiscovery ("tap MainManagerController/Pager/Discovery/_SpecialEventsParent/3", "wait 3", "tap " + MissAsia + "_ToggleS/Vote", "wait 2",
 					"call VotePage.PullUp", "wait 2", "show " + MissAsia + "VotePanel/_VotePage/_AllParent", "type _Input_Search 王", "call VotePage.On_InputSearch_Submit", "wait 2",
 					"show " + MissAsia + "VotePanel/_VotePage/_SearchParent", "tap " + MissAsia + "VotePanel/_VotePage/_SearchParent/906/_Btn_Item", "wait 3",
-					"tap _Btn_Vote", "tap _Btn_Vote", "tap _Btn_Vote", "show TipUI(Clone)", "show _Lab_VotesNum", "tap _Btn_Follow", "wait 2", "call MainManagerController.RemovePageFromStack", "wait 2"));
+					"tap _Btn_Vote", "tap _Btn_Vote", "tap _Btn_Vote", "show TipUI(Clone)", "show _Lab_VotesNum", "tap _Btn_Follow", "wait 2",
+					// a page over hers sends my votes; back on her page and away again sends nothing more
+					"call MainManagerController.NewPage Setting", "wait 2", "call MainManagerController.RemovePageFromStack", "wait", "call MainManagerController.RemovePageFromStack", "wait 2", "call MissAsiaSupervise.get__VotesNums"));
 				Assert.Contains ("_Lab_Name \"选手5\"", screen);
 				Assert.Contains ("_Lab_Rank \"NO.6\"", screen);
 				Assert.Matches ("_SearchParent\n  906\n", screen);
 				Assert.Contains ("_Lab_VotesNum \"0\"", screen);
 				Assert.Contains ("您的票数已用完", screen);
+				Assert.Contains ("get__VotesNums\n0\n", screen);
 				Vote vote = app.Server.Data.Votes.Single (v => v.Id != 1);
 				Assert.Equal (new long[] { 199, 906, 2 }, new long[] { vote.VoterId, vote.ContestantId, vote.Votes });
 				Assert.Contains (app.Server.Data.Follows, f => f.UserId == 199 && f.FriendId == 201);
+			}
+		}
+
+		[Fact]
+		public void PickersOfferTheDaysOfTheMonthAndTheAreasOfTheCityPicked ()
+		{
+			using (var app = new AppSession ()) {
+				const string P = "MainManagerController/Pager/";
+				string screen = app.Run (OnDiscovery ("tap " + P + "Discovery/_SpecialEventsParent/3", "wait 3", "tap _Btn_SignUp", "wait 2",
+					"tap _Btn_DateBirth", "wait", "drag _Tran_Month 200", "wait", "drag _Tran_Day 6000", "wait", "call DateChoiceSupervise.On_BtnFinished_Clicked", "show _Input_DateOfBirth",
+					// the form's picker has no areas: Guangzhou, the first province's second city; then the mall's order page, whose picker has areas, opens on it
+					"tap _Btn_Area", "wait", "drag _Tran_City 200", "wait", "call RegionalChoiceSupervise.On_BtnFinished_Clicked",
+					"tap Main/Integral", "wait 3", "tap " + P + "Integral/_APage_Hot/_Tran_Parent/1/_Btn_Item", "wait 2", "tap " + P + "AreaDetails/_Btn_Exchange", "wait",
+					"tap " + P + "Order/_Tran_InputPanel/Area", "wait", "call RegionalChoiceSupervise.On_BtnFinished_Clicked", "show " + P + "Order/_Tran_InputPanel/Area"));
+				int year = System.DateTime.Now.Year;
+				Assert.Contains ("_Input_DateOfBirth [" + year + "-2-" + System.DateTime.DaysInMonth (year, 2) + "]", screen);
+				Assert.Contains ("AreaInput [广东省广州市天河区]", screen);
 			}
 		}
 	}
