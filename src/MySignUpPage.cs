@@ -286,7 +286,7 @@ public class MySignUpPage : MonoBehaviour
             _Lab_ErrorTip.text = string.Empty;
         }
         NameCorrect = IsMatchValue(MMUtils._MRegex.name, _Input_Name.value.Trim());
-        NameCorrectTex.enabled = NameCorrect;
+        NameCorrectTex.enabled = !NameCorrect;
     }
     #endregion
 
@@ -329,7 +329,7 @@ public class MySignUpPage : MonoBehaviour
             _Lab_ErrorTip.text = string.Empty;
         }
         PhoneCorrect = IsMatchValue(MMUtils._MRegex.phoneNum, _Input_Phone.value.Trim());
-        PhoneCorrectTex.enabled = PhoneCorrect;
+        PhoneCorrectTex.enabled = !PhoneCorrect;
     }
     #endregion
 
