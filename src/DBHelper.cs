@@ -78,7 +78,8 @@ public class DBHelper : MonoBehaviour
         }
         string file = System.IO.Path.Combine(path, fileName);
 
-        if (!System.IO.File.Exists(file))
+        // 不存在或为空(上次复制失败)时复制
+        if (!System.IO.File.Exists(file) || new System.IO.FileInfo(file).Length == 0)
         {
             System.IO.Directory.Delete(path, true);
             System.IO.Directory.CreateDirectory(path);
@@ -89,7 +90,7 @@ public class DBHelper : MonoBehaviour
             yield return www;
             bytes = www.bytes;
 
-            if (bytes != null)
+            if (string.IsNullOrEmpty(www.error))
             {
                 try
                 {
@@ -390,6 +391,7 @@ public class DBHelper : MonoBehaviour
 			for (int i = 0; i < dr.Count; i++)
 				sq.Bind (dr[dt.columnName[i]].ToString());
 			sq.Step ();
+			sq.Reset ();
 		}
         // free SQLiteQuery
         sq.Release();
@@ -496,7 +498,7 @@ public class DBHelper : MonoBehaviour
 		if (getNew){
             return this.Select(string.Format("SELECT Mimi.*,CollectionMimi.ID as favoriteId FROM Mimi,CollectionMimi WHERE CollectionMimi.ID>{0} AND CollectionMimi.User = {1} AND Mimi.ID = CollectionMimi.Mimi ORDER BY CollectionMimi.ID DESC LIMIT {2}", SqlNumber(fromid), SqlNumber(userid), SqlNumber(num)));
 		}
-        return this.Select(string.Format("SELECT Mimi.*,CollectionMimi.ID as favoriteId FROM Mimi,CollectionMimi WHERE CollectionMimi.ID<{0} AND CollectionMimi.User = {1} AND Mimi.ID = CollectionMimi.Mimi ORDER BY CollectionMimi.ID ASC LIMIT {2}", SqlNumber(fromid), SqlNumber(userid), SqlNumber(num)));
+        return this.Select(string.Format("SELECT Mimi.*,CollectionMimi.ID as favoriteId FROM Mimi,CollectionMimi WHERE CollectionMimi.ID<{0} AND CollectionMimi.User = {1} AND Mimi.ID = CollectionMimi.Mimi ORDER BY CollectionMimi.ID DESC LIMIT {2}", SqlNumber(fromid), SqlNumber(userid), SqlNumber(num)));
 	}
 
 	//checked

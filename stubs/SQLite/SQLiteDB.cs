@@ -117,6 +117,12 @@ public class SQLiteQuery
 		return reader.GetString (reader.GetOrdinal (name));
 	}
 
+	// as sqlite3_reset: the next Bind starts the next run
+	public void Reset ()
+	{
+		Release ();
+	}
+
 	public void Release ()
 	{
 		if (reader != null) {

@@ -192,6 +192,24 @@ namespace Mimi.Tests
 			}
 		}
 
+		[Fact]
+		public void MyCollectionOfflinePullsUpTheOnesJustBeforeTheOldestShown ()
+		{
+			using (var app = new AppSession ()) {
+				Store data = app.Server.Data;
+				for (int i = 1; i <= 25; i++) {
+					data.Favorites.Add (new Favorite { Id = data.NewId (), UserId = 199, PostId = AddPost (data, 200, "f" + i + "藏", new DateTime (2016, 6, 1).AddDays (i)).Id });
+				}
+				const string Me = "MainManagerController/Pager/Me/";
+				string[] open = { "tap Main/Me", "wait 2", "tap " + Me + "_ToggleS/MyCollection", "wait 2", "drag " + Me + "MyCollectionPanel/ScrollView 10000", "wait 2" };
+				app.Run (AppSession.LoggedIn (open.Concat (open.Skip (4)).ToArray ()));
+				app.Server.Dispose ();
+				string screen = app.Run (new[] { "wait 6" }.Concat (open).Concat (new[] { "show " + Me + "MyCollectionPanel" }).ToArray ());
+				Assert.Contains ("f15藏", screen);
+				Assert.DoesNotContain ("f1藏", screen);
+			}
+		}
+
 		/// The commands that take the camera's marker (step 1) to step 2 of a marker post.
 		static readonly string[] ToStep2 = { "tap Main/Mimi", "wait", "tap normal", "wait 3", "tap Release/step1/_Btn_Capture", "wait 2", "tap Release/_Btn_Next", "wait 2" };
 

@@ -1,3 +1,4 @@
+using System.IO;
 using Xunit;
 
 namespace Mimi.Tests
@@ -22,6 +23,18 @@ namespace Mimi.Tests
 				Assert.Contains ("> scene\nMain\n", app.Run (AppSession.LoggedIn ("scene")));
 				Assert.Equal ("199", app.PlayerPref ("MimiUser"));
 				Assert.Contains ("> pages\nHome\n", app.Run ("wait 6", "pages"));
+			}
+		}
+
+		/// A start after one whose copy of the bundled database failed (an empty file left) copies it again.
+		[Fact]
+		public void AnEmptyDatabaseLeftByAFailedCopyIsCopiedAgain ()
+		{
+			using (var app = new AppSession ()) {
+				Directory.CreateDirectory (app.DataPath + "/data");
+				File.WriteAllBytes (app.DataPath + "/data/dbmimi_v5.db", new byte[0]);
+				app.Run ("wait 3");
+				Assert.Equal ("1", app.Sql ("select count(*) from sqlite_master where name = 'User'"));
 			}
 		}
 
