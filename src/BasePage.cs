@@ -25,7 +25,7 @@ public abstract class BasePage
 
     protected BasePage(Dictionary<string,string> args)
     {
-        this._args = new Dictionary<string,string>();
+        this._args = args;
     }
 
     public Transform Page

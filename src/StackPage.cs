@@ -20,6 +20,7 @@ public sealed class StackPage:BasePage
         : base(page)
     {
         this.Page = page;
+        this._args = param;
     }
 
     public StackPage(Dictionary<string, string> param)
