@@ -5,6 +5,8 @@ public abstract class BasicPager : MonoBehaviour
 {
     private static MasterPage _masterPage;
 
+    private bool started;
+
     /// <summary>
     /// Master  UI页面
     /// </summary>
@@ -77,7 +79,8 @@ public abstract class BasicPager : MonoBehaviour
 
     protected void OnEnable()
     {
-        Initialize();
+        //首次激活时由Start初始化，避免重复左移
+        if (started) Initialize();
     }
 
 
@@ -105,6 +108,7 @@ public abstract class BasicPager : MonoBehaviour
     // Use this for initialization
     protected void Start()
     {
+        started = true;
         Initialize();
     }
 
