@@ -73,14 +73,14 @@ public class Main : MonoBehaviour
     {
 
 
-        Last.normalSprite = Last.disabledSprite = string.Format("btn_discovery_normal", Last.name.ToLower());
+        Last.normalSprite = Last.disabledSprite = string.Format("btn_{0}_normal", Last.name.ToLower());
         Last.GetComponentInChildren<UILabel>().color = Globe.AppNGrayColor;
 
 
         UIButton Current = transform.FindChild("Discovery").GetComponent<UIButton>();
 
 
-        Current.normalSprite = Current.disabledSprite = string.Format("btn_discovery_pressed", UIButton.current.name.ToLower());
+        Current.normalSprite = Current.disabledSprite = string.Format("btn_{0}_pressed", Current.name.ToLower());
         Current.GetComponentInChildren<UILabel>().color = Globe.AppColor;
 
         Last = Current;

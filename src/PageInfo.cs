@@ -79,7 +79,10 @@ public struct PageInfo
 
     public void SetValue(string propertyName, object value)
     {
-        this.GetType().GetProperty(propertyName).SetValue(this, value, null);
+        // 结构体：在装箱的副本上设置，再拷回
+        object boxed = this;
+        this.GetType().GetProperty(propertyName).SetValue(boxed, value, null);
+        this = (PageInfo)boxed;
     }
 }
 

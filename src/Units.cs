@@ -51,7 +51,7 @@ public class Units
     /// <returns></returns>
     public static string ReadJosnFile()
     {
-        TextAsset text = Resources.Load("page.json", typeof(TextAsset)) as TextAsset;
+        TextAsset text = Resources.Load("page", typeof(TextAsset)) as TextAsset;
 
         if (text != null)
         {
