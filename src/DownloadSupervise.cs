@@ -445,6 +445,7 @@ public class DownloadSupervise {
 		WWW wwwAudio = new WWW(url);
 		while (!wwwAudio.isDone){
 			this.Progress(index, wwwAudio.progress * 0.01f);
+			yield return null;
 		}
 		yield return wwwAudio;
 		if (string.IsNullOrEmpty (wwwAudio.error)) {

@@ -329,7 +329,7 @@ public struct MPath
             case MimiContentType.Picture:
                 return Picture_SUrl;
             case MimiContentType.Model:
-                return Audio_SUrl;
+                return Model_SUrl;
             case MimiContentType.Album:
                 return Album_SUrl;
             default:

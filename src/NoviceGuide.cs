@@ -15,7 +15,8 @@ public class NoviceGuide : MonoBehaviour
 		get
 		{
 			if (!_NoviceGuide) {
-				new GameObject ("NoviceGuide").AddComponent<NoviceGuide> ();
+				// 从预制体创建(带引导文本和按钮)
+				Instantiate (Resources.Load ("Prefabs/NoviceGuide"));
 			}
 			return _NoviceGuide;
 		}

@@ -111,6 +111,7 @@ public class PhotoController
 		yield return www;
 		if (!string.IsNullOrEmpty (www.error)) {
 			Debug.Log ("图片下载失败:" + url + " " + www.error);
+			www.Dispose ();
 			done (null);
 			yield break;
 		}
@@ -120,6 +121,7 @@ public class PhotoController
 			Directory.CreateDirectory (saveDir);
 			File.WriteAllBytes (saveDir + fileName, www.bytes);
 		}
+		www.Dispose ();
 		done (result);
 	}
 

@@ -215,7 +215,7 @@ public class ScrollviewSupervise : MonoBehaviour {
         if (isImplementPullDown) {
             targetPos = initPos;
             SpringPanel.Begin(scrollView.gameObject, initPos - new Vector3(0f, 100f, 0f), 13f).strength = 8f;
-            pullDownTipObj.SetActive(true);
+            if (pullDownTipObj) pullDownTipObj.SetActive(true);
             scrollView.GetComponent<SpringPanel>().onFinished = DownSpringEnd;
         } else {
             targetPos = initPos;

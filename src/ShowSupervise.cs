@@ -428,7 +428,7 @@ public struct TipSTU {
     /// </summary>
     /// <param name="type">文本的显示类型</param>
     /// <param name="path">预制体路径</param>
-    public TipSTU(TipType type, string path) {
+    public TipSTU(TipType type, string path) : this() {
         Type = type;
         Path = path;
     }
