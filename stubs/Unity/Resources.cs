@@ -77,8 +77,7 @@ namespace UnityEngine
 					return file;
 				}
 			}
-			string exact = Path.Combine (root, path);
-			return File.Exists (exact) ? exact : null;
+			return null;
 		}
 
 		/// The kind of asset an untyped path holds: the player's answer when it names an asset type, else by the folders of the unwritten Resources.
