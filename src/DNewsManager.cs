@@ -49,7 +49,10 @@ public class DNewsManager : MonoBehaviour {
 
     private void PullUp()
     {
-        On_GetData();
+        if (IsInitedData)
+            On_GetData();
+        else//还未加载数据
+            OnPullActionEnd();
     }
 
     /// <summary> 重置列表位置 </summary>
@@ -135,7 +138,7 @@ public class DNewsManager : MonoBehaviour {
             {
                 ShowSupervise._Instance.ShowTip(4);
                 DataTable dt = DBHelper.Instance.GetNews(Type.ToString(), MMData.UserID, MMData.ID, "0");
-                int jCount = dt.Rows.Count;
+                int jCount = ItemList.Count > 0 ? 0 : dt.Rows.Count;//缓存不分页，上拉时不再重复加入
                 for (int j = 0; j < jCount; j++)
                     list.Add(dt[j]);
                 fromDB = true;
@@ -281,6 +284,8 @@ public class DNewsManager : MonoBehaviour {
             return;
         }
         int curIndex = ItemList.FindIndex(o => o.redata.UserID == userid);
+        if (curIndex < 0)//列表中没有此用户(未加载到)
+            return;
 
         forcount = ItemList.Count;
         for (var i = curIndex; i < forcount; i++)

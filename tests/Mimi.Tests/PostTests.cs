@@ -328,5 +328,47 @@ namespace Mimi.Tests
 				Assert.Contains ("> wait 2\n> pages\nDiscovery > MiRadar\n", screen);
 			}
 		}
+
+		[Fact]
+		public void DetailsLoadAfterAPullOnADeletedPostAndUnlikeWhenMyLikeIsOnALaterPage ()
+		{
+			using (var app = new AppSession ()) {
+				Store data = app.Server.Data;
+				data.Follows.Add (new Follow { Id = data.NewId (), UserId = 199, FriendId = 200 });
+				AddPost (data, 200, "已删帖", DateTime.Now).Deleted = true;
+				data.Comments.Add (new Comment { Id = data.NewId (), PostId = 502, UserId = 200, Content = "欢迎参加", CreateTime = DateTime.Now });
+				// my like is older than the ten on the likes tab's first page
+				data.Likes.Add (new MimiServer.Like { Id = data.NewId (), PostId = 502, UserId = 199, CreateTime = DateTime.Now });
+				for (int i = 0; i < 10; i++) {
+					data.Likes.Add (new MimiServer.Like { Id = data.NewId (), PostId = 502, UserId = 900 + i, CreateTime = DateTime.Now });
+				}
+				long deleted = data.Posts.Single (p => p.Deleted).Id;
+				// a pull on the deleted post's details (before they go back) leaves the next details loading; unliking there finds me on no page
+				string screen = app.Run (AppSession.LoggedIn ("tap Main/Discovery", "wait 2", "call DiscoveryPage.On_RadarBtn_Clicked", "wait 3", "call LBSPlugin.PickMimi " + deleted, "wait 0.5",
+					"call DNewsManager.PullUp", "wait 2", "call LBSPlugin.PickMimi 502", "wait 3", "show RManager",
+					"tap " + Card + "502/_BottomActionTran/Praise", "wait 2", "tap btnPraise", "wait 6"));
+				Assert.Contains ("欢迎参加", screen.Substring (screen.IndexOf ("show RManager")));
+				Assert.DoesNotContain ("Exception", screen);
+			}
+		}
+
+		[Fact]
+		public void OfflinePullInDetailsAddsNoCachedCommentTwice ()
+		{
+			using (var app = new AppSession ()) {
+				Store data = app.Server.Data;
+				data.Follows.Add (new Follow { Id = data.NewId (), UserId = 199, FriendId = 200 });
+				for (int i = 1; i <= 12; i++) {
+					data.Comments.Add (new Comment { Id = data.NewId (), PostId = 502, UserId = 200, Content = "评" + i + "条", CreateTime = DateTime.Now });
+				}
+				// online the first page of the official's post (the newest card); offline it comes from the cache, and a pull up fails
+				app.Run (AppSession.LoggedIn ("call MimiItem.MimiItem_Review", "wait 3"));
+				app.Server.Dispose ();
+				string screen = app.Run ("wait 6", "call MimiItem.MimiItem_Review", "wait 3", "call DNewsManager.PullUp", "wait 2", "show RManager");
+				screen = screen.Substring (screen.IndexOf ("show RManager"));
+				Assert.Single (screen.Split ("评12条").Skip (1));
+				Assert.Contains ("评3条", screen);
+			}
+		}
 	}
 }
