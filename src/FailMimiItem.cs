@@ -100,6 +100,7 @@ public class FailMimiItem : MonoBehaviour
             {
                 if (result == 0)
                 {
+                    ShowSupervise._Instance.CloseCircleLoding();
                     ShowSupervise._Instance.ShowTip(6);
                     return;
                 }

@@ -207,7 +207,7 @@ public class HomeMimiController : MonoBehaviour
         MimiItem _item = Mimi._Mimi.CreatMimiToObj(result, out dcontantHeight);
 
 
-        if (Mimi._Mimi._MimiContainer[containerIdx].MimiItem.Count > 1)
+        if (Mimi._Mimi._MimiContainer[containerIdx].MimiItem.Count > startindex + 1)
         {
             _item.transform.localPosition = Mimi._Mimi._MimiContainer[containerIdx].MimiItem[startindex + 1].MMTransform.localPosition;
             int itemCount = Mimi._Mimi._MimiContainer[containerIdx].MimiItem.Count;
@@ -215,6 +215,10 @@ public class HomeMimiController : MonoBehaviour
             {
                 Mimi._Mimi._MimiContainer[containerIdx].MimiItem[i].MMTransform.localPosition -= new Vector3(0, dcontantHeight, 0);
             }
+        }
+        else if (startindex > 0)//放在最后
+        {
+            _item.MMTransform.localPosition = Mimi._Mimi._MimiContainer[containerIdx].MimiItem[startindex - 1].MMTransform.localPosition - new Vector3(0, Mimi._Mimi._MimiContainer[containerIdx].MimiItem[startindex - 1].MMUT.height + 20, 0);
         }
         else
         {
@@ -355,6 +359,8 @@ public class HomeMimiController : MonoBehaviour
             if (Application.loadedLevelName != "Main" || string.IsNullOrEmpty(rep.DataAsText))
             {
                 _IsGetingData = false;
+                if (Application.loadedLevelName == "Main")//没有更新的数据
+                    OnPullActionEnd();
                 return;
             }
             try
@@ -413,6 +419,8 @@ public class HomeMimiController : MonoBehaviour
             if (Application.loadedLevelName != "Main" || string.IsNullOrEmpty(rep.DataAsText) || rep.DataAsText == "null")
             {
                 _IsGetingData = false;
+                if (Application.loadedLevelName == "Main")//没有更早的数据
+                    OnPullActionEnd();
                 return;
             }
             try

@@ -370,5 +370,28 @@ namespace Mimi.Tests
 				Assert.Contains ("评3条", screen);
 			}
 		}
+
+		[Fact]
+		public void AnUploadOlderThanTheFeedShowsOnPullUpAndAResendWithoutItsFilesEndsItsSpinner ()
+		{
+			using (var app = new AppSession ()) {
+				Store data = app.Server.Data;
+				app.Run (AppSession.LoggedIn ());
+				MimiServer.User me = data.FindUser (199);
+				var tokens = me.Tokens.ToList ();
+				me.Tokens.Clear ();
+				app.Run (new[] { "wait 6" }.Concat (Publish ("第一帖", false)).ToArray ());
+				me.Tokens.AddRange (tokens);
+				// since then my older posts are gone and a newer one came from another phone; the upload's content description is lost
+				data.Posts.Where (p => p.UserId == 199).ToList ().ForEach (p => p.Deleted = true);
+				AddPost (data, 199, "后来的帖", DateTime.Now.AddMinutes (1));
+				System.IO.File.Delete (System.IO.Directory.GetFiles (app.DataPath + "/mimi/UploadDynamic/Content", "*Upload.xml").Single ());
+				string screen = app.Run ("wait 6", "call HomeMimiController.PullUp", "wait 2", "show " + Feed,
+					"tap MainManagerController/Pager/Home/WarningTranObj", "wait", "pages", "call FailMimiItem.OnItemClicked", "wait", "tap 重新发送", "wait 1", "show TipUI(Clone)", "show CircleLoadingObj(Clone)");
+				Assert.True (At (screen, "后来的帖") < At (screen, "第一帖"));
+				Assert.Contains ("> pages\nHome > FailMimi\n", screen);
+				Assert.Contains ("_TipText \"加载失败\"\n> show CircleLoadingObj(Clone)\nNo object", screen);
+			}
+		}
 	}
 }
