@@ -364,6 +364,7 @@ public class MimiItem : MonoBehaviour
 
     void TranMoreMenu()
     {
+        MoreMenu.Clear();
         if (_thisData.UID == "-1" && _mimiType != MimiType.MyCollection)//如果是未上传的话就不用配置
         {
             MoreMenu.Add(new Menu("收藏", () => MimiItem_Collection(_thisData.ID)));
@@ -509,9 +510,11 @@ public class MimiItem : MonoBehaviour
         _BottomActionTran.localPosition = new Vector3(0, tempHeight);
         tempHeight -= 50;
 
+        if (_RecommendObj.activeSelf)//复用时先撤回上次推荐类的下移
+            _CommonObj.transform.localPosition += new Vector3(0, 70);
+        _RecommendObj.SetActive(MMTypeSupervise.IsBusiness(_thisData.Type));
         if (MMTypeSupervise.IsBusiness(_thisData.Type))//是推荐类 
         {
-            _RecommendObj.SetActive(true);
             _CommonObj.transform.localPosition -= new Vector3(0, 70);
             tempHeight -= 70;
         }
@@ -547,6 +550,8 @@ public class MimiItem : MonoBehaviour
         {
             _Marker = new UITexture[_thisData.MarkerUrl.Length];
             _Marker[0] = _MarkerTexTran.GetChild(0).GetComponent<UITexture>();
+            for (int i = _MarkerTexTran.childCount - 1; i > 0; i--)//复用时去掉上次多出的识别图
+                Destroy(_MarkerTexTran.GetChild(i).gameObject);
             if (_thisData.MarkerUrl.Length > 1)
             {
                 _MarkerTexTran.localPosition = new Vector2(-540, _MarkerTexTran.localPosition.y);

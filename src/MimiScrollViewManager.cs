@@ -195,7 +195,7 @@ public class MimiScrollViewManager : MonoBehaviour {
                      }
                      else
                      {
-                         remainIndex = (int)numAll % leng;
+                         remainIndex = 0;//新的一页接在后面，不覆盖已显示的
                          numIndex = (int)numAll / 10;
                      }
 
@@ -209,6 +209,8 @@ public class MimiScrollViewManager : MonoBehaviour {
                             break;
                         }
 
+                        newObj = null;
+                        backItem = null;
                         try
                         {
                             int dataIndex = Mimi._Mimi.AddData(dict["ID"].ToString(), "-1", dict, false);
@@ -226,6 +228,7 @@ public class MimiScrollViewManager : MonoBehaviour {
                                 {
                                     newObj = cacheList[0].gameObject;
                                     backItem = cacheList[0];
+                                    height = backItem.SetContent(dataIndex, _Type);
                                     newObj.transform.parent = this.parent;
                                     cacheList.RemoveAt(0);
                                     itemList.Add(backItem);
@@ -306,6 +309,8 @@ public class MimiScrollViewManager : MonoBehaviour {
                             break;
                         }
 
+                        newObj = null;
+                        backItem = null;
                         try
                         {
                             int dataIndex = Mimi._Mimi.AddData(dict["ID"].ToString(), "-1", dict, false);
@@ -488,6 +493,8 @@ public class MimiScrollViewManager : MonoBehaviour {
                             break;
                         }
 
+                        newObj = null;
+                        backItem = null;
                         try
                         {
                             int dataIndex = Mimi._Mimi.AddData(dict["ID"].ToString(), "-1", dict, true);
@@ -565,6 +572,8 @@ public class MimiScrollViewManager : MonoBehaviour {
                             break;
                         }
 
+                        newObj = null;
+                        backItem = null;
                         try
                         {
                             int dataIndex = Mimi._Mimi.AddData(dict["ID"].ToString(), "-1", dict, true);
@@ -635,6 +644,8 @@ public class MimiScrollViewManager : MonoBehaviour {
                         {
                             break;
                         }
+                        newObj = null;
+                        backItem = null;
                         try
                         {
                             int dataIndex = Mimi._Mimi.AddData(dict["ID"].ToString(), "-1", dict, true);
@@ -790,7 +801,7 @@ public class MimiScrollViewManager : MonoBehaviour {
             if (PullUpLoadingObj)
                 PullUpLoadingObj.SetActive(true);
 
-            string maxid = itemList[itemList.Count - 1].gameObject.name;
+            string maxid = itemList.Count > 0 ? itemList[itemList.Count - 1].gameObject.name : "0";
 
             switch (_Type)
             {

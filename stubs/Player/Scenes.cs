@@ -131,8 +131,9 @@ namespace MimiPlayer
 				row._Marker = null;
 				break;
 			case "Prefabs/MimiItem":
-				// a post card: the first marker inside the marker strip, the forwarded text inside the forward frame, and each count label on its button
+				// a post card: the first marker inside the marker strip, the forwarded text inside the forward frame, and each count label on its button; the recommend bar starts hidden
 				MimiItem item = prefab.GetComponent<MimiItem> ();
+				item._RecommendObj.SetActive (false);
 				item._MarkerTexTran.Find ("Marker").gameObject.AddComponent<UITexture> ();
 				item._ForwardItem.transform.Find ("Label").gameObject.AddComponent<UILabel> ();
 				item._lblPraise = item._BottomActionTran.Find ("Praise/Label").gameObject.AddComponent<UILabel> ();

@@ -393,5 +393,30 @@ namespace Mimi.Tests
 				Assert.Contains ("_TipText \"加载失败\"\n> show CircleLoadingObj(Clone)\nNo object", screen);
 			}
 		}
+
+		[Fact]
+		public void UserListsKeepGoodPostsBeforeABrokenOneAndPageOnAfterTheirEnd ()
+		{
+			using (var app = new AppSession ()) {
+				Store data = app.Server.Data;
+				for (int i = 1; i <= 12; i++) {
+					AddPost (data, 200, "p" + i + "帖", new DateTime (2016, 6, 1).AddDays (i));
+				}
+				// a post without an address fails to build on the lists; the ones before it stay
+				data.Posts.Single (p => p.Title == "p1帖").Address = null;
+				data.Posts.Single (p => p.Id == 500).Address = null;
+				const string Other = "MainManagerController/Pager/OtherPeople/DetailParent/MimiPanel/ScrollView";
+				string screen = app.Run (AppSession.LoggedIn ("tap Main/Me", "wait 2", "show MainManagerController/Pager/Me/MyMiMiPanel",
+					"call MimiItem.OnShowUserInfo 密密官方 200", "wait 3", "drag " + Other + " 10000", "wait 3", "show " + Other));
+				Assert.Contains ("北京，我来了", screen.Substring (0, screen.IndexOf ("> call MimiItem")));
+				string other = screen.Substring (screen.IndexOf ("show " + Other));
+				Assert.True (At (other, "p12帖") < At (other, "p2帖") && At (other, "p2帖") < At (other, "密密官方活动"));
+				Assert.DoesNotContain ("p1帖", other);
+				// with no posts of mine, pulling my empty list up ends the pull
+				data.Posts.Where (p => p.UserId == 199).ToList ().ForEach (p => p.Deleted = true);
+				screen = app.Run ("wait 6", "tap Main/Me", "wait 2", "drag MainManagerController/Pager/Me/MyMiMiPanel/ScrollView 10000", "wait 2", "show MainManagerController/Pager/Me/MyMiMiPanel");
+				Assert.DoesNotContain ("PullUpLoadingObj", screen);
+			}
+		}
 	}
 }
