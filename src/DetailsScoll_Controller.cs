@@ -159,8 +159,8 @@ public class ListMessage : MonoBehaviour
                     }
                 }
             }
+            totalCount += res.Rows.Count;
         }
-        totalCount += res.Rows.Count;
     }
 
     void UpPull(int from)
@@ -189,8 +189,8 @@ public class ListMessage : MonoBehaviour
                     list[i].transform.localPosition = new Vector3(0, -180 * i, 0);
                 }
             }
+            totalCount += res.Rows.Count;
         }
-        totalCount += res.Rows.Count;
     }
 
 
