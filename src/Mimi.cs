@@ -253,8 +253,8 @@ public class Mimi : MonoBehaviour
 				newDict["content"].ToString(),//content
 				newDict["discernImg"].ToString().Split(','),//增强现实图片地址
 				isliked,//isLiked
-				newDict["likes"].ToString(),//点赞数
 				newDict["comments"].ToString(),//评论数
+				newDict["likes"].ToString(),//点赞数
 				newDict["forwardNum"].ToString(),//转发数
 				originalIsExist,//原微米是否存在
 				new List<RemindUserData>(),//remindUserlist@谁
