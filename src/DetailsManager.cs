@@ -275,6 +275,7 @@ public class DetailsManager : MonoBehaviour
         {
 
             UnityEngine.Debug.Log("加载失败");
+            ShowSupervise._Instance.ShowTip(6);
         }
     }
 

@@ -45,18 +45,22 @@ public class Like
                 break;
             // The request finished with an unexpected error. The request's Exception property may contain more info about the error.
             case HTTPRequestStates.Error:
+                if (Finished != null) Finished(0);
                 break;
 
             // The request aborted, initiated by the user.
             case HTTPRequestStates.Aborted:
+                if (Finished != null) Finished(0);
                 break;
 
             // Connecting to the server is timed out
             case HTTPRequestStates.ConnectionTimedOut:
+                if (Finished != null) Finished(0);
                 break;
 
             // The request didn't finished in the given time.
             case HTTPRequestStates.TimedOut:
+                if (Finished != null) Finished(0);
                 break;
         }
     }

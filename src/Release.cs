@@ -87,7 +87,7 @@ public class Release
     /// <returns></returns>
     private long GetMessageID()
     {
-        return long.Parse(DateTime.Now.ToString("yyyyMMddhhmmss"));
+        return long.Parse(DateTime.Now.ToString("yyyyMMddHHmmss"));
     }
     /// <summary>
     /// 资源上传
