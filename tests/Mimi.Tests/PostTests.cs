@@ -346,5 +346,95 @@ namespace Mimi.Tests
 				Assert.Contains ("> wait 2\n> pages\nDiscovery > MiRadar\n", screen);
 			}
 		}
+
+		[Fact]
+		public void DetailsLoadAfterAPullOnADeletedPostAndUnlikeWhenMyLikeIsOnALaterPage ()
+		{
+			using (var app = new AppSession ()) {
+				Store data = app.Server.Data;
+				data.Follows.Add (new Follow { Id = data.NewId (), UserId = 199, FriendId = 200 });
+				AddPost (data, 200, "已删帖", DateTime.Now).Deleted = true;
+				data.Comments.Add (new Comment { Id = data.NewId (), PostId = 502, UserId = 200, Content = "欢迎参加", CreateTime = DateTime.Now });
+				// my like is older than the ten on the likes tab's first page
+				data.Likes.Add (new MimiServer.Like { Id = data.NewId (), PostId = 502, UserId = 199, CreateTime = DateTime.Now });
+				for (int i = 0; i < 10; i++) {
+					data.Likes.Add (new MimiServer.Like { Id = data.NewId (), PostId = 502, UserId = 900 + i, CreateTime = DateTime.Now });
+				}
+				long deleted = data.Posts.Single (p => p.Deleted).Id;
+				// a pull on the deleted post's details (before they go back) leaves the next details loading; unliking there finds me on no page
+				string screen = app.Run (AppSession.LoggedIn ("tap Main/Discovery", "wait 2", "call DiscoveryPage.On_RadarBtn_Clicked", "wait 3", "call LBSPlugin.PickMimi " + deleted, "wait 0.5",
+					"call DNewsManager.PullUp", "wait 2", "call LBSPlugin.PickMimi 502", "wait 3", "show RManager",
+					"tap " + Card + "502/_BottomActionTran/Praise", "wait 2", "tap btnPraise", "wait 6"));
+				Assert.Contains ("欢迎参加", screen.Substring (screen.IndexOf ("show RManager")));
+				Assert.DoesNotContain ("Exception", screen);
+			}
+		}
+
+		[Fact]
+		public void OfflinePullInDetailsAddsNoCachedCommentTwice ()
+		{
+			using (var app = new AppSession ()) {
+				Store data = app.Server.Data;
+				data.Follows.Add (new Follow { Id = data.NewId (), UserId = 199, FriendId = 200 });
+				for (int i = 1; i <= 12; i++) {
+					data.Comments.Add (new Comment { Id = data.NewId (), PostId = 502, UserId = 200, Content = "评" + i + "条", CreateTime = DateTime.Now });
+				}
+				// online the first page of the official's post (the newest card); offline it comes from the cache, and a pull up fails
+				app.Run (AppSession.LoggedIn ("call MimiItem.MimiItem_Review", "wait 3"));
+				app.Server.Dispose ();
+				string screen = app.Run ("wait 6", "call MimiItem.MimiItem_Review", "wait 3", "call DNewsManager.PullUp", "wait 2", "show RManager");
+				screen = screen.Substring (screen.IndexOf ("show RManager"));
+				Assert.Single (screen.Split ("评12条").Skip (1));
+				Assert.Contains ("评3条", screen);
+			}
+		}
+
+		[Fact]
+		public void AnUploadOlderThanTheFeedShowsOnPullUpAndAResendWithoutItsFilesEndsItsSpinner ()
+		{
+			using (var app = new AppSession ()) {
+				Store data = app.Server.Data;
+				app.Run (AppSession.LoggedIn ());
+				MimiServer.User me = data.FindUser (199);
+				var tokens = me.Tokens.ToList ();
+				me.Tokens.Clear ();
+				app.Run (new[] { "wait 6" }.Concat (Publish ("第一帖", false)).ToArray ());
+				me.Tokens.AddRange (tokens);
+				// since then my older posts are gone and a newer one came from another phone; the upload's content description is lost
+				data.Posts.Where (p => p.UserId == 199).ToList ().ForEach (p => p.Deleted = true);
+				AddPost (data, 199, "后来的帖", DateTime.Now.AddMinutes (1));
+				System.IO.File.Delete (System.IO.Directory.GetFiles (app.DataPath + "/mimi/UploadDynamic/Content", "*Upload.xml").Single ());
+				string screen = app.Run ("wait 6", "call HomeMimiController.PullUp", "wait 2", "show " + Feed,
+					"tap MainManagerController/Pager/Home/WarningTranObj", "wait", "pages", "call FailMimiItem.OnItemClicked", "wait", "tap 重新发送", "wait 1", "show TipUI(Clone)", "show CircleLoadingObj(Clone)");
+				Assert.True (At (screen, "后来的帖") < At (screen, "第一帖"));
+				Assert.Contains ("> pages\nHome > FailMimi\n", screen);
+				Assert.Contains ("_TipText \"加载失败\"\n> show CircleLoadingObj(Clone)\nNo object", screen);
+			}
+		}
+
+		[Fact]
+		public void UserListsKeepGoodPostsBeforeABrokenOneAndPageOnAfterTheirEnd ()
+		{
+			using (var app = new AppSession ()) {
+				Store data = app.Server.Data;
+				for (int i = 1; i <= 12; i++) {
+					AddPost (data, 200, "p" + i + "帖", new DateTime (2016, 6, 1).AddDays (i));
+				}
+				// a post without an address fails to build on the lists; the ones before it stay
+				data.Posts.Single (p => p.Title == "p1帖").Address = null;
+				data.Posts.Single (p => p.Id == 500).Address = null;
+				const string Other = "MainManagerController/Pager/OtherPeople/DetailParent/MimiPanel/ScrollView";
+				string screen = app.Run (AppSession.LoggedIn ("tap Main/Me", "wait 2", "show MainManagerController/Pager/Me/MyMiMiPanel",
+					"call MimiItem.OnShowUserInfo 密密官方 200", "wait 3", "drag " + Other + " 10000", "wait 3", "show " + Other));
+				Assert.Contains ("北京，我来了", screen.Substring (0, screen.IndexOf ("> call MimiItem")));
+				string other = screen.Substring (screen.IndexOf ("show " + Other));
+				Assert.True (At (other, "p12帖") < At (other, "p2帖") && At (other, "p2帖") < At (other, "密密官方活动"));
+				Assert.DoesNotContain ("p1帖", other);
+				// with no posts of mine, pulling my empty list up ends the pull
+				data.Posts.Where (p => p.UserId == 199).ToList ().ForEach (p => p.Deleted = true);
+				screen = app.Run ("wait 6", "tap Main/Me", "wait 2", "drag MainManagerController/Pager/Me/MyMiMiPanel/ScrollView 10000", "wait 2", "show MainManagerController/Pager/Me/MyMiMiPanel");
+				Assert.DoesNotContain ("PullUpLoadingObj", screen);
+			}
+		}
 	}
 }
