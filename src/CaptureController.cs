@@ -43,7 +43,9 @@ public class CaptureController : MonoBehaviour {
 			}
 
 
-			CaptureFinished(m_tex);	
+			if (CaptureFinished != null) {
+				CaptureFinished(m_tex);	
+			}
 
 			Destroy(this.gameObject);
 
