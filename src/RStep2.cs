@@ -154,10 +154,7 @@ public class RStep2 : RStepSupervise
         if (Time.time - btnRecordPressTime > 0.5f)
         {
             //显示按钮
-            if (ShowOtherBtn)
-            {
-                EnableOtherBtn(true);
-            }
+            EnableOtherBtn(true);
             _Recorder.StopRecord();
         }
         else
@@ -183,20 +180,17 @@ public class RStep2 : RStepSupervise
     /// <param name="orien"></param>
     private void OnRecordFinshed(string filename, int orien)
     {
-        if (ShowOtherBtn)
-        {
-            //显示按钮
-            EnableOtherBtn(true);
-        }
+        //显示按钮
+        EnableOtherBtn(true);
         RStepAssistant._Instance.Add_CacheData(RStep.step2_2, "Video", filename);
         OnFinished(RStep.step2_2);
     }
 
     private void EnableOtherBtn(bool enable)
     {
-        RStepAssistant._Instance._AudioTran.ShowAudioBtn(enable);
+        RStepAssistant._Instance._AudioTran.ShowAudioBtn(enable && ShowOtherBtn);
         _Btn_SwapCam.gameObject.SetActive(enable);
-        _Btn_Model.gameObject.SetActive(enable && MMUtils._MApp._IsEnableModel);
+        _Btn_Model.gameObject.SetActive(enable && ShowOtherBtn && MMUtils._MApp._IsEnableModel);
     }
 
     private void OnRecordAudioEnd()
