@@ -94,7 +94,8 @@ public class RStep1_1 : RStepSupervise
     {
         if (!_IsSaveed)
         {
-            Task task = new Task(PhotoController.Instance.SavePictureFileToGallery(RStepAssistant._Instance._Marker.MK, () => { ShowSupervise._Instance.ShowTip(8); _IsSaveed = true; }), true);
+            //确认前尚无裁剪后的识别图，保存裁剪框内的图像
+            Task task = new Task(PhotoController.Instance.SavePictureFileToGallery(PhotoController.CaptureCamera(RStepAssistant._Instance._UICamera, _CuttingBoxComp._ViewBoxRect), () => { ShowSupervise._Instance.ShowTip(8); _IsSaveed = true; }), true);
         }
         else
         {
