@@ -92,11 +92,14 @@ public class ModelSupervise : MonoBehaviour
 
     private void DestroyEvent()
     {
-        _ClassScrollView.onDragFinished    -= On_ClassScrollDrag_Finished;
-        _ClassScrollView.OnScrolling       -= On_ClassScroolling;
+        if(_initDone)
+        {
+            _ClassScrollView.onDragFinished    -= On_ClassScrollDrag_Finished;
+            _ClassScrollView.OnScrolling       -= On_ClassScroolling;
 
-        _UnitScrollView.onDragFinished     -= On_UnitScrollDrag_Finished;
-        _UnitScrollView.OnScrolling        -= On_UnitScroolling;
+            _UnitScrollView.onDragFinished     -= On_UnitScrollDrag_Finished;
+            _UnitScrollView.OnScrolling        -= On_UnitScroolling;
+        }
     }
 
 #endregion
@@ -432,8 +435,8 @@ public class ModelSupervise : MonoBehaviour
                     classObj.Data = tdata;
                     classObj.IsLoaded = true;
 
-                    Show_TypeClassUnit(0, _PerLoadUnitCount);
-                    _UnitScrollView.enabled = (classObj.Data.Count > _VisualUnitCount);                
+                    Show_TypeClassUnit(0, _PerLoadUnitCount, classObj);
+                    if(classObj == _CurrentTypeClass) _UnitScrollView.enabled = (classObj.Data.Count > _VisualUnitCount);                
                 }
             }
         }
@@ -443,19 +446,21 @@ public class ModelSupervise : MonoBehaviour
         }
     }
 
-    public void Show_TypeClassUnit(int fromIndex, int showNums)
+    //  typeClass: 单元所属的类别，缺省为当前类别
+    public void Show_TypeClassUnit(int fromIndex, int showNums, MTypeClass typeClass = null)
     {
         int endIndex = -1;
         var index = fromIndex;
         var data = new List<object>();
+        if (typeClass == null) typeClass = _CurrentTypeClass;
 
-        if (index >= _CurrentTypeClass.Data.Count)
+        if (index >= typeClass.Data.Count)
         {
             return;
         }
 
-        endIndex = (index + showNums) > _CurrentTypeClass.Data.Count ? _CurrentTypeClass.Data.Count : (index + showNums);
-        data = _CurrentTypeClass.Data.GetRange(index, endIndex - index);
+        endIndex = (index + showNums) > typeClass.Data.Count ? typeClass.Data.Count : (index + showNums);
+        data = typeClass.Data.GetRange(index, endIndex - index);
         var count = data.Count;
 
         for (int i = 0; i < count; i++)
