@@ -83,29 +83,17 @@ public class TranObjCtrl : MonoBehaviour
         EasyTouch.On_TouchStart -= On_TouchStart;
         EasyTouch.On_TouchDown -= On_TouchDown;
         EasyTouch.On_TouchUp -= On_TouchUp;
-        //移动
-        if (_Drag)
-        {
-            EasyTouch.On_Drag -= On_Drag;
-            EasyTouch.On_DragStart -= On_DragStart;
-        }
+        //移动（开关可能在订阅后改变，全部取消）
+        EasyTouch.On_Drag -= On_Drag;
+        EasyTouch.On_DragStart -= On_DragStart;
         //缩放
-        if (_Zoom)
-        {
-            EasyTouch.On_PinchOut -= On_PinchOut;
-            EasyTouch.On_PinchIn -= On_PinchIn;
-        }
+        EasyTouch.On_PinchOut -= On_PinchOut;
+        EasyTouch.On_PinchIn -= On_PinchIn;
         //旋转
-        if (_Rotate)
-        {
-            EasyTouch.On_Swipe2Fingers -= On_Swipe2Fingers;
-            EasyTouch.On_Twist -= On_Twist;
-        }
+        EasyTouch.On_Swipe2Fingers -= On_Swipe2Fingers;
+        EasyTouch.On_Twist -= On_Twist;
         //点击触发
-        if (_Trigger)
-        {
-            EasyTouch.On_SimpleTap -= On_SimpleTap;
-        }
+        EasyTouch.On_SimpleTap -= On_SimpleTap;
     }
     #endregion
 
@@ -120,7 +108,9 @@ public class TranObjCtrl : MonoBehaviour
     {
         TriggerAct = triggerAct;
         _Trigger = trigger;
-        if (_Trigger)
+        EasyTouch.On_SimpleTap -= On_SimpleTap;
+        //未启用时由OnEnable订阅
+        if (_Trigger && isActiveAndEnabled)
         {
             EasyTouch.On_SimpleTap += On_SimpleTap;
         }
@@ -201,7 +191,7 @@ public class TranObjCtrl : MonoBehaviour
             case MimiContentType.ARPicture:
             case MimiContentType.Video:
             case MimiContentType.CarveImage:
-                if (gesture.pickObject.transform.parent.gameObject == gameObject)
+                if (gesture.pickObject.transform.parent == transform)
                 {
                     Vector3 start = gesture.GetTouchToWordlPoint(5);
                     deltaPosition = start - transform.position;
@@ -245,7 +235,7 @@ public class TranObjCtrl : MonoBehaviour
             case MimiContentType.ARPicture:
             case MimiContentType.Video:
             case MimiContentType.CarveImage:
-                if (gesture.pickObject.transform.parent.gameObject == gameObject)
+                if (gesture.pickObject.transform.parent == transform)
                 {
                     Vector3 current = gesture.GetTouchToWordlPoint(5);
                     transform.position = current - deltaPosition;
@@ -293,7 +283,7 @@ public class TranObjCtrl : MonoBehaviour
             case MimiContentType.ARPicture:
             case MimiContentType.Video:
             case MimiContentType.CarveImage:
-                if (gesture.pickObject && gesture.pickObject.transform.parent.gameObject == gameObject)
+                if (gesture.pickObject && gesture.pickObject.transform.parent == transform)
                 {
                     Vector3 scale = transform.localScale;
                     if (scale.x < scaleSizeX * 0.5f)
@@ -354,7 +344,7 @@ public class TranObjCtrl : MonoBehaviour
         {
             case MimiContentType.ARPicture:
             case MimiContentType.Video:
-                if (gesture.pickObject && gesture.pickObject.transform.parent.gameObject == gameObject)
+                if (gesture.pickObject && gesture.pickObject.transform.parent == transform)
                 {
                     Vector3 scale = transform.localScale;
                     float addScale = Time.deltaTime * gesture.deltaPinch * scaleSizeX * 0.2f;
@@ -362,7 +352,7 @@ public class TranObjCtrl : MonoBehaviour
                 }
                 break;
             case MimiContentType.CarveImage:
-                if (gesture.pickObject && gesture.pickObject.transform.parent.gameObject == gameObject)
+                if (gesture.pickObject && gesture.pickObject.transform.parent == transform)
                 {
                     Vector3 scale = transform.localScale;
                     if (scale.x > scaleSizeX * 1.5f)
