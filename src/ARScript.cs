@@ -287,6 +287,7 @@ public class ARScript
 		arEnabled = true;
 		enableProcessing(true);
 		enableCamera (true);
+		cameraEnabled = true;
 		Debug.Log ("AR processing started");
 	}
 
@@ -444,6 +445,7 @@ public class ARScript
 	{
 		CommonVideoTexture.StopPlayback();
 		enableCamera (false);
+		cameraEnabled = false;
 		AR_StopProcessing ();
 	}
 
@@ -466,7 +468,7 @@ public class ARScript
 	 */
 	public void takePhoto()
 	{
-		if (backCamera)
+		if (backCamera && photoScript != null)
 		{
 			photoScript.takePhoto();
 		}
@@ -481,7 +483,7 @@ public class ARScript
 	 */	
 	public void renderBackground()
 	{
-		PhotoScript.PhotoState photoState = photoScript.getState ();
+		PhotoScript.PhotoState photoState = photoScript != null ? photoScript.getState () : PhotoScript.PhotoState.IDLE;
 		if (photoState == PhotoScript.PhotoState.WAIT_SCREENSHOT) {
 			isHiresBg = true;
 			AR_RenderBackgroundFrame (true);
