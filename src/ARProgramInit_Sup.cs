@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Xml;
+using System.Globalization;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -237,9 +238,9 @@ public class ARProgramInit_Sup : MonoBehaviour
                                 string[] tempSc = nodelist[i]["scale"].InnerText.Substring(1, nodelist[i]["scale"].InnerText.Length - 2).Split(new char[] { ',' });
                                 string[] tempRo = nodelist[i]["rostation"].InnerText.Substring(1, nodelist[i]["rostation"].InnerText.Length - 2).Split(new char[] { ',' });
 
-                                mLs.Position = new Vector3(float.Parse(tempPo[0]), float.Parse(tempPo[1]), float.Parse(tempPo[2]));
-                                mLs.Scale = new Vector3(float.Parse(tempSc[0]), float.Parse(tempSc[1]), float.Parse(tempSc[2]));
-                                mLs.Rostation = new Vector3(float.Parse(tempRo[0]), float.Parse(tempRo[1]), float.Parse(tempRo[2]));
+                                mLs.Position = new Vector3(float.Parse(tempPo[0], CultureInfo.InvariantCulture), float.Parse(tempPo[1], CultureInfo.InvariantCulture), float.Parse(tempPo[2], CultureInfo.InvariantCulture));
+                                mLs.Scale = new Vector3(float.Parse(tempSc[0], CultureInfo.InvariantCulture), float.Parse(tempSc[1], CultureInfo.InvariantCulture), float.Parse(tempSc[2], CultureInfo.InvariantCulture));
+                                mLs.Rostation = new Vector3(float.Parse(tempRo[0], CultureInfo.InvariantCulture), float.Parse(tempRo[1], CultureInfo.InvariantCulture), float.Parse(tempRo[2], CultureInfo.InvariantCulture));
 
                                 item.CList.Add(mLs);
                             }
