@@ -44,6 +44,12 @@ public class ARProgram_Sup : MonoBehaviour
 		Destroy (this);
 		return;
 	}
+
+	void OnDestroy()
+	{
+		//加載中被停止或銷毀時取消靜態點擊事件
+		EasyTouch.On_SimpleTap -= On_TrackLogoTap;
+	}
 	
 	/// <summary>
 	/// 初始化AR
@@ -330,7 +336,7 @@ public class ARProgram_Sup : MonoBehaviour
 					ARSupervise._Instance.TrackState = TrackingState.Full;
 					for(int i=0 ;i<_ARTrackObjData.Count ;i++)
 					{
-						if(i != currentTrack)
+						if(i != currentTrack && _ARTrackObjData[i].TrackObj)
 						{
 							_ARTrackObjData[i].TrackObj.GetComponent<TrackableScript>()._CanTrack = false;
 						}
@@ -368,7 +374,7 @@ public class ARProgram_Sup : MonoBehaviour
 	private void LoadTrackingData(int index)
 	{
 		_ARTrackObjData[index].InitTrackDataState = 0;
-		LoadingLogo = _ARTrackObjData[index].TrackObj.transform.FindChild("LoadPanel/logo").GetComponent<UISprite>();
+		UISprite logo = LoadingLogo = _ARTrackObjData[index].TrackObj.transform.FindChild("LoadPanel/logo").GetComponent<UISprite>();
 		MiPackageContent Tmp = _ARMiPack.Content[index];
 		if(_IsActivityMimi || _IsBussiness)
 		{
@@ -395,6 +401,7 @@ public class ARProgram_Sup : MonoBehaviour
 				);
 			return;
 		}
+		EasyTouch.On_SimpleTap -= On_TrackLogoTap;
 		EasyTouch.On_SimpleTap += On_TrackLogoTap;
 		DownloadSupervise downloader      = new DownloadSupervise(() =>
 		                                        {
@@ -421,7 +428,7 @@ public class ARProgram_Sup : MonoBehaviour
 			ShowSupervise._Instance.ShowTip(6);
 		},(value) =>
 				{
-					LoadingLogo.fillAmount = value;
+					logo.fillAmount = value;
 		});
 		List<ARModelUpdateParm> arup = new List<ARModelUpdateParm>();
 		
@@ -570,9 +577,11 @@ public class ARProgram_Sup : MonoBehaviour
 			appearIndex++;
 		}
 		_ARTrackObjData[index].InitTrackDataState = 1;
-		EasyTouch.On_SimpleTap -= On_TrackLogoTap;
+		//其他識別圖仍在加載時保留點擊事件
+		if(!_ARTrackObjData.Exists(o => o.InitTrackDataState == 0))
+			EasyTouch.On_SimpleTap -= On_TrackLogoTap;
 
-		Destroy(LoadingLogo.parent.gameObject);
+		Destroy(_ARTrackObjData[index].TrackObj.transform.FindChild("LoadPanel").gameObject);
 	}
 
 	private void On_TrackLogoTap(Gesture gesture)
@@ -619,7 +628,8 @@ public class ARProgram_Sup : MonoBehaviour
 		_ARTrackObjData[currentTrack].DataObj["video"].GetComponent<TrackDataController>().OnVideoClose();
 		foreach(ARTrackObjData data in _ARTrackObjData)
 		{
-			data.TrackObj.GetComponent<TrackableScript>().Reset();
+			if(data.TrackObj && data.TrackObj.GetComponent<TrackableScript>())
+				data.TrackObj.GetComponent<TrackableScript>().Reset();
 		}
 	}
 }

@@ -49,7 +49,7 @@ public class ARSidebar : MonoBehaviour {
                  
 			break;
 		default:
-			break;
+			return;
 		}
 		_ItemList.Add (_Item);
 	}

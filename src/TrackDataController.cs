@@ -426,7 +426,7 @@ public class TrackDataController : MonoBehaviour {
         }
         else
         {
-            transform.parent = _TrackScript.transform;
+            transform.parent = _IsLBSMimi ? _LBSTrackScript.transform : _TrackScript.transform;
 
             transform.localPosition = Vector3.zero;
             transform.localRotation = Quaternion.Euler(Vector3.zero);
@@ -441,7 +441,7 @@ public class TrackDataController : MonoBehaviour {
         if (_MPC.GetCurrentState() == MediaPlayerCtrl.MEDIAPLAYER_STATE.PLAYING)
             _MPC.Pause();
 
-        transform.parent = _TrackScript.transform;
+        transform.parent = _IsLBSMimi ? _LBSTrackScript.transform : _TrackScript.transform;
         transform.localPosition = Vector3.zero;
         transform.localRotation = Quaternion.Euler(Vector3.zero);
         transform.localScale = Vector3.one;
