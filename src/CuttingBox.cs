@@ -38,10 +38,10 @@ public class CuttingBox : MonoBehaviour {
 
 		ResetView ();
 
-        Rect pRect = Globe.NGUIObjectToRect(_Point[0].gameObject);
-        Rect pRect2 = Globe.NGUIObjectToRect(_Point[2].gameObject);
+        Rect topLeftRect = Globe.NGUIObjectToRect(_Point[0].gameObject);
+        Rect bottomRightRect = Globe.NGUIObjectToRect(_Point[2].gameObject);
 
-        _ViewBoxRect = new Rect(pRect.xMax, pRect2.yMax, pRect2.xMin - pRect.xMax, pRect.yMin - pRect2.yMax);
+        _ViewBoxRect = new Rect(topLeftRect.xMax, bottomRightRect.yMax, bottomRightRect.xMin - topLeftRect.xMax, topLeftRect.yMin - bottomRightRect.yMax);
 	}
 
 	void OnDisable(){
@@ -133,10 +133,10 @@ public class CuttingBox : MonoBehaviour {
 
 	void On_SwipeEnd(Gesture gesture){
 
-        Rect pRect = Globe.NGUIObjectToRect(_Point[0].gameObject);
-        Rect pRect2 = Globe.NGUIObjectToRect(_Point[2].gameObject);
+        Rect topLeftRect = Globe.NGUIObjectToRect(_Point[0].gameObject);
+        Rect bottomRightRect = Globe.NGUIObjectToRect(_Point[2].gameObject);
 
-        _ViewBoxRect = new Rect(pRect.xMax, pRect2.yMax, pRect2.xMin - pRect.xMax, pRect.yMin - pRect2.yMax);
+        _ViewBoxRect = new Rect(topLeftRect.xMax, bottomRightRect.yMax, bottomRightRect.xMin - topLeftRect.xMax, topLeftRect.yMin - bottomRightRect.yMax);
 
 		Width = Mathf.Abs(_Point[0].localPosition.x - _Point[2].localPosition.x);
 
