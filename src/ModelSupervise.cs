@@ -591,9 +591,9 @@ public class ModelSupervise : MonoBehaviour
             mcu.LoadTip.SetActive(true);
             mcu.DownloadState = 0;
 
-            QiniuInterface QiniuQiniu = new QiniuInterface();
+            QiniuInterface Qiniu = new QiniuInterface();
 
-            QiniuQiniu.DownloadFinished += (object sender, OnDownloadFinished e) => {
+            Qiniu.DownloadFinished += (object sender, OnDownloadFinished e) => {
                 try {
                     StringBuilder path = new StringBuilder(MMUtils._MPath.LocalModelPath);
                     path.Append(_MType.ToString()); path.Append("/"); path.Append(mcu.ClassID); path.Append("/"); path.Append(mcu.ID); 
@@ -612,14 +612,14 @@ public class ModelSupervise : MonoBehaviour
                     mcu.DownloadState = -1;
                 }
     	    };
-            QiniuQiniu.DownloadFailure += (object sender, OnFailure e) => {
+            Qiniu.DownloadFailure += (object sender, OnFailure e) => {
                 Debug.Log(e.Error);
                 mcu.DownloadBtn.SetActive(true);
                 mcu.LoadTip.SetActive(false);
                 mcu.DownloadState = -1;
             };
 
-            QiniuQiniu.DownloadFile(new Uri(mcu.DownloadPath));
+            Qiniu.DownloadFile(new Uri(mcu.DownloadPath));
         }
     }
 
