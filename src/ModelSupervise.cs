@@ -226,8 +226,7 @@ public class ModelSupervise : MonoBehaviour
         }
         if (isWin)
         {
-            var tdata = Json.Deserialize(rep.DataAsText) as List<object>;
-            _ClassData = tdata;
+            _ClassData = Json.Deserialize(rep.DataAsText) as List<object>;
             //  add method to show class 
             Show_TypeClass(_Class.Count, _PerLoadClassCount);
             _ClassScrollView.enabled = (_ClassData.Count > _VisualClassCount);
