@@ -122,25 +122,25 @@ public class ARProgramInit_Sup : MonoBehaviour
                                 mLs.Type = nodelist[i]["type"].InnerText;
                                 mLs.FileName = nodelist[i]["fileName"].InnerText;
                                 mLs.Content = Application.platform == RuntimePlatform.IPhonePlayer ? nodelist[i]["ios"].InnerText : nodelist[i]["android"].InnerText;
-                                System.Text.StringBuilder sb = new System.Text.StringBuilder(MMUtils._MPath.LocalDynamicContentPath); ;
-                                mLs.LocalContentPath = sb.ToString();
+                                System.Text.StringBuilder pathBuilder = new System.Text.StringBuilder(MMUtils._MPath.LocalDynamicContentPath);
+                                mLs.LocalContentPath = pathBuilder.ToString();
 
-                                System.Text.StringBuilder sb2 = new System.Text.StringBuilder(_ARMParameter.MMID);
-                                sb2.Append("_");
-                                sb2.Append(i);
+                                System.Text.StringBuilder nameBuilder = new System.Text.StringBuilder(_ARMParameter.MMID);
+                                nameBuilder.Append("_");
+                                nameBuilder.Append(i);
                                 if (MMTypeSupervise.IsVideo(mLs.Type))
                                 {
-                                    sb2.Append(Application.platform == RuntimePlatform.IPhonePlayer ? ".mp4" : ".mimi");
+                                    nameBuilder.Append(Application.platform == RuntimePlatform.IPhonePlayer ? ".mp4" : ".mimi");
                                 }
                                 else if (mLs.Type == "Audio")
                                 {
-                                    sb2.Append(".mp3");
+                                    nameBuilder.Append(".mp3");
                                 }
                                 else
                                 {
-                                    sb2.Append(".mimi");
+                                    nameBuilder.Append(".mimi");
                                 }
-                                mLs.LocalContentName = sb2.ToString();
+                                mLs.LocalContentName = nameBuilder.ToString();
 
                                 mLs.Position = Vector3.zero;
                                 mLs.Scale = Vector3.one;
@@ -161,32 +161,32 @@ public class ARProgramInit_Sup : MonoBehaviour
                                 mLs = new MiPackageContentList();
                                 mLs.Type = nodelist[i]["type"].InnerText;
                                 mLs.Content = nodelist[i]["content"].InnerText;
-                                System.Text.StringBuilder sb = new System.Text.StringBuilder();
-                                System.Text.StringBuilder sb2 = new System.Text.StringBuilder();
+                                System.Text.StringBuilder pathBuilder = new System.Text.StringBuilder();
+                                System.Text.StringBuilder nameBuilder = new System.Text.StringBuilder();
                                 if (_UID == "-1")
                                 {
                                     if (mLs.Type == "Model" || mLs.Type == "CarveImage")
                                     {
                                         string[] strs = mLs.Content.Split(new char[] { '#' });
 
-                                        sb.Append(MMUtils._MPath.LocalModelPath);
-                                        sb.Append("model/");
-                                        sb.Append(strs[0]);
-                                        sb.Append("/");
+                                        pathBuilder.Append(MMUtils._MPath.LocalModelPath);
+                                        pathBuilder.Append("model/");
+                                        pathBuilder.Append(strs[0]);
+                                        pathBuilder.Append("/");
 
-                                        sb2.Append(strs[1]);
-                                        sb2.Append("_v");
-                                        sb2.Append(Globe.ModelVersion);
-                                        sb2.Append(mLs.Type == "Model" ? "mod.mimi" : "car.mimi");
+                                        nameBuilder.Append(strs[1]);
+                                        nameBuilder.Append("_v");
+                                        nameBuilder.Append(Globe.ModelVersion);
+                                        nameBuilder.Append(mLs.Type == "Model" ? "mod.mimi" : "car.mimi");
                                     }
                                     else
                                     {
-                                        sb.Append(MMUtils._MPath.LocalDynamicContentPath);
+                                        pathBuilder.Append(MMUtils._MPath.LocalDynamicContentPath);
 
-                                        sb2.Append(_ARMParameter.MMID);
-                                        sb2.Append("_");
-                                        sb2.Append(i);
-                                        sb2.Append(MMTypeSupervise.IsVideo(mLs.Type) ? (Application.platform == RuntimePlatform.IPhonePlayer ? ".mp4" : ".mimi") : ".mimi");
+                                        nameBuilder.Append(_ARMParameter.MMID);
+                                        nameBuilder.Append("_");
+                                        nameBuilder.Append(i);
+                                        nameBuilder.Append(MMTypeSupervise.IsVideo(mLs.Type) ? (Application.platform == RuntimePlatform.IPhonePlayer ? ".mp4" : ".mimi") : ".mimi");
                                     }
                                 }
                                 else
@@ -194,45 +194,45 @@ public class ARProgramInit_Sup : MonoBehaviour
                                     switch (mLs.Type)
                                     {
                                         case "Picture":
-                                            sb.Append(MMUtils._MPath.LocalUploadResPath);
-                                            sb.Append("Content/");
-                                            sb2.Append(_UID);
-                                            sb2.Append(".png");
+                                            pathBuilder.Append(MMUtils._MPath.LocalUploadResPath);
+                                            pathBuilder.Append("Content/");
+                                            nameBuilder.Append(_UID);
+                                            nameBuilder.Append(".png");
                                             break;
                                         case "Audio":
-                                            sb.Append(MMUtils._MPath.LocalUploadResPath);
-                                            sb.Append("Content/");
-                                            sb2.Append(_UID);
-                                            sb2.Append(".bytes");
+                                            pathBuilder.Append(MMUtils._MPath.LocalUploadResPath);
+                                            pathBuilder.Append("Content/");
+                                            nameBuilder.Append(_UID);
+                                            nameBuilder.Append(".bytes");
                                             break;
                                         case "Model":
                                         case "CarveImage":
                                             string[] strs = mLs.Content.Split(new char[] { '#' });
 
-                                            sb.Append(MMUtils._MPath.LocalModelPath);
-                                            sb.Append("model/");
-                                            sb.Append(strs[0]);
-                                            sb.Append("/");
+                                            pathBuilder.Append(MMUtils._MPath.LocalModelPath);
+                                            pathBuilder.Append("model/");
+                                            pathBuilder.Append(strs[0]);
+                                            pathBuilder.Append("/");
 
-                                            sb2.Append(strs[1]);
-                                            sb2.Append("_v");
-                                            sb2.Append(Globe.ModelVersion);
-                                            sb2.Append(mLs.Type.Substring(0, 3));
-                                            sb2.Append(".mimi");
+                                            nameBuilder.Append(strs[1]);
+                                            nameBuilder.Append("_v");
+                                            nameBuilder.Append(Globe.ModelVersion);
+                                            nameBuilder.Append(mLs.Type.Substring(0, 3));
+                                            nameBuilder.Append(".mimi");
                                             break;
                                         case "Video":
                                         case "IOSVideo":
                                         case "MimiVideo":
-                                            sb.Append(MMUtils._MPath.LocalUploadResPath);
-                                            sb.Append("Content/");
-                                            sb2.Append(_UID);
-                                            sb2.Append(".mp4");
+                                            pathBuilder.Append(MMUtils._MPath.LocalUploadResPath);
+                                            pathBuilder.Append("Content/");
+                                            nameBuilder.Append(_UID);
+                                            nameBuilder.Append(".mp4");
                                             break;
                                     }
                                 }
 
-                                mLs.LocalContentPath = sb.ToString();
-                                mLs.LocalContentName = sb2.ToString();
+                                mLs.LocalContentPath = pathBuilder.ToString();
+                                mLs.LocalContentName = nameBuilder.ToString();
 
                                 string[] tempPo = nodelist[i]["position"].InnerText.Substring(1, nodelist[i]["position"].InnerText.Length - 2).Split(new char[] { ',' });
                                 string[] tempSc = nodelist[i]["scale"].InnerText.Substring(1, nodelist[i]["scale"].InnerText.Length - 2).Split(new char[] { ',' });
