@@ -375,28 +375,28 @@ public class ARProgram_Sup : MonoBehaviour
 	{
 		_ARTrackObjData[index].InitTrackDataState = 0;
 		UISprite logo = LoadingLogo = _ARTrackObjData[index].TrackObj.transform.FindChild("LoadPanel/logo").GetComponent<UISprite>();
-		MiPackageContent Tmp = _ARMiPack.Content[index];
+		MiPackageContent mContent = _ARMiPack.Content[index];
 		if(_IsActivityMimi || _IsBussiness)
 		{
-			if (!string.IsNullOrEmpty(Tmp.WebPage) && !string.IsNullOrEmpty(Tmp.WebIcon)) 
+			if (!string.IsNullOrEmpty(mContent.WebPage) && !string.IsNullOrEmpty(mContent.WebIcon)) 
 			{
 				iswebpagetap = false;
 				ARSidebar side = new ARSidebar(null);
 				MFile photo = new MFile ();
-				photo.Path = Tmp.LocalMarkerPath;
-				photo.Name=Tmp.LocalWebIcon;
-				photo.Url = Tmp.WebIcon;
+				photo.Path = mContent.LocalMarkerPath;
+				photo.Name=mContent.LocalWebIcon;
+				photo.Url = mContent.WebIcon;
 				side.Item_Add (0, On_WebPageTap, photo);
 				_ARTrackObjData[index].Slidebar = side;
 				_ARTrackObjData[index].HaveSlidebar = true;
 			}
 		}
 		
-		if(Tmp.CList[0].Type == "Game")
+		if(mContent.CList[0].Type == "Game")
 		{
-			GameSupervise Game = new GameSupervise(int.Parse(Tmp.CList[0].Extend),
+			GameSupervise Game = new GameSupervise(int.Parse(mContent.CList[0].Extend),
 			                                       _ARTrackObjData[index],
-			                                       Tmp,
+			                                       mContent,
 			                                       _ARMParameter.MMType
 				);
 			return;
@@ -434,7 +434,7 @@ public class ARProgram_Sup : MonoBehaviour
 		
 		if(_IsBussiness)
 		{
-			MiPackageContentList cList = Tmp.CList[0];
+			MiPackageContentList cList = mContent.CList[0];
 			string path = cList.LocalContentPath+cList.LocalContentName;
 			string url = cList.Content;
 			if(cList.Type == "Audio")
@@ -448,9 +448,9 @@ public class ARProgram_Sup : MonoBehaviour
 		}
 		else
 		{
-			for(int i=0,pLength=Tmp.CList.Count;i<pLength;i++)
+			for(int i=0,pLength=mContent.CList.Count;i<pLength;i++)
 			{
-				MiPackageContentList cList = Tmp.CList[i];
+				MiPackageContentList cList = mContent.CList[i];
 				string path = cList.LocalContentPath+cList.LocalContentName;
 				string url = (_IsUploadingMimi)?(string.Empty):cList.Content;
 				
