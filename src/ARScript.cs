@@ -719,9 +719,9 @@ public class ARScript
 
 	public void initPlaneMesh (GameObject previewPlane)
 	{
-		MeshFilter meshFilter = ((MeshFilter)backgroundPlane.GetComponent(typeof(MeshFilter)) as MeshFilter);
+		MeshFilter meshFilter = (MeshFilter)backgroundPlane.GetComponent(typeof(MeshFilter));
 		if (!meshFilter) {
-			meshFilter = (MeshFilter)previewPlane.AddComponent (typeof(MeshFilter)) as MeshFilter;
+			meshFilter = (MeshFilter)previewPlane.AddComponent (typeof(MeshFilter));
 		}
 		meshFilter.mesh = createPlaneMesh (16.0f, 9.0f);
 	}
