@@ -290,9 +290,7 @@ public class RStepAssistant : MonoBehaviour {
             case RStep.step2_3:
                 MType mtype = (MType)Get_CacheData(RStep.step2_3, "MType");
                 if (mtype == MType.model) {
-                    object model = Get_CacheData(RStep.step2, "Model");
-
-                    _Model = (GameObject)model;
+                    _Model = (GameObject)Get_CacheData(RStep.step2, "Model");
                 } else {
                     _CarveImage = ((MCarveImage)Get_CacheData(RStep.step2, "CarveImage"));
                 }
