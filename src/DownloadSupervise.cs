@@ -5,7 +5,7 @@ using UnityEngine;
 using System.IO;
 
 public class DownloaderInfo {
-	public DownloaderInfo(string url, string path, IxsalixContentType type, bool isNeedToUpdate = false, bool autoLoading=true) {
+	public DownloaderInfo(string url, string path, MimiContentType type, bool isNeedToUpdate = false, bool autoLoading=true) {
 		this.Url = url;
 		this.Path = path;
 		this.Type = type;
@@ -15,7 +15,7 @@ public class DownloaderInfo {
 	public string ID { get; set; }
 	public string Url { get; set; }
 	public string Path { get; set; }
-	public IxsalixContentType Type { get; set; }
+	public MimiContentType Type { get; set; }
 	public bool IsNeedToUpdate { get; set; }
 	public Texture2D Picture { get; set; }
 	public AudioClip Audio { get; set; }
@@ -80,26 +80,26 @@ public class DownloadSupervise {
 		State = DownloadState.Stop;
 		foreach (var item in DownloadList) {
 			switch (item.Type) {
-			case IxsalixContentType.Picture:
-			case IxsalixContentType.ABPicture:
+			case MimiContentType.Picture:
+			case MimiContentType.ABPicture:
 				item.Picture = null;
 				break;
-			case IxsalixContentType.Audio:
-			case IxsalixContentType.ABAudio:
-			case IxsalixContentType.Mp3Audio:
+			case MimiContentType.Audio:
+			case MimiContentType.ABAudio:
+			case MimiContentType.Mp3Audio:
 				item.Audio = null;
 				break;
-			case IxsalixContentType.Video:
-			case IxsalixContentType.ABVideo:
+			case MimiContentType.Video:
+			case MimiContentType.ABVideo:
 				item.Video = null;
 				break;
-			case IxsalixContentType.Model:
+			case MimiContentType.Model:
 				if (item.Model != null)
 					item.Model.Unload (true);
 				item.Model = null;
 				break;
-			case IxsalixContentType.CarveImage:
-			case IxsalixContentType.Game:
+			case MimiContentType.CarveImage:
+			case MimiContentType.Game:
 				item.Audio = null;
 				item.Video = null;
 				item.Picture = null;
@@ -141,7 +141,7 @@ public class DownloadSupervise {
 		if (File.Exists (fielPath) && !DownloadList [index].IsNeedToUpdate) {
 			Debug.Log ("本地存在");
 			switch (DownloadList [index].Type) {
-			case IxsalixContentType.Picture:
+			case MimiContentType.Picture:
 				Task t = new Task (this.LoadTexture (index, fielPath,
 					null,
 					null, () => {
@@ -149,7 +149,7 @@ public class DownloadSupervise {
 					}, Fail), true);
 				this.TaskList.Add (t);
 				break;
-			case IxsalixContentType.Mp3Audio:
+			case MimiContentType.Mp3Audio:
 				Task t1 = new Task (this.LoadBussinessAudio (index, "file:///" + fielPath,
 					null,
 					null, () => {
@@ -157,7 +157,7 @@ public class DownloadSupervise {
 					}, Fail), true);
 				this.TaskList.Add (t1);
 				break;
-			case IxsalixContentType.Audio:
+			case MimiContentType.Audio:
 				Task t2 = new Task (this.LoadAudio (index, fielPath,
 					null,
 					null, () => {
@@ -165,13 +165,13 @@ public class DownloadSupervise {
 					}, Fail), true);
 				this.TaskList.Add (t2);
 				break;
-			case IxsalixContentType.Video:
+			case MimiContentType.Video:
 				DownloadList [index].Video = fielPath;
 				this.Progress (index, 1);
 				Download (index + 1);
 				break;
-			case IxsalixContentType.Model:
-			case IxsalixContentType.Game:
+			case MimiContentType.Model:
+			case MimiContentType.Game:
 				if (DownloadList [index].AutoLoading) {
 					fielPath = "file:///" + fielPath;
 					Task t4 = new Task (this.LoadAsset (index, fielPath, () => {
@@ -182,7 +182,7 @@ public class DownloadSupervise {
 					Download (index + 1);
 				}
 				break;
-				case IxsalixContentType.CarveImage:
+				case MimiContentType.CarveImage:
 				if (DownloadList [index].AutoLoading) {
 					Task t4 = new Task (this.LoadCarveImageAsset (index, fielPath, () => {
 						Download (index + 1);
@@ -192,7 +192,7 @@ public class DownloadSupervise {
 					Download (index + 1);
 				}
 				break;
-			case IxsalixContentType.ABAudio:
+			case MimiContentType.ABAudio:
 				if (DownloadList [index].AutoLoading) {
 					Task t5 = new Task (this.LoadABAudioAsset (index, fielPath, () => {
 						Download (index + 1);
@@ -202,7 +202,7 @@ public class DownloadSupervise {
 					Download (index + 1);
 				}
 				break;
-				case IxsalixContentType.ABPicture:
+				case MimiContentType.ABPicture:
 				if (DownloadList [index].AutoLoading) {
 					Task t5 = new Task (this.LoadABPictureAsset (index, fielPath, () => {
 						Download (index + 1);
@@ -212,7 +212,7 @@ public class DownloadSupervise {
 					Download (index + 1);
 				}
 				break;
-				case IxsalixContentType.ABVideo:
+				case MimiContentType.ABVideo:
 				if (DownloadList [index].AutoLoading) {
 					Task t5 = new Task (this.LoadABVideoAsset(index, fielPath, () => {
 						Download (index + 1);
@@ -234,7 +234,7 @@ public class DownloadSupervise {
 			string savePath = fielPath.Remove (i);
 
 			switch (DownloadList [index].Type) {
-			case IxsalixContentType.Picture:
+			case MimiContentType.Picture:
 				Task t = new Task (this.LoadTexture (index, url,
 					savePath,
 					fileName, () => {
@@ -242,7 +242,7 @@ public class DownloadSupervise {
 					}, Fail), true);
 				this.TaskList.Add (t);
 				break;
-			case IxsalixContentType.Mp3Audio:
+			case MimiContentType.Mp3Audio:
 				Task t1 = new Task (this.LoadBussinessAudio (index, url,
 					savePath,
 					fileName, () => {
@@ -250,7 +250,7 @@ public class DownloadSupervise {
 					}, Fail), true);
 				this.TaskList.Add (t1);
 				break;
-			case IxsalixContentType.Audio:
+			case MimiContentType.Audio:
 				Task t2 = new Task (this.LoadAudio (index, url,
 					savePath,
 					fileName, () => {
@@ -258,7 +258,7 @@ public class DownloadSupervise {
 					}, Fail), true);
 				this.TaskList.Add (t2);
 				break;
-			case IxsalixContentType.Video:
+			case MimiContentType.Video:
 				Task t3 = new Task (this.LoadVideo (index, url,
 					savePath,
 					fileName, () => {
@@ -266,8 +266,8 @@ public class DownloadSupervise {
 					}, Fail), true);
 				this.TaskList.Add (t3);
 				break;
-			case IxsalixContentType.Model:
-			case IxsalixContentType.Game:
+			case MimiContentType.Model:
+			case MimiContentType.Game:
 				Task t4 = new Task (this.LoadModel (index, url,
 					savePath,
 					fileName, () => {
@@ -275,7 +275,7 @@ public class DownloadSupervise {
 					}, Fail), true);
 				this.TaskList.Add (t4);
 				break;
-			case IxsalixContentType.CarveImage:
+			case MimiContentType.CarveImage:
 				Task t5 = new Task (this.LoadCarveImage (index, url,
 					savePath,
 					fileName, () => {
@@ -283,7 +283,7 @@ public class DownloadSupervise {
 					}, Fail), true);
 				this.TaskList.Add (t5);
 				break;
-			case IxsalixContentType.ABAudio:
+			case MimiContentType.ABAudio:
 				Task t6 = new Task(this.LoadABAudio(index, url,
 					savePath,
 					fileName, () => {
@@ -291,7 +291,7 @@ public class DownloadSupervise {
 					}, Fail), true);
 				this.TaskList.Add(t6);
 				break;
-			case IxsalixContentType.ABPicture:
+			case MimiContentType.ABPicture:
 				Task t7 = new Task (this.LoadABPicture (index, url,
 					savePath,
 					fileName, () => {
@@ -299,7 +299,7 @@ public class DownloadSupervise {
 					}, Fail), true);
 				this.TaskList.Add (t7);
 				break;
-			case IxsalixContentType.ABVideo:
+			case MimiContentType.ABVideo:
 				Task t8 = new Task (this.LoadABVideo (index, url,
 					savePath,
 					fileName, () => {

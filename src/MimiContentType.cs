@@ -1,6 +1,3 @@
-//IxsalixContentType 是 DownloadSupervise 使用的旧名称，与本类型相同
-global using IxsalixContentType = MimiContentType;
-
 /// <summary>
 /// 内容类型；名称同时也是资源包XML中的内容类型和七牛空间名
 /// </summary>
