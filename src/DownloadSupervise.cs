@@ -391,9 +391,9 @@ public class DownloadSupervise {
 			string savepath = path.Remove (spindex);
 			try {
 				Directory.CreateDirectory (savepath);
-				TextAsset atxt = asset.assetBundle.LoadAsset ("picture.bytes") as TextAsset;
-				byte[] audiobytes = atxt.bytes;
-				File.WriteAllBytes (savepath + savename + "picture", audiobytes);
+				TextAsset ptxt = asset.assetBundle.LoadAsset ("picture.bytes") as TextAsset;
+				byte[] picturebytes = ptxt.bytes;
+				File.WriteAllBytes (savepath + savename + "picture", picturebytes);
 				new Task (this.LoadTexture (index, path + "picture", 
 					null,
 					null, SuccessAct, FailAct), true);
@@ -618,9 +618,9 @@ public class DownloadSupervise {
 			string savepath = path.Remove (spindex);
 			try {
 				Directory.CreateDirectory (savepath);
-				TextAsset atxt = asset.assetBundle.LoadAsset ("video.bytes") as TextAsset;
-				byte[] audiobytes = atxt.bytes;
-				File.WriteAllBytes (savepath + savename + "video.mp4", audiobytes);
+				TextAsset vtxt = asset.assetBundle.LoadAsset ("video.bytes") as TextAsset;
+				byte[] videobytes = vtxt.bytes;
+				File.WriteAllBytes (savepath + savename + "video.mp4", videobytes);
 				if (DownloadList[index].AutoLoading) {
 					DownloadList[index].Video = path + "video.mp4";
 				}
