@@ -164,11 +164,11 @@ public class ShowSupervise : MonoBehaviour {
     /// 从本地文本读取UI显示的文本
     /// </summary>
     private void ReadFile() {
-        string t = Resources.Load("Xml/ShowText").ToString();
-        string[] temps = t.Split(new string[] { "\r\n" }, StringSplitOptions.None);
-        foreach (string s in temps) {
-            string[] temps1 = s.Split(new char[] { '|' });
-            _TipDict.Add(int.Parse(temps1[0]), temps1[1]);
+        string text = Resources.Load("Xml/ShowText").ToString();
+        string[] lines = text.Split(new string[] { "\r\n" }, StringSplitOptions.None);
+        foreach (string line in lines) {
+            string[] fields = line.Split(new char[] { '|' });
+            _TipDict.Add(int.Parse(fields[0]), fields[1]);
         }
     }
 
