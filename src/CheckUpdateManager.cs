@@ -57,7 +57,7 @@ public class CheckUpdateManager : MonoBehaviour {
 		ShowSupervise._Instance.CloseCircleLoding ();
 		
 		if (!retValue) {
-			ShowSupervise._Instance.ShowTip(4);
+			ShowSupervise._Instance.ShowTip((int)tipType.NetNotWork);
 			OnGoOutCheckUpdate();
 		}else{
 			try {
@@ -94,7 +94,7 @@ public class CheckUpdateManager : MonoBehaviour {
 				}
 			} catch (Exception e) {
 				Debug.Log("加载失败："+e.Message);
-				ShowSupervise._Instance.ShowTip(4);
+				ShowSupervise._Instance.ShowTip((int)tipType.NetNotWork);
 				OnGoOutCheckUpdate();
 			}
 		}

@@ -261,7 +261,7 @@ public class SeverRequest
         }
         if (!isSuccess)
         {
-            ShowSupervise._Instance.ShowTip(4);
+            ShowSupervise._Instance.ShowTip((int)tipType.NetNotWork);
         } 
     }
 
