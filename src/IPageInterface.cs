@@ -12,7 +12,7 @@ public interface IPageInterface
 	void NewPage (string key, string title, Dictionary<string, string> args);
 	void RemovePageFromStack ();
 	void SetOriginalTitle (string key, string value);
-	string GetPageTitle (string title);
+	string GetPageTitle (string key);
 	bool? IsMainPageForKey (string key);
 	Transform GetStackTransformPage { get; }
 	Transform GetPageParent { get; }

@@ -355,11 +355,11 @@ public class MainManagerController : MonoBehaviour, IPageInterface
 
 
     #region 获得页面标题
-    public string GetPageTitle(string title)
+    public string GetPageTitle(string key)
     {
-        if (dataDict.ContainsKey(title))
+        if (dataDict.ContainsKey(key))
         {
-            return dataDict[title].Title;
+            return dataDict[key].Title;
         }
         return string.Empty;
     }
