@@ -11,7 +11,7 @@ public class AddFriendsManager : MonoBehaviour
     public UIButton SearchFriends;
     public UIButton MobileContacts;
     public static List<ContactObject> ContactList = new List<ContactObject>();
-    private bool flag = false;
+    private bool contactsRead = false;
 	public RecommendUser _RecommendUser;
 	bool FromDB;
 	List<object> refuserlist=new List<object>();
@@ -73,12 +73,12 @@ public class AddFriendsManager : MonoBehaviour
     void OnMobileContacts()
     {
         MainManagerController.Page.NewPage(PageTable.MobileContacts.ToString());
-        if (!flag)
-            flag = true;
+        if (!contactsRead)
+            contactsRead = true;
         else
             return;
-        string str = ContactSDK.GetContactsList();
-        List<object> list = Json.Deserialize(str) as List<object>;
+        string contactsJson = ContactSDK.GetContactsList();
+        List<object> list = Json.Deserialize(contactsJson) as List<object>;
         Dictionary<string, object> dict;
         StringBuilder sb = new StringBuilder();
         for (int i = 0; i < list.Count; i++)
