@@ -123,14 +123,14 @@ public class MobileContactsManager : MonoBehaviour
 
     public void SearchMobileContacts()
     {
-        int feeki = 0;
+        int shownCount = 0;
         if (string.IsNullOrEmpty(FindFriendsInput.value.Trim()))
         {
             foreach (MobileContactItem mitem in friendsList)
             {
                 mitem.gameObject.SetActive(true);
-                mitem.gameObject.transform.localPosition = new Vector3(0f, -135 - feeki * 180);
-                feeki++;
+                mitem.gameObject.transform.localPosition = new Vector3(0f, -135 - shownCount * 180);
+                shownCount++;
             }
             return;
         }
@@ -139,8 +139,8 @@ public class MobileContactsManager : MonoBehaviour
             if (FindFriendsInput.value == mitem._number.text || FindFriendsInput.value == mitem._name.text)
             {
                 mitem.gameObject.SetActive(true);
-                mitem.gameObject.transform.localPosition = new Vector3(0f, -135 - feeki * 180);
-                feeki++;
+                mitem.gameObject.transform.localPosition = new Vector3(0f, -135 - shownCount * 180);
+                shownCount++;
             }
             else
                 mitem.gameObject.SetActive(false);
