@@ -229,15 +229,15 @@ public class FriendSupervise : MonoBehaviour
     /// <param name="resp"></param>
     void OnGetFriendsFinshed(HTTPRequest req, HTTPResponse resp)
     {
-        bool b = false;
+        bool IsSuccess = false;
         if (req.State == HTTPRequestStates.Finished && resp.IsSuccess)
         {
-            b = true;
+            IsSuccess = true;
         }
-        FromdDB = !b;
+        FromdDB = !IsSuccess;
         try
         {
-            if (!b)
+            if (!IsSuccess)
             {
                 ShowSupervise._Instance.ShowTip(4);
                 OnPullActionEnd();
