@@ -308,9 +308,9 @@ public class FriendSupervise : MonoBehaviour
     {
         GameObject _ItemObj;
         int ListNum = friendsList.Count;
-        int Num = Parent.childCount - ListNum; //剩余未使用的预制
-        Num = Num < 0 ? 0 : Num;
-        if (Num > 0)
+        int UnusedNum = Parent.childCount - ListNum; //剩余未使用的预制
+        UnusedNum = UnusedNum < 0 ? 0 : UnusedNum;
+        if (UnusedNum > 0)
         {
             _ItemObj = Parent.GetChild(ListNum).gameObject;
         }
