@@ -166,16 +166,16 @@ public class User : MonoBehaviour
         }
         else
         {
-            bool isF = false;
+            bool isFollow = false;
             try
             {
-                isF = int.Parse(userDict["isFollow"].ToString()) > 0 ? true : false;
+                isFollow = int.Parse(userDict["isFollow"].ToString()) > 0 ? true : false;
             }
             catch
             {
-                isF = _UserData[userDataIndex].IsFollow;
+                isFollow = _UserData[userDataIndex].IsFollow;
             }
-            _UserData[userDataIndex].IsFollow = isF;
+            _UserData[userDataIndex].IsFollow = isFollow;
             userItem.SetInfo(_UserData[userDataIndex],userDataIndex);
         }
     }
@@ -192,14 +192,14 @@ public class User : MonoBehaviour
             return null;
         }
 
-        bool isF = false;
+        bool isFollow = false;
         try
         {
-            isF = int.Parse(itemDict["isFollow"].ToString()) > 0 ? true : false;
+            isFollow = int.Parse(itemDict["isFollow"].ToString()) > 0 ? true : false;
         }
         catch
         {
-            isF = false;
+            isFollow = false;
         }
 
         string phoneStr = string.Empty;
@@ -216,13 +216,13 @@ public class User : MonoBehaviour
         }
         catch { }
 
-        UserData udata = new UserData(itemDict["id"].ToString(), itemDict["username"].ToString(), fromDB ? Globe.strUnEncode(itemDict["nickname"].ToString()) : itemDict["nickname"].ToString(), itemDict["age"].ToString(), itemDict["sex"].ToString(), itemDict["head"].ToString(), phoneStr, fromDB ? Globe.strUnEncode(itemDict["profiles"].ToString()) : itemDict["profiles"].ToString(), itemDict["email"].ToString(), isF, fromDB ? Globe.strUnEncode(remarkStr) : remarkStr, int.Parse(itemDict["business"].ToString()));
+        UserData udata = new UserData(itemDict["id"].ToString(), itemDict["username"].ToString(), fromDB ? Globe.strUnEncode(itemDict["nickname"].ToString()) : itemDict["nickname"].ToString(), itemDict["age"].ToString(), itemDict["sex"].ToString(), itemDict["head"].ToString(), phoneStr, fromDB ? Globe.strUnEncode(itemDict["profiles"].ToString()) : itemDict["profiles"].ToString(), itemDict["email"].ToString(), isFollow, fromDB ? Globe.strUnEncode(remarkStr) : remarkStr, int.Parse(itemDict["business"].ToString()));
         _UserData.Add(udata);
         if (!fromDB)
         {
             DBHelper.Instance.UpdateDetailUserToDB(itemDict);
             if (_User.Me != null && _User.Me.ID != udata.ID)
-                DBHelper.Instance.SetUserFriendShip(_User.Me.ID, udata.ID, isF ? "1" : "0", udata.Remarks);
+                DBHelper.Instance.SetUserFriendShip(_User.Me.ID, udata.ID, isFollow ? "1" : "0", udata.Remarks);
         }
         return udata;
     }
@@ -366,14 +366,14 @@ public class User : MonoBehaviour
     void ResetUserInfo(Dictionary<string, object> itemDict, UserInfoItem userItem, bool fromDB = false)
     {
         int userDataIndex = _UserData.FindIndex(o => o.ID == userItem._ThisData.ID);
-        bool isF = false;
+        bool isFollow = false;
         try
         {
-            isF = int.Parse(itemDict["isFollow"].ToString()) > 0 ? true : false;
+            isFollow = int.Parse(itemDict["isFollow"].ToString()) > 0 ? true : false;
         }
         catch
         {
-            isF = false;
+            isFollow = false;
         }
 
         string phoneStr = string.Empty;
@@ -390,7 +390,7 @@ public class User : MonoBehaviour
         }
         catch { }
 
-        _UserData[userDataIndex] = new UserData(itemDict["id"].ToString(), itemDict["username"].ToString(), fromDB ? Globe.strUnEncode(itemDict["nickname"].ToString()) : itemDict["nickname"].ToString(), itemDict["age"].ToString(), itemDict["sex"].ToString(), itemDict["head"].ToString(), phoneStr, fromDB ? Globe.strUnEncode(itemDict["profiles"].ToString()) : itemDict["profiles"].ToString(), itemDict["email"].ToString(), isF, fromDB ? Globe.strUnEncode(remarkStr) : remarkStr, int.Parse(itemDict["business"].ToString()));
+        _UserData[userDataIndex] = new UserData(itemDict["id"].ToString(), itemDict["username"].ToString(), fromDB ? Globe.strUnEncode(itemDict["nickname"].ToString()) : itemDict["nickname"].ToString(), itemDict["age"].ToString(), itemDict["sex"].ToString(), itemDict["head"].ToString(), phoneStr, fromDB ? Globe.strUnEncode(itemDict["profiles"].ToString()) : itemDict["profiles"].ToString(), itemDict["email"].ToString(), isFollow, fromDB ? Globe.strUnEncode(remarkStr) : remarkStr, int.Parse(itemDict["business"].ToString()));
 
         if (_UserData[userDataIndex].HeadUrl == "0")
         {
