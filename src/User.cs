@@ -427,10 +427,10 @@ public class User : MonoBehaviour
             FinishedCall(1);
         }
     }
-    public void ResetUserIconHead(string url, string svaename)
+    public void ResetUserIconHead(string url, string saveName)
     {
         new Task(PhotoController.Instance.LoadTexture(url + UserIconHeadZoomStr,
-            MMUtils._MPath.LocalUserIconPath, svaename), true);
+            MMUtils._MPath.LocalUserIconPath, saveName), true);
     }
     public void ResetUserHead(string id, string url, Texture2D tex)
     {
