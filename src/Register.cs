@@ -742,9 +742,9 @@ public class Register : MonoBehaviour
     /// <summary>
     /// 性别选择完后方法
     /// </summary>
-    void OnSexSelected(string sext)
+    void OnSexSelected(string selectedSex)
     {
-        sex = sext;
+        sex = selectedSex;
         SexSelectedTip.text = sex.Equals("1") ? "男" : "女";
         SexSelectedTip.color = Globe.AppColor;
     }
