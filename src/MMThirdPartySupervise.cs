@@ -59,7 +59,7 @@ public class ThirdPartySupervise
 
     public void Authorize_BindAccount(UMPlatform uplatform, string UserName, string Pwd, AuthorizeParm authParm, Action Successed)
     {
-        Authorize(uplatform, (AuthorizeParm a) =>
+        Authorize(uplatform, (AuthorizeParm newAuthParm) =>
         {
             MThirdPartyPlatform MTP = _MSPlatform.Find(o => o.Platform == uplatform);
             BindAccountParm bapParm = new BindAccountParm();
@@ -67,8 +67,8 @@ public class ThirdPartySupervise
             bapParm.MPlatform = MTP;
             bapParm.UserName = UserName;
             bapParm.Pwd = Pwd;
-            bapParm.AuthorizeToken = a.Token;
-            bapParm.AuthorizeOpenID = a.OpenID;
+            bapParm.AuthorizeToken = newAuthParm.Token;
+            bapParm.AuthorizeOpenID = newAuthParm.OpenID;
             bapParm.Successed = Successed;
             BindAccount(bapParm);
         });
