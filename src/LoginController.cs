@@ -189,8 +189,8 @@ public class LoginController : MonoBehaviour {
     /// </summary>
     public void ThirdParty()
     {
-        UMPlatform parm = (UMPlatform)System.Enum.Parse(typeof(UMPlatform), UIButton.current.name);
-        Login._Login.TPAuthorizeLogin(parm);
+        UMPlatform platform = (UMPlatform)System.Enum.Parse(typeof(UMPlatform), UIButton.current.name);
+        Login._Login.TPAuthorizeLogin(platform);
     }
     #endregion
     #region   ----------------------------绑定--------------------------------------
