@@ -68,14 +68,14 @@ public class MimiSettingManager : MonoBehaviour
         sbCacheInfo.Append("MB\n是否清除缓存？");
         ShowSupervise._Instance.ShowDialogBox(sbCacheInfo.ToString(), () =>
         {
-            foreach (string FileName in Directory.GetDirectories(fileDir))
+            foreach (string directory in Directory.GetDirectories(fileDir))
             {
-                if (FileName + "/" == MMUtils._MPath.LocalUploadResPath)
+                if (directory + "/" == MMUtils._MPath.LocalUploadResPath)
                     continue;
 
                 try
                 {
-                    Directory.Delete(FileName, true);
+                    Directory.Delete(directory, true);
                 }
                 catch { }
             }
