@@ -173,7 +173,7 @@ public class RecommendUser : MonoBehaviour {
 			GetPeopleNearbyFinished(false);
 			return;
 		}
-		var str = string.Join (",", nearUserIDs.ToArray ());
+		var userIds = string.Join (",", nearUserIDs.ToArray ());
 
 		HTTPRequest m_request = new HTTPRequest(new Uri(MMUtils._MPath.UserInfoPath + "getMapRecommendUser"),HTTPMethods.Post, delegate (HTTPRequest req, HTTPResponse resp)
 		{
@@ -209,7 +209,7 @@ public class RecommendUser : MonoBehaviour {
 		m_request.AddField("userId",User._User.Me.ID);
 		m_request.AddField("tokenId",User._User.Me.ID);
 		m_request.AddField("token",User._User.Token);
-		m_request.AddField ("userIds",str);
+		m_request.AddField ("userIds",userIds);
 		
 		m_request.Send ();
 	}
