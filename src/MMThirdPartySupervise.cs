@@ -19,9 +19,7 @@ public class ThirdPartySupervise
 
     public MThirdPartyPlatform Platform_Get(UMPlatform uplatform)
     {
-        MThirdPartyPlatform MTP = _MSPlatform.Find(o => o.Platform == uplatform);
-
-        return MTP;
+        return _MSPlatform.Find(o => o.Platform == uplatform);
     }
 
     public List<MThirdPartyPlatform> Platform_List
