@@ -74,7 +74,7 @@ public class BeautifulWomanItem : MonoBehaviour
     {
         if (MAInfo.Head == "0")
             return;
-        User._User.GetUserHead(MAInfo.UserID, MAInfo.Head, (UITexture)_Tex_Head);
+        User._User.GetUserHead(MAInfo.UserID, MAInfo.Head, _Tex_Head);
     }
 
     private void Carousel_Init()

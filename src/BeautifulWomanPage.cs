@@ -111,7 +111,7 @@ public class BeautifulWomanPage : MonoBehaviour
     {
         if (MAInfo.Head == "0")
             return;
-        User._User.GetUserHead(MAInfo.UserID, MAInfo.Head, (UITexture)_Tex_Head);
+        User._User.GetUserHead(MAInfo.UserID, MAInfo.Head, _Tex_Head);
     }
 
     #region 相册

@@ -133,7 +133,7 @@ public class IntegralPage : MonoBehaviour
         }
         else
         {
-            float OffsetLength = (5 - LabLength) * (int)(Mathf.RoundToInt((700f / 20))) * 0.5f;
+            float OffsetLength = (5 - LabLength) * Mathf.RoundToInt(700f / 20) * 0.5f;
             _Tran_ScoreTip.localPosition = new Vector3(OffsetLength,0,0);
             _Lab_Score.transform.localPosition = new Vector3(OffsetLength, 0, 0);
         }
