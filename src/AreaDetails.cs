@@ -89,12 +89,12 @@ public class AreaDetails : MonoBehaviour
 
     private void On_GetAreaUnitState_Finshed(HTTPRequest req, HTTPResponse resp)
     {
-        bool b = false;
+        bool success = false;
         if (req.State == HTTPRequestStates.Finished && resp.IsSuccess && resp.DataAsText != "null")
         {
-            b = true;
+            success = true;
         }
-        if (b)
+        if (success)
         {
             Dictionary<string, object> _AreaDict = Json.Deserialize(resp.DataAsText) as Dictionary<string, object>;
             AUnit.ExchangeTimes = int.Parse(_AreaDict["goodsConvertibilityTimes"].ToString());
@@ -164,7 +164,7 @@ public class AreaDetails : MonoBehaviour
         {
             if (Application.internetReachability != NetworkReachability.NotReachable)
             {
-                Task CountryImgTask = new Task(PhotoController.Instance.LoadTexture(AUnit.Icon + IconZoomStr, MMUtils._MPath.LocalArea + AUnit.AreaID + "/", AUnit.ID + ".mimi", Tex_Icon, () =>
+                Task IconTask = new Task(PhotoController.Instance.LoadTexture(AUnit.Icon + IconZoomStr, MMUtils._MPath.LocalArea + AUnit.AreaID + "/", AUnit.ID + ".mimi", Tex_Icon, () =>
                 {
                     Globe.SetUITexureStretch(Tex_Icon, new Vector2(256, 256));
                 }), true);
@@ -180,7 +180,7 @@ public class AreaDetails : MonoBehaviour
             {
                 _SB.Insert(0, "file:///");
             }
-            Task CountryImgTask = new Task(PhotoController.Instance.LoadTexture(_SB.ToString(), Tex_Icon, () =>
+            Task IconTask = new Task(PhotoController.Instance.LoadTexture(_SB.ToString(), Tex_Icon, () =>
             {
                 Globe.SetUITexureStretch(Tex_Icon, new Vector2(256, 256));
             }), true);
