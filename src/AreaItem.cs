@@ -80,7 +80,7 @@ public class AreaItem : MonoBehaviour
             {
                 path.Insert(0, "file:///");
             }
-            Task t1 = new Task(PhotoController.Instance.LoadTexture(path.ToString(), _Tex_Icon,
+            Task ptask = new Task(PhotoController.Instance.LoadTexture(path.ToString(), _Tex_Icon,
                 () =>
                 {
                     Globe.SetUITexureStretch(_Tex_Icon, new Vector2(140, 140));
