@@ -90,9 +90,9 @@ public class BeautifulWomanItem : MonoBehaviour
         if (isDownloadFinished) On_AlbumItemDownload_Finished();
         else
         {
-            CoverAlbum mi = MAInfo.CAlbum[cindex];
+            CoverAlbum album = MAInfo.CAlbum[cindex];
             GameObject aitem = Get_AlbumItem();
-            aitem.name = mi.ID;
+            aitem.name = album.ID;
             aitem.SetActive(true);
             aitem.transform.parent = _Tran_AlbumGrid;
             aitem.transform.localScale = Vector3.one;
@@ -101,14 +101,14 @@ public class BeautifulWomanItem : MonoBehaviour
             StringBuilder albumpath = new StringBuilder();
             albumpath.Append(MMUtils._MPath.LocalMissAsia);
             albumpath.Append("/Albums/");
-            albumpath.Append(mi.ID);
+            albumpath.Append(album.ID);
             albumpath.Append("p.mimi");
             if (!File.Exists(albumpath.ToString()))
             {
                 new Task(PhotoController.Instance.LoadTexture
-                    (mi.Url + CoverZoomStr,
+                    (album.Url + CoverZoomStr,
                         MMUtils._MPath.LocalMissAsia + "/Albums/",
-                        mi.ID + "p.mimi",
+                        album.ID + "p.mimi",
                         aitem.GetComponent<UITexture>(),
                         () =>
                         {
@@ -118,14 +118,14 @@ public class BeautifulWomanItem : MonoBehaviour
             }
             else
             {
-                string world = null;
+                string filePrefix = null;
                 if (Application.platform == RuntimePlatform.IPhonePlayer ||
                     Application.platform == RuntimePlatform.Android)
                 {
-                    world = "file://";
+                    filePrefix = "file://";
                 }
-                else world = "file:///";
-                albumpath.Insert(0, world);
+                else filePrefix = "file:///";
+                albumpath.Insert(0, filePrefix);
                 new Task(PhotoController.Instance.LoadTexture(albumpath.ToString(), aitem.GetComponent<UITexture>(), () =>
                 {
                     Globe.SetUITexureStretch(aitem.GetComponent<UITexture>(), new Vector2(1080, 500));
