@@ -161,8 +161,8 @@ public class BeautifulWomanPage : MonoBehaviour
             UITexture newTex = newTran.GetComponent<UITexture>();
             newTex.mainTexture = tex;
             ShowSupervise._Instance.ShowCircleLoding();
-            byte[] jpgBytes = (newTex.mainTexture as Texture2D).EncodeToPNG();
-            File.WriteAllBytes(DPicturePathder.ToString() + "upload" + MAInfo.CAlbum.Count + ".mimi", jpgBytes);
+            byte[] picbytes = (newTex.mainTexture as Texture2D).EncodeToPNG();
+            File.WriteAllBytes(DPicturePathder.ToString() + "upload" + MAInfo.CAlbum.Count + ".mimi", picbytes);
             //upload QiniuInterface
             QiniuInterface picQiniu = new QiniuInterface();
             picQiniu.PutFileToQiniu(DPicturePathder.ToString() + "upload" + MAInfo.CAlbum.Count + ".mimi",
@@ -291,11 +291,11 @@ public class BeautifulWomanPage : MonoBehaviour
         }
         DeleteAlbumList.Add(MAInfo.CAlbum[index]);
     }
-    private void On_DeleteAlbum(string dindex)
+    private void On_DeleteAlbum(string albumIds)
     {
         MissAsiaSupervise.GetInstance()._MyMissAsiaInfo = MAInfo;
         BestHTTP.HTTPRequest request = new BestHTTP.HTTPRequest(new Uri(MMUtils._MPath.SpecialEvents + "/deleteAlbum"), BestHTTP.HTTPMethods.Post, On_DeleteAlbum_Finsihed);
-        request.AddField("albumId", dindex);
+        request.AddField("albumId", albumIds);
         request.Send();
     }
     private void On_DeleteAlbum_Finsihed(BestHTTP.HTTPRequest req, BestHTTP.HTTPResponse resp)
@@ -367,11 +367,11 @@ public class BeautifulWomanPage : MonoBehaviour
     }
     private void On_DPicture_Clicked()
     {
-        Transform sumit = UIButton.current.transform;
-        Vector3 position = sumit.position;
-        Texture tex = sumit.GetComponent<UITexture>().mainTexture;
+        Transform tran = UIButton.current.transform;
+        Vector3 position = tran.position;
+        Texture tex = tran.GetComponent<UITexture>().mainTexture;
         ShowSupervise._Instance.ShowPicturePreview(tex, position);
-        DOriginalPicture_Download(tex, sumit.name);
+        DOriginalPicture_Download(tex, tran.name);
     }
     private void DOriginalPicture_Download(Texture tex, string id)
     {
