@@ -60,10 +60,10 @@ public class DateChoiceSupervise : MonoBehaviour
             CreateItem(0, (YearTemp - i).ToString(), (YearTemp - i).ToString());
             Year.Add(YearTemp - i);
         }
-        float CellPro = Tran_YParent.GetComponent<UIGrid>().cellHeight;
-        float Heighetemp = Year.Count * CellPro;
-        Tran_YParent.GetComponent<BoxCollider>().center = new Vector3(0, -Heighetemp * 0.5f, 0);
-        Tran_YParent.GetComponent<BoxCollider>().size = new Vector3(360f, Heighetemp + 50);
+        float CellHeight = Tran_YParent.GetComponent<UIGrid>().cellHeight;
+        float ListHeight = Year.Count * CellHeight;
+        Tran_YParent.GetComponent<BoxCollider>().center = new Vector3(0, -ListHeight * 0.5f, 0);
+        Tran_YParent.GetComponent<BoxCollider>().size = new Vector3(360f, ListHeight + 50);
         Tran_YParent.GetComponent<UIGrid>().Reposition();
         UICOC_Year.CenterOn(Tran_YParent.GetChild(0));
     }
@@ -79,10 +79,10 @@ public class DateChoiceSupervise : MonoBehaviour
             CreateItem(1, (i + 1).ToString(), (i + 1).ToString());
             Month.Add(i + 1);
         }
-        float CellPro = Tran_MParent.GetComponent<UIGrid>().cellHeight;
-        float Heighetemp = Month.Count * CellPro;
-        Tran_MParent.GetComponent<BoxCollider>().center = new Vector3(0, -Heighetemp * 0.5f, 0);
-        Tran_MParent.GetComponent<BoxCollider>().size = new Vector3(360f, Heighetemp + 50);
+        float CellHeight = Tran_MParent.GetComponent<UIGrid>().cellHeight;
+        float ListHeight = Month.Count * CellHeight;
+        Tran_MParent.GetComponent<BoxCollider>().center = new Vector3(0, -ListHeight * 0.5f, 0);
+        Tran_MParent.GetComponent<BoxCollider>().size = new Vector3(360f, ListHeight + 50);
         Tran_MParent.GetComponent<UIGrid>().Reposition();
         UICOC_Month.CenterOn(Tran_MParent.GetChild(0));
         IsGetedMonth = true;
@@ -109,10 +109,10 @@ public class DateChoiceSupervise : MonoBehaviour
             CreateItem(2, (i + 1).ToString(), (i + 1).ToString());
             Day.Add(i + 1);
         }
-        float CellPro = Tran_DParent.GetComponent<UIGrid>().cellHeight;
-        float Heighetemp = Day.Count * CellPro;
-        Tran_DParent.GetComponent<BoxCollider>().center = new Vector3(0, -Heighetemp * 0.5f, 0);
-        Tran_DParent.GetComponent<BoxCollider>().size = new Vector3(360f, Heighetemp + 50);
+        float CellHeight = Tran_DParent.GetComponent<UIGrid>().cellHeight;
+        float ListHeight = Day.Count * CellHeight;
+        Tran_DParent.GetComponent<BoxCollider>().center = new Vector3(0, -ListHeight * 0.5f, 0);
+        Tran_DParent.GetComponent<BoxCollider>().size = new Vector3(360f, ListHeight + 50);
         Tran_DParent.GetComponent<UIGrid>().Reposition();
         UICOC_Day.CenterOn(Tran_DParent.GetChild(0));
         IsGetedDay = true;
