@@ -60,12 +60,12 @@ public class DynamicPage : MonoBehaviour
     }
     private void Get_MissasiaTop_Finished(HTTPRequest req, HTTPResponse resp)
     {
-        bool flag = false;
+        bool success = false;
         if (req.State == HTTPRequestStates.Finished && resp.IsSuccess && resp.DataAsText != "null")
         {
-            flag = true;
+            success = true;
         }
-        if (flag)
+        if (success)
         {
             List<object> jlist = Json.Deserialize(resp.DataAsText) as List<object>;
             GameObject temp_itemobj = null; ;

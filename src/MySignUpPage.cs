@@ -84,8 +84,8 @@ public class MySignUpPage : MonoBehaviour
     {
         On_CancelDeleteAlbum_Clicked();
 
-        bool flag = CheckCorrect();
-        if (!flag)
+        bool isCorrect = CheckCorrect();
+        if (!isCorrect)
         {
             return;
         }
@@ -182,14 +182,14 @@ public class MySignUpPage : MonoBehaviour
     }
     private void On_SignUp_Finished(HTTPRequest req, HTTPResponse resp) 
     {
-        bool flag = false;
+        bool success = false;
         if (req.State == HTTPRequestStates.Finished && resp.IsSuccess)
         {
-            flag = true;
+            success = true;
 
         }
         ShowSupervise._Instance.CloseCircleLoding();
-        if (flag)
+        if (success)
         {
             Dictionary<string, object> jsonDict = Json.Deserialize(resp.DataAsText) as Dictionary<string, object>;
             if (jsonDict["resultCode"].ToString().Equals("0"))
