@@ -171,36 +171,36 @@ public class IntegralSupervise : MonoBehaviour
 	/// <param name="scoreLab">Score lab.</param>
 	public void SetIntegralUI(int id, UILabel scoreLab = null, UILabel tscoreLab = null, UILabel rankingLab = null, Action<IntegralData> setAction = null, Action finished = null)
 	{
-		int index = IntegralUIData.FindIndex(o2 => o2.ID == id);
+		int index = IntegralUIData.FindIndex(o => o.ID == id);
 
-		IntegralUI o;
+		IntegralUI ui;
 
 		if(index == -1)
 		{
-			o = new IntegralUI();
-			o.ID = id;
-			o.Score = scoreLab;
-			o.TodayScore = tscoreLab;
-			o.Ranking = rankingLab;
-			o.SetAction = setAction;
-			o.Finished = finished;
+			ui = new IntegralUI();
+			ui.ID = id;
+			ui.Score = scoreLab;
+			ui.TodayScore = tscoreLab;
+			ui.Ranking = rankingLab;
+			ui.SetAction = setAction;
+			ui.Finished = finished;
 			
-			IntegralUIData.Add(o);
+			IntegralUIData.Add(ui);
 
 		}else
 		{
-			o = IntegralUIData[index];
-			o.ID = id;
-			o.Score = scoreLab;
-			o.TodayScore = tscoreLab;
-			o.Ranking = rankingLab;
-			o.SetAction = setAction;
-			o.Finished = finished;
-			IntegralUIData[index] = o;
+			ui = IntegralUIData[index];
+			ui.ID = id;
+			ui.Score = scoreLab;
+			ui.TodayScore = tscoreLab;
+			ui.Ranking = rankingLab;
+			ui.SetAction = setAction;
+			ui.Finished = finished;
+			IntegralUIData[index] = ui;
 		}
 
 		IntegralData iData = GetIntegral(User._User.Me.ID);
-		o.SetData(iData);
+		ui.SetData(iData);
 	}
 
 	/// <summary>
@@ -224,9 +224,9 @@ public class IntegralSupervise : MonoBehaviour
 	/// <param name="onfinished">Onfinished.</param>
 	public void GetTasks(TasksType type, Action<int, TasksType, List<TasksUnit>> onfinished)
 	{
-		TasksInfo o = TasksInfoData.Find(o2 => o2.Type == type);
+		TasksInfo info = TasksInfoData.Find(o => o.Type == type);
 
-		o.GetTasks(onfinished);
+		info.GetTasks(onfinished);
 	}
 
 	/// <summary>
@@ -600,17 +600,17 @@ public class TasksInfo
 			List<object> tList = data["taskList"] as List<object>;
 			for(int i = 0; i < tList.Count; i++)
 			{
-				Dictionary<string, object> a = tList[i] as Dictionary<string, object>;
-				TasksUnit o = new TasksUnit();
-				o.ID = a["tid"].ToString();
-				o.Title = a["tname"].ToString();
-				o.Content = a["tdescribe"].ToString();
-				o.Score = a["tscore"].ToString();
-				o.Icon = a["ticon"].ToString();
-				o.Type = a["ttype"].ToString();
-				o.CreateTime = a["tdate"].ToString();
-				o.TObj = a["tobj"].ToString();
-				Units.Add(o);
+				Dictionary<string, object> taskDict = tList[i] as Dictionary<string, object>;
+				TasksUnit unit = new TasksUnit();
+				unit.ID = taskDict["tid"].ToString();
+				unit.Title = taskDict["tname"].ToString();
+				unit.Content = taskDict["tdescribe"].ToString();
+				unit.Score = taskDict["tscore"].ToString();
+				unit.Icon = taskDict["ticon"].ToString();
+				unit.Type = taskDict["ttype"].ToString();
+				unit.CreateTime = taskDict["tdate"].ToString();
+				unit.TObj = taskDict["tobj"].ToString();
+				Units.Add(unit);
 			}
 
 			State = MGState.Finished;
