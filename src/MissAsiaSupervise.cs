@@ -106,9 +106,9 @@ public class MissAsiaSupervise : MonoBehaviour
         info.CAlbum = new List<CoverAlbum>();
         List<object> alist = infodict["albumList"] as List<object>;
         Dictionary<string, object> ctxtDict;
-        foreach (object objj in alist)
+        foreach (object c in alist)
         {
-            ctxtDict = objj as Dictionary<string, object>;
+            ctxtDict = c as Dictionary<string, object>;
             CoverAlbum album = new CoverAlbum();
             album.ID = ctxtDict["id"].ToString();
             album.Url = ctxtDict["url"].ToString();

@@ -147,15 +147,15 @@ public class VotePage : UnityEngine.MonoBehaviour
                 maInfo.Rank = int.Parse(dic["missasiaRank"].ToString());
                 maInfo.RegisterTime = dic["registerTime"].ToString();
                 maInfo.CAlbum = new System.Collections.Generic.List<CoverAlbum>();
-                System.Collections.Generic.List<object> ca = dic["albumList"] as System.Collections.Generic.List<object>;
-                System.Collections.Generic.Dictionary<string, object> ccdic;
-                foreach (object cacdci in ca)
+                System.Collections.Generic.List<object> alist = dic["albumList"] as System.Collections.Generic.List<object>;
+                System.Collections.Generic.Dictionary<string, object> ctxtDict;
+                foreach (object c in alist)
                 {
-                    ccdic = cacdci as System.Collections.Generic.Dictionary<string, object>;
-                    CoverAlbum cc = new CoverAlbum();
-                    cc.ID = ccdic["id"].ToString();
-                    cc.Url = ccdic["url"].ToString();
-                    maInfo.CAlbum.Add(cc);
+                    ctxtDict = c as System.Collections.Generic.Dictionary<string, object>;
+                    CoverAlbum album = new CoverAlbum();
+                    album.ID = ctxtDict["id"].ToString();
+                    album.Url = ctxtDict["url"].ToString();
+                    maInfo.CAlbum.Add(album);
                 }
 
                 bwLine = this.Get_Item();
