@@ -184,12 +184,12 @@ public class VotePage : UnityEngine.MonoBehaviour
 
     private UnityEngine.GameObject Get_Item()
     {
-        int active = this.BeautifulWomanType == 0 ? this._BeautifulWoman.Count : this._SearchBeautifulWoman.Count;
-        int no = this.Parent.childCount - active;
-        no = no < 0 ? 0 : no;
-        if(no > 0)
+        int shownCount = this.BeautifulWomanType == 0 ? this._BeautifulWoman.Count : this._SearchBeautifulWoman.Count;
+        int resetCount = this.Parent.childCount - shownCount;
+        resetCount = resetCount < 0 ? 0 : resetCount;
+        if(resetCount > 0)
         {
-            return this.Parent.GetChild(active).gameObject;
+            return this.Parent.GetChild(shownCount).gameObject;
         }
         else
         {
@@ -246,10 +246,10 @@ public class VotePage : UnityEngine.MonoBehaviour
         {
             item.On_Info_Change(type, maInfo);
         }
-        BeautifulWomanItem item2 = this._SearchBeautifulWoman.Find(o => o.MAInfo.ID == maInfo.ID);
-        if (null != item2)
+        BeautifulWomanItem searchItem = this._SearchBeautifulWoman.Find(o => o.MAInfo.ID == maInfo.ID);
+        if (null != searchItem)
         {
-            item2.On_Info_Change(type, maInfo);
+            searchItem.On_Info_Change(type, maInfo);
         }
     }
 }
