@@ -40,10 +40,10 @@ public class SpecialEventsItem : UnityEngine.MonoBehaviour
             }
         }
 
-        System.Text.StringBuilder CPath = new System.Text.StringBuilder(MMUtils._MPath.LocalSpecialEvents);
-        CPath.Append(this.SEInfo.ID);
-        CPath.Append("/icon.mimi");
-        if (isNew || !System.IO.File.Exists(CPath.ToString()))
+        System.Text.StringBuilder IconPath = new System.Text.StringBuilder(MMUtils._MPath.LocalSpecialEvents);
+        IconPath.Append(this.SEInfo.ID);
+        IconPath.Append("/icon.mimi");
+        if (isNew || !System.IO.File.Exists(IconPath.ToString()))
         {
             if (UnityEngine.Application.internetReachability != UnityEngine.NetworkReachability.NotReachable)
             {
@@ -55,20 +55,20 @@ public class SpecialEventsItem : UnityEngine.MonoBehaviour
             if (UnityEngine.Application.platform == UnityEngine.RuntimePlatform.Android
                 || UnityEngine.Application.platform == UnityEngine.RuntimePlatform.IPhonePlayer)
             {
-                CPath.Insert(0, "file://");
+                IconPath.Insert(0, "file://");
             }
             else
             {
-                CPath.Insert(0, "file:///");
+                IconPath.Insert(0, "file:///");
             }
 
-            Task t = new Task(PhotoController.Instance.LoadTexture(CPath.ToString(), this._Tex_Icon, () => { Globe.SetUITexureStretch(this._Tex_Icon, new UnityEngine.Vector2(70, 70)); }));
+            Task t = new Task(PhotoController.Instance.LoadTexture(IconPath.ToString(), this._Tex_Icon, () => { Globe.SetUITexureStretch(this._Tex_Icon, new UnityEngine.Vector2(70, 70)); }));
         }
 
-        System.Text.StringBuilder IPath = new System.Text.StringBuilder(MMUtils._MPath.LocalSpecialEvents);
-        IPath.Append(this.SEInfo.ID);
-        IPath.Append("/cover.mimi");
-        if (isNew || !System.IO.File.Exists(IPath.ToString()))
+        System.Text.StringBuilder CoverPath = new System.Text.StringBuilder(MMUtils._MPath.LocalSpecialEvents);
+        CoverPath.Append(this.SEInfo.ID);
+        CoverPath.Append("/cover.mimi");
+        if (isNew || !System.IO.File.Exists(CoverPath.ToString()))
         {
             if (UnityEngine.Application.internetReachability != UnityEngine.NetworkReachability.NotReachable)
             {
@@ -80,14 +80,14 @@ public class SpecialEventsItem : UnityEngine.MonoBehaviour
             if (UnityEngine.Application.platform == UnityEngine.RuntimePlatform.Android
                 || UnityEngine.Application.platform == UnityEngine.RuntimePlatform.IPhonePlayer)
             {
-                IPath.Insert(0, "file://");
+                CoverPath.Insert(0, "file://");
             }
             else
             {
-                IPath.Insert(0, "file:///");
+                CoverPath.Insert(0, "file:///");
             }
 
-            Task t = new Task(PhotoController.Instance.LoadTexture(IPath.ToString(), this._Tex_Display, () => Globe.SetUITexureStretch(this._Tex_Display, this.ViewVec)));
+            Task t = new Task(PhotoController.Instance.LoadTexture(CoverPath.ToString(), this._Tex_Display, () => Globe.SetUITexureStretch(this._Tex_Display, this.ViewVec)));
         }
     }
 
