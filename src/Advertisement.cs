@@ -330,8 +330,8 @@ public class Advertisement : MonoBehaviour
         {
             return;
         }
-        int temp = _adverObj.FindIndex(o => o.Obj == _UCOC.centeredObject);
-        int index = temp >= _adverObj.Count - 1 ? 0 : ++temp;
+        int centeredIndex = _adverObj.FindIndex(o => o.Obj == _UCOC.centeredObject);
+        int index = centeredIndex >= _adverObj.Count - 1 ? 0 : ++centeredIndex;
         _UCOC.CenterOn(_adverObj[index].Obj.transform);
     }
 
@@ -343,9 +343,9 @@ public class Advertisement : MonoBehaviour
         {
             return;
         }
-        int nump = _PointParent.childCount;
+        int pointCount = _PointParent.childCount;
         int index = _adverObj.FindIndex(o => o.Obj == target);
-        for (int i = 0; i < nump; i++)
+        for (int i = 0; i < pointCount; i++)
         {
             _PointParent.GetChild(i).GetComponent<UITexture>().color = index == i ? Globe.AppColor : Globe.AppNGrayColor;
         }
