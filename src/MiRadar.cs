@@ -90,13 +90,13 @@ public class MiRadar : MonoBehaviour
 
     void On_GetNearByFromSever(string[] tudes)
     {
-        HTTPRequest get = new HTTPRequest(new Uri(MMUtils._MPath.ServerRoot + "/searchMap"), HTTPMethods.Post, On_GetNearByFromSever_Finished);
-        get.AddField("longitude", tudes[1]);
-        get.AddField("latitude", tudes[0]);
-        get.AddField("radius", SarchRadius.ToString());
-        get.AddField("number", SearchNums.ToString());
-        get.AddField("page", pageIdx.ToString());
-        get.Send();
+        HTTPRequest request = new HTTPRequest(new Uri(MMUtils._MPath.ServerRoot + "/searchMap"), HTTPMethods.Post, On_GetNearByFromSever_Finished);
+        request.AddField("longitude", tudes[1]);
+        request.AddField("latitude", tudes[0]);
+        request.AddField("radius", SarchRadius.ToString());
+        request.AddField("number", SearchNums.ToString());
+        request.AddField("page", pageIdx.ToString());
+        request.Send();
     }
     /// <summary>
     /// 获取到附近白泽返回后
@@ -137,8 +137,8 @@ public class MiRadar : MonoBehaviour
         Dictionary<string, object> itemDict, userDict;
         Dictionary<string, object> tudeDict = new Dictionary<string, object>();
         IconDownProgress = 0;
-        int resultListCount = tudeList.Count;
-        if (index < resultListCount)
+        int tudeListCount = tudeList.Count;
+        if (index < tudeListCount)
         {
             tudeDict = tudeList[index] as Dictionary<string, object>;
             string iconUrl = tudeDict["icon_url"].ToString();
