@@ -147,15 +147,15 @@ public class VotePage : UnityEngine.MonoBehaviour
                 maInfo.Rank = int.Parse(dic["missasiaRank"].ToString());
                 maInfo.RegisterTime = dic["registerTime"].ToString();
                 maInfo.CAlbum = new System.Collections.Generic.List<CoverAlbum>();
-                System.Collections.Generic.List<object> ca = dic["albumList"] as System.Collections.Generic.List<object>;
-                System.Collections.Generic.Dictionary<string, object> ccdic;
-                foreach (object cacdci in ca)
+                System.Collections.Generic.List<object> alist = dic["albumList"] as System.Collections.Generic.List<object>;
+                System.Collections.Generic.Dictionary<string, object> ctxtDict;
+                foreach (object c in alist)
                 {
-                    ccdic = cacdci as System.Collections.Generic.Dictionary<string, object>;
-                    CoverAlbum cc = new CoverAlbum();
-                    cc.ID = ccdic["id"].ToString();
-                    cc.Url = ccdic["url"].ToString();
-                    maInfo.CAlbum.Add(cc);
+                    ctxtDict = c as System.Collections.Generic.Dictionary<string, object>;
+                    CoverAlbum album = new CoverAlbum();
+                    album.ID = ctxtDict["id"].ToString();
+                    album.Url = ctxtDict["url"].ToString();
+                    maInfo.CAlbum.Add(album);
                 }
 
                 bwLine = this.Get_Item();
@@ -184,12 +184,12 @@ public class VotePage : UnityEngine.MonoBehaviour
 
     private UnityEngine.GameObject Get_Item()
     {
-        int active = this.BeautifulWomanType == 0 ? this._BeautifulWoman.Count : this._SearchBeautifulWoman.Count;
-        int no = this.Parent.childCount - active;
-        no = no < 0 ? 0 : no;
-        if(no > 0)
+        int shownCount = this.BeautifulWomanType == 0 ? this._BeautifulWoman.Count : this._SearchBeautifulWoman.Count;
+        int resetCount = this.Parent.childCount - shownCount;
+        resetCount = resetCount < 0 ? 0 : resetCount;
+        if(resetCount > 0)
         {
-            return this.Parent.GetChild(active).gameObject;
+            return this.Parent.GetChild(shownCount).gameObject;
         }
         else
         {
@@ -246,10 +246,10 @@ public class VotePage : UnityEngine.MonoBehaviour
         {
             item.On_Info_Change(type, maInfo);
         }
-        BeautifulWomanItem item2 = this._SearchBeautifulWoman.Find(o => o.MAInfo.ID == maInfo.ID);
-        if (null != item2)
+        BeautifulWomanItem searchItem = this._SearchBeautifulWoman.Find(o => o.MAInfo.ID == maInfo.ID);
+        if (null != searchItem)
         {
-            item2.On_Info_Change(type, maInfo);
+            searchItem.On_Info_Change(type, maInfo);
         }
     }
 }
