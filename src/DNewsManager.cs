@@ -305,7 +305,7 @@ public class DNewsManager : MonoBehaviour {
         float height = ItemList.Count > 0 ? ItemList[ItemList.Count - 1].transform.localPosition.y - ItemList[ItemList.Count - 1]._ItemHeight - 5 : -startHeight;
         if (leftChild > 0)
         {
-            obj = Parent.GetChild(curStart).gameObject as GameObject;
+            obj = Parent.GetChild(curStart).gameObject;
             obj.SetActive(true);
         }
         else
@@ -316,7 +316,7 @@ public class DNewsManager : MonoBehaviour {
         obj.transform.localPosition = new Vector3(0, height);
         ItemList.Add(obj.GetComponent<ReviewItem>());
 
-        int i = SetItemData(obj.GetComponent<ReviewItem>(), dataDict, content);
+        SetItemData(obj.GetComponent<ReviewItem>(), dataDict, content);
     }
 
     private GameObject CreateNewItem()
