@@ -149,10 +149,10 @@ public class DNewsManager : MonoBehaviour {
             }
             if (list.Count > 0)
             {
-                Dictionary<string, object> type = list[0] as Dictionary<string, object>;
+                Dictionary<string, object> firstItem = list[0] as Dictionary<string, object>;
                 if (fromDB)
                 {
-                    if (type["type"].ToString() != Type.ToString())
+                    if (firstItem["type"].ToString() != Type.ToString())
                     {
                         return;
                     }
@@ -162,19 +162,19 @@ public class DNewsManager : MonoBehaviour {
                     switch (Type)
                     {
                         case ReviewType.Review:
-                            if (type["type"].ToString() != "2")
+                            if (firstItem["type"].ToString() != "2")
                             {
                                 return;
                             }
                             break;
                         case ReviewType.Praise:
-                            if (type["type"].ToString() != "1")
+                            if (firstItem["type"].ToString() != "1")
                             {
                                 return;
                             }
                             break;
                         case ReviewType.Forward:
-                            if (type["type"].ToString() != "3")
+                            if (firstItem["type"].ToString() != "3")
                             {
                                 return;
                             }
