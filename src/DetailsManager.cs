@@ -238,14 +238,14 @@ public class DetailsManager : MonoBehaviour
     /// <param name="resp"></param>
     private void OnGetDetailsFinshed(HTTPRequest req, HTTPResponse resp)
     {
-        bool a = false;
+        bool isSuccess = false;
         if (req.State == HTTPRequestStates.Finished && resp.IsSuccess)
         {
-            a = true;
+            isSuccess = true;
         }
         Dictionary<string, object> _DetailsData = new Dictionary<string, object>();
         ShowSupervise._Instance.CloseCenterLoading();
-        if (!a)
+        if (!isSuccess)
         {
             ShowSupervise._Instance.ShowTip(4);
             _DetailsData = DBHelper.Instance.GetMimiByID(MimiID);
@@ -266,7 +266,7 @@ public class DetailsManager : MonoBehaviour
         try
         {
 
-            CreateItemToList(_DetailsData, !a);
+            CreateItemToList(_DetailsData, !isSuccess);
             UserID = _DetailsData["userId"].ToString();
             GetReview(Type);
 
