@@ -342,22 +342,22 @@ public class DetailsManager : MonoBehaviour
 
     private void TranMoreMenuPage()
     {
-        MoreMenuPage morePage1 = new MoreMenuPage();
-        morePage1.Title = string.Empty;
-        morePage1.MData = new List<MoreData>();
+        MoreMenuPage actionPage = new MoreMenuPage();
+        actionPage.Title = string.Empty;
+        actionPage.MData = new List<MoreData>();
         if (mimiItem._thisData.UserID == User._User.Me.ID)
         {
-            morePage1.MData.Add(new MoreData("btn_pdelete_normal", "delete", "删除", mimiItem.MimiItem_Delete));
+            actionPage.MData.Add(new MoreData("btn_pdelete_normal", "delete", "删除", mimiItem.MimiItem_Delete));
         }
         else
         {
-            morePage1.MData.Add(new MoreData("btn_pjubao_normal", "report", "举报", mimiItem.MmItem_Report));
+            actionPage.MData.Add(new MoreData("btn_pjubao_normal", "report", "举报", mimiItem.MmItem_Report));
         }
 
 
         if (LastPageName == "Favorite" && Mimi._Mimi.ExistThisMimi(MimiType.MyCollection, mimiItem._MimiID, "-1"))
         {
-            morePage1.MData.Add(new MoreData("btn_pshouchang_normal", "collection", "取消收藏", () =>
+            actionPage.MData.Add(new MoreData("btn_pshouchang_normal", "collection", "取消收藏", () =>
                 {
                     MainManagerController.Page.RemovePageFromStack();
                     MimiItem item = Mimi._Mimi._MimiContainer.Find((o) => { return o.MimiType == MimiType.MyCollection; })
@@ -367,20 +367,20 @@ public class DetailsManager : MonoBehaviour
         }
         else
         {
-            morePage1.MData.Add(new MoreData("btn_pshouchang_normal", "collection", "收藏", mimiItem.MmItem_Collection));
+            actionPage.MData.Add(new MoreData("btn_pshouchang_normal", "collection", "收藏", mimiItem.MmItem_Collection));
         }
 
-        MoreMenuPage morePage2 = new MoreMenuPage();
-        morePage2.Title = "分享到";
-        morePage2.MData = new List<MoreData>
+        MoreMenuPage sharePage = new MoreMenuPage();
+        sharePage.Title = "分享到";
+        sharePage.MData = new List<MoreData>
         {
             new MoreData("btn_weixin_normal",	"wechat",	"微信好友",	OnShare),
             new MoreData("btn_pyq_normal",		"moment",	"朋友圈",	OnShare),
             new MoreData("btn_qq_normal",		"qq",	    "QQ好友",	OnShare),
             new MoreData("btn_qzone_normal",	"qqzone",	"QQ空间",	OnShare)
         };
-        morePage.Add(morePage1);
-        morePage.Add(morePage2);
+        morePage.Add(actionPage);
+        morePage.Add(sharePage);
 
     }
 
