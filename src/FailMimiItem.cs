@@ -54,14 +54,14 @@ public class FailMimiItem : MonoBehaviour
     /// </summary>
     public void ContentClicked()
     {
-        UILabel url = UIButton.current.GetComponent<UILabel>();
-        if (url != null)
+        UILabel label = UIButton.current.GetComponent<UILabel>();
+        if (label != null)
         {
-            String tt = url.GetMimiUrlAtPosition(UICamera.lastWorldPosition);
-            if (!String.IsNullOrEmpty(tt))
+            String url = label.GetMimiUrlAtPosition(UICamera.lastWorldPosition);
+            if (!String.IsNullOrEmpty(url))
             {
-                string[] s = tt.Split('@');
-                OnShowUserInfo(s[1], s[0]);
+                string[] parts = url.Split('@');
+                OnShowUserInfo(parts[1], parts[0]);
             }
             else
             {
