@@ -115,12 +115,12 @@ public class FailMimiItem : MonoBehaviour
                                 AllResIsOk = false;
                                 break;
                             }
-                            ReleaseInfo _RIPinfdo = new ReleaseInfo(_CurrentContentPath + _CurrentNName + ".png",
+                            ReleaseInfo pictureInfo = new ReleaseInfo(_CurrentContentPath + _CurrentNName + ".png",
                                 nodelist[i]["position"].InnerText,
                                 nodelist[i]["rostation"].InnerText,
                                 nodelist[i]["scale"].InnerText,
                                 MimiContentType.Picture);
-                            _NRelease.Add(_RIPinfdo);
+                            _NRelease.Add(pictureInfo);
                             break;
                         case "Audio":
                             if (!File.Exists(_CurrentContentPath + _CurrentNName + ".bytes"))
@@ -128,20 +128,20 @@ public class FailMimiItem : MonoBehaviour
                                 AllResIsOk = false;
                                 break;
                             }
-                            ReleaseInfo _RIAuInfo = new ReleaseInfo(_CurrentContentPath + _CurrentNName + ".bytes",
+                            ReleaseInfo audioInfo = new ReleaseInfo(_CurrentContentPath + _CurrentNName + ".bytes",
                                 Vector3.zero.ToString(),
                                 Vector3.zero.ToString(),
                                 Vector3.one.ToString(),
                                 MimiContentType.Audio);
-                            _NRelease.Add(_RIAuInfo);
+                            _NRelease.Add(audioInfo);
                             break;
                         case "Model":
-                            ReleaseInfo _RI3Dinfdo = new ReleaseInfo(nodelist[i]["content"].InnerText,
+                            ReleaseInfo modelInfo = new ReleaseInfo(nodelist[i]["content"].InnerText,
                                 nodelist[i]["position"].InnerText,
                                 nodelist[i]["rostation"].InnerText,
                                 nodelist[i]["scale"].InnerText,
                                 MimiContentType.Model);
-                            _NRelease.Add(_RI3Dinfdo);
+                            _NRelease.Add(modelInfo);
                             break;
                         case "Video":
                         case "IOSVideo":
@@ -150,12 +150,12 @@ public class FailMimiItem : MonoBehaviour
                                 AllResIsOk = false;
                                 break;
                             }
-                            ReleaseInfo _RIVinfdo = new ReleaseInfo(_CurrentContentPath + _CurrentNName + ".mp4",
+                            ReleaseInfo videoInfo = new ReleaseInfo(_CurrentContentPath + _CurrentNName + ".mp4",
                                 nodelist[i]["position"].InnerText,
                                 nodelist[i]["rostation"].InnerText,
                                 nodelist[i]["scale"].InnerText,
                                 MimiContentType.Video);
-                            _NRelease.Add(_RIVinfdo);
+                            _NRelease.Add(videoInfo);
                             break;
                     }
                     if (!AllResIsOk)
@@ -167,12 +167,12 @@ public class FailMimiItem : MonoBehaviour
                 }
                 else
                 {
-                    ReleaseInfo _RI_D_infdo = new ReleaseInfo(_CurrentMarkerPath,
+                    ReleaseInfo markerInfo = new ReleaseInfo(_CurrentMarkerPath,
                         Vector3.zero.ToString(),
                         Vector3.zero.ToString(),
                         Vector3.one.ToString(),
                         MimiContentType.DiscernImg);
-                    _NRelease.Add(_RI_D_infdo);
+                    _NRelease.Add(markerInfo);
                 }
                 DBHelper.Instance.ExcuteSQL(string.Format("UPDATE UploadingMimi SET createtime = {1} WHERE id = {0}", ToSqlNumber(FMData.ID), MMUtils._MTime.Convert_DateToStamp(DateTime.Now)));
                 ShowSupervise._Instance.CloseCircleLoding();
