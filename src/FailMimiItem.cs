@@ -87,15 +87,15 @@ public class FailMimiItem : MonoBehaviour
 
     private void ToResend()
     {
-        string _CurrentNName = FMData.ID;
-        string _CurrentMarkerPath = MMUtils._MPath.LocalUploadResPath + "Marker/" + _CurrentNName + ".png";
+        string _CurrentID = FMData.ID;
+        string _CurrentMarkerPath = MMUtils._MPath.LocalUploadResPath + "Marker/" + _CurrentID + ".png";
         string _CurrentContentPath = MMUtils._MPath.LocalUploadResPath + "Content/";
         Directory.CreateDirectory(MMUtils._MPath.LocalUploadResPath + "Marker/");
         Directory.CreateDirectory(MMUtils._MPath.LocalUploadResPath + "Content/");
 
         string _NTag = FMData.Title;
 
-        Release _NRelease = new Release(_CurrentNName, _NTag, FMData.Address, FMData.Type, FMData.RemindUser);
+        Release _NRelease = new Release(_CurrentID, _NTag, FMData.Address, FMData.Type, FMData.RemindUser);
         Mimi._Mimi.GetXmlContent(FMData.ID, (result, nodelist) =>
             {
                 if (result == 0)
@@ -110,12 +110,12 @@ public class FailMimiItem : MonoBehaviour
                     switch (nodelist[i]["type"].InnerText)
                     {
                         case "Picture":
-                            if (!File.Exists(_CurrentContentPath + _CurrentNName + ".png"))
+                            if (!File.Exists(_CurrentContentPath + _CurrentID + ".png"))
                             {
                                 AllResIsOk = false;
                                 break;
                             }
-                            ReleaseInfo pictureInfo = new ReleaseInfo(_CurrentContentPath + _CurrentNName + ".png",
+                            ReleaseInfo pictureInfo = new ReleaseInfo(_CurrentContentPath + _CurrentID + ".png",
                                 nodelist[i]["position"].InnerText,
                                 nodelist[i]["rostation"].InnerText,
                                 nodelist[i]["scale"].InnerText,
@@ -123,12 +123,12 @@ public class FailMimiItem : MonoBehaviour
                             _NRelease.Add(pictureInfo);
                             break;
                         case "Audio":
-                            if (!File.Exists(_CurrentContentPath + _CurrentNName + ".bytes"))
+                            if (!File.Exists(_CurrentContentPath + _CurrentID + ".bytes"))
                             {
                                 AllResIsOk = false;
                                 break;
                             }
-                            ReleaseInfo audioInfo = new ReleaseInfo(_CurrentContentPath + _CurrentNName + ".bytes",
+                            ReleaseInfo audioInfo = new ReleaseInfo(_CurrentContentPath + _CurrentID + ".bytes",
                                 Vector3.zero.ToString(),
                                 Vector3.zero.ToString(),
                                 Vector3.one.ToString(),
@@ -145,12 +145,12 @@ public class FailMimiItem : MonoBehaviour
                             break;
                         case "Video":
                         case "IOSVideo":
-                            if (!File.Exists(_CurrentContentPath + _CurrentNName + ".mp4"))
+                            if (!File.Exists(_CurrentContentPath + _CurrentID + ".mp4"))
                             {
                                 AllResIsOk = false;
                                 break;
                             }
-                            ReleaseInfo videoInfo = new ReleaseInfo(_CurrentContentPath + _CurrentNName + ".mp4",
+                            ReleaseInfo videoInfo = new ReleaseInfo(_CurrentContentPath + _CurrentID + ".mp4",
                                 nodelist[i]["position"].InnerText,
                                 nodelist[i]["rostation"].InnerText,
                                 nodelist[i]["scale"].InnerText,
