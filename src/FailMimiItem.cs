@@ -93,9 +93,7 @@ public class FailMimiItem : MonoBehaviour
         Directory.CreateDirectory(MMUtils._MPath.LocalUploadResPath + "Marker/");
         Directory.CreateDirectory(MMUtils._MPath.LocalUploadResPath + "Content/");
 
-        string _NTag = FMData.Title;
-
-        Release _NRelease = new Release(_CurrentID, _NTag, FMData.Address, FMData.Type, FMData.RemindUser);
+        Release _NRelease = new Release(_CurrentID, FMData.Title, FMData.Address, FMData.Type, FMData.RemindUser);
         Mimi._Mimi.GetXmlContent(FMData.ID, (result, nodelist) =>
             {
                 if (result == 0)
