@@ -126,7 +126,7 @@ public class FailMimiManager : MonoBehaviour
         address.Details = Globe.strUnEncode(fmObj["address"].ToString());
         address.Longitude = fmObj["longitude"].ToString();
         address.Latitude = fmObj["latitude"].ToString();
-        FailMimiData fmtemp = new FailMimiData(fmObj["ID"].ToString(), Globe.strUnEncode(fmObj["title"].ToString()),
+        FailMimiData fmData = new FailMimiData(fmObj["ID"].ToString(), Globe.strUnEncode(fmObj["title"].ToString()),
                                                  fmObj["content"].ToString(), fmObj["discernImg"].ToString(), RemindUser,
                                                  address, fmObj["type"].ToString(), _MTime.Convert_StampToDate(fmObj["createtime"].ToString()));
         Item.name = fmObj["createtime"].ToString();
@@ -134,7 +134,7 @@ public class FailMimiManager : MonoBehaviour
         Item.transform.localPosition = new Vector3(0, 0, 0);
         Item.transform.localRotation = Quaternion.Euler(Vector3.zero);
         Item.transform.localScale = Vector3.one;
-        Item.GetComponent<FailMimiItem>().FillData(fmtemp);
+        Item.GetComponent<FailMimiItem>().FillData(fmData);
         if (gnew)
             failMimiList.Add(Item.GetComponent<FailMimiItem>());
         else
