@@ -144,14 +144,14 @@ public class ForwardController : MonoBehaviour
     {
         _SubmitBtn.enabled = true;
         _ContentInput.value = string.Empty;
-        bool finsh = false;
+        bool isSuccess = false;
         switch (req.State)
         {
             // The request finished without any problem.
             case HTTPRequestStates.Finished:
                 if (resp.IsSuccess)
                 {
-                    finsh = true;
+                    isSuccess = true;
                     MainManagerController.Page.RemovePageFromStack();
                     HomeMimiController._HomeMimiController.OnGoToGetMimiAndRefreash();
                     _ForwardData.FowardCount = int.Parse(_ForwardData.FowardCount) + 1 + "";
@@ -183,7 +183,7 @@ public class ForwardController : MonoBehaviour
 
         }
         ShowSupervise._Instance.CloseCircleLoding();
-        if (finsh)
+        if (isSuccess)
             ShowSupervise._Instance.ShowTip(21);
         else
             ShowSupervise._Instance.ShowTip(22);
