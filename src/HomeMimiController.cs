@@ -349,12 +349,12 @@ public class HomeMimiController : MonoBehaviour
 
     void OnGetDynamicGNewFinished(HTTPRequest req, HTTPResponse rep)
     {
-        bool finished = false;
+        bool isSuccess = false;
         if (req.State == HTTPRequestStates.Finished && rep.IsSuccess)
         {
-            finished = true;
+            isSuccess = true;
         }
-        if (finished && rep.DataAsText != "null")
+        if (isSuccess && rep.DataAsText != "null")
         {
             if (Application.loadedLevelName != "Main" || string.IsNullOrEmpty(rep.DataAsText))
             {
@@ -409,12 +409,12 @@ public class HomeMimiController : MonoBehaviour
 
     void OnGetDynamicGOldFinished(HTTPRequest req, HTTPResponse rep)
     {
-        bool finished = false;
+        bool isSuccess = false;
         if (req.State == HTTPRequestStates.Finished && rep.IsSuccess)
         {
-            finished = true;
+            isSuccess = true;
         }
-        if (finished)
+        if (isSuccess)
         {
             if (Application.loadedLevelName != "Main" || string.IsNullOrEmpty(rep.DataAsText) || rep.DataAsText == "null")
             {
