@@ -365,8 +365,7 @@ public class HomeMimiController : MonoBehaviour
             }
             try
             {
-                List<object> n = Json.Deserialize(rep.DataAsText) as List<object>;
-                List<object> retVal = n;
+                List<object> retVal = Json.Deserialize(rep.DataAsText) as List<object>;
 
                 if (retVal.Count > 0)
                 {
@@ -425,8 +424,7 @@ public class HomeMimiController : MonoBehaviour
             }
             try
             {
-                List<object> n = Json.Deserialize(rep.DataAsText) as List<object>;
-                List<object> retVal = n;
+                List<object> retVal = Json.Deserialize(rep.DataAsText) as List<object>;
 
                 if (retVal.Count > 0)
                 {
