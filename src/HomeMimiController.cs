@@ -375,12 +375,12 @@ public class HomeMimiController : MonoBehaviour
                 {
                     DateTime _topCreateTime = Mimi._Mimi._MimiContainer[containerIdx].MimiItem.Count > 0 ? Mimi._Mimi._MimiContainer[containerIdx].MimiItem[0]._thisData.CreateTime : new DateTime(1970, 1, 2);
                     DataTable uptable = DBHelper.Instance.GetUploadMimi(_topCreateTime, new DateTime(1970, 1, 1));
-                    int indext = 0;
+                    int index = 0;
                     int dCount = uptable.Rows.Count;
-                    while (indext < dCount)
+                    while (index < dCount)
                     {
-                        CreateUploadItemToList(uptable[indext], 0);
-                        indext++;
+                        CreateUploadItemToList(uptable[index], 0);
+                        index++;
                     }
                 }
             }
@@ -434,12 +434,12 @@ public class HomeMimiController : MonoBehaviour
                 {
                     DateTime _topCreateTime = Mimi._Mimi._MimiContainer[containerIdx].MimiItem[Mimi._Mimi._MimiContainer[containerIdx].MimiItem.Count - 1]._thisData.CreateTime;
                     DataTable uptable = DBHelper.Instance.GetUploadMimi(new DateTime(1970, 1, 1), _topCreateTime);
-                    int indext = 0;
+                    int index = 0;
                     int dCount = uptable.Rows.Count;
-                    while (indext < dCount)
+                    while (index < dCount)
                     {
-                        CreateUploadItemToList(uptable[indext], Mimi._Mimi._MimiContainer[containerIdx].MimiItem.Count);
-                        indext++;
+                        CreateUploadItemToList(uptable[index], Mimi._Mimi._MimiContainer[containerIdx].MimiItem.Count);
+                        index++;
                     }
                 }
             }
