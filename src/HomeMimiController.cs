@@ -121,14 +121,14 @@ public class HomeMimiController : MonoBehaviour
             User._User.AddUserData(itemDict, itemDict.ContainsKey("fromDB") ? true : fromDB);
             int mimiIndex = Mimi._Mimi.AddData(itemDict["ID"].ToString(), "-1", itemDict, itemDict.ContainsKey("fromDB") ? true : fromDB);
 
-            CMimiParameter result = new CMimiParameter();
-            result.mimiItemIndex = mimiItemIndex;
-            result.mimiIndex = mimiIndex;
-            result.mimiType = MimiType.MiMi;
-            result.deleteHandle = deleteFinished;
-            result.ReFreshPosHandle = OnRefreshScollListPos;
+            CMimiParameter param = new CMimiParameter();
+            param.mimiItemIndex = mimiItemIndex;
+            param.mimiIndex = mimiIndex;
+            param.mimiType = MimiType.MiMi;
+            param.deleteHandle = deleteFinished;
+            param.ReFreshPosHandle = OnRefreshScollListPos;
 
-            _item = Mimi._Mimi.CreatMimiToObj(result, out dcontantHeight);
+            _item = Mimi._Mimi.CreatMimiToObj(param, out dcontantHeight);
 
             Vector3 itemTransform = Vector3.zero;
             if (mimiItemIndex == 0)//晚于目前所有数据中的创建时间，默认放在第一条;
@@ -188,13 +188,13 @@ public class HomeMimiController : MonoBehaviour
         }
         int dcontantHeight = 0;
         int mimiIndex = Mimi._Mimi.AddData("-1", itemDict["ID"].ToString(), itemDict, true);
-        CMimiParameter result = new CMimiParameter();
+        CMimiParameter param = new CMimiParameter();
 
-        result.mimiItemIndex = startindex;
-        result.mimiIndex = mimiIndex;
-        result.mimiType = MimiType.MiMi;
-        result.deleteHandle = deleteFinished;
-        result.ReFreshPosHandle = (string ID, MimiType type, int moveHeight) =>
+        param.mimiItemIndex = startindex;
+        param.mimiIndex = mimiIndex;
+        param.mimiType = MimiType.MiMi;
+        param.deleteHandle = deleteFinished;
+        param.ReFreshPosHandle = (string ID, MimiType type, int moveHeight) =>
         {
             MimiContainer container = Mimi._Mimi._MimiContainer.Find(o => o.MimiType == type);
             int itemCount = container.MimiItem.Count;
@@ -204,7 +204,7 @@ public class HomeMimiController : MonoBehaviour
             }
         };
 
-        MimiItem _item = Mimi._Mimi.CreatMimiToObj(result, out dcontantHeight);
+        MimiItem _item = Mimi._Mimi.CreatMimiToObj(param, out dcontantHeight);
 
 
         if (Mimi._Mimi._MimiContainer[containerIdx].MimiItem.Count > startindex + 1)
