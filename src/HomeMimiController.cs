@@ -130,20 +130,20 @@ public class HomeMimiController : MonoBehaviour
 
             _item = Mimi._Mimi.CreatMimiToObj(param, out dcontantHeight);
 
-            Vector3 itemTransform = Vector3.zero;
+            Vector3 itemPosition = Vector3.zero;
             if (mimiItemIndex == 0)//晚于目前所有数据中的创建时间，默认放在第一条;
             {
-                itemTransform = Vector3.zero;
+                itemPosition = Vector3.zero;
             }
             else if (mimiItemIndex == Mimi._Mimi._MimiContainer[containerIdx].MimiItem.Count - 1)//早于目前所有数据中的创建时间,默认放在最后;
             {
-                itemTransform = Mimi._Mimi._MimiContainer[containerIdx].MimiItem[mimiItemIndex - 1].MMTransform.localPosition - new Vector3(0, Mimi._Mimi._MimiContainer[containerIdx].MimiItem[mimiItemIndex - 1].MMUT.height + 20, 0);
+                itemPosition = Mimi._Mimi._MimiContainer[containerIdx].MimiItem[mimiItemIndex - 1].MMTransform.localPosition - new Vector3(0, Mimi._Mimi._MimiContainer[containerIdx].MimiItem[mimiItemIndex - 1].MMUT.height + 20, 0);
             }
             else
             {//介于当前数据的创建时间之间，进行判断时间放置位置#;
-                itemTransform = Mimi._Mimi._MimiContainer[containerIdx].MimiItem[mimiItemIndex + 1].MMTransform.localPosition;
+                itemPosition = Mimi._Mimi._MimiContainer[containerIdx].MimiItem[mimiItemIndex + 1].MMTransform.localPosition;
             }
-            _item.MMTransform.localPosition = itemTransform;
+            _item.MMTransform.localPosition = itemPosition;
 
             itemCount = Mimi._Mimi._MimiContainer[containerIdx].MimiItem.Count;
             for (int i = mimiItemIndex + 1; i < itemCount; i++)
