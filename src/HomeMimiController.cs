@@ -72,7 +72,7 @@ public class HomeMimiController : MonoBehaviour
     /// <param name="fromDB"></param>
     void CreateItemToList(Dictionary<string, object> itemDict, bool fromDB = false)
     {
-        int dcontantHeight = 0;
+        int contentHeight = 0;
         MimiItem _item = null;
         try
         {
@@ -128,7 +128,7 @@ public class HomeMimiController : MonoBehaviour
             param.deleteHandle = deleteFinished;
             param.ReFreshPosHandle = OnRefreshScollListPos;
 
-            _item = Mimi._Mimi.CreatMimiToObj(param, out dcontantHeight);
+            _item = Mimi._Mimi.CreatMimiToObj(param, out contentHeight);
 
             Vector3 itemPosition = Vector3.zero;
             if (mimiItemIndex == 0)//晚于目前所有数据中的创建时间，默认放在第一条;
@@ -148,7 +148,7 @@ public class HomeMimiController : MonoBehaviour
             itemCount = Mimi._Mimi._MimiContainer[containerIdx].MimiItem.Count;
             for (int i = mimiItemIndex + 1; i < itemCount; i++)
             {
-                Mimi._Mimi._MimiContainer[containerIdx].MimiItem[i].MMTransform.localPosition -= new Vector3(0, dcontantHeight, 0);
+                Mimi._Mimi._MimiContainer[containerIdx].MimiItem[i].MMTransform.localPosition -= new Vector3(0, contentHeight, 0);
             }
             _item.SetData();
             //查看数据库中是否存在有待发表的未删除任务
@@ -186,7 +186,7 @@ public class HomeMimiController : MonoBehaviour
         {
             return;
         }
-        int dcontantHeight = 0;
+        int contentHeight = 0;
         int mimiIndex = Mimi._Mimi.AddData("-1", itemDict["ID"].ToString(), itemDict, true);
         CMimiParameter param = new CMimiParameter();
 
@@ -204,7 +204,7 @@ public class HomeMimiController : MonoBehaviour
             }
         };
 
-        MimiItem _item = Mimi._Mimi.CreatMimiToObj(param, out dcontantHeight);
+        MimiItem _item = Mimi._Mimi.CreatMimiToObj(param, out contentHeight);
 
 
         if (Mimi._Mimi._MimiContainer[containerIdx].MimiItem.Count > startindex + 1)
@@ -213,7 +213,7 @@ public class HomeMimiController : MonoBehaviour
             int itemCount = Mimi._Mimi._MimiContainer[containerIdx].MimiItem.Count;
             for (int i = startindex + 1; i < itemCount; i++)
             {
-                Mimi._Mimi._MimiContainer[containerIdx].MimiItem[i].MMTransform.localPosition -= new Vector3(0, dcontantHeight, 0);
+                Mimi._Mimi._MimiContainer[containerIdx].MimiItem[i].MMTransform.localPosition -= new Vector3(0, contentHeight, 0);
             }
         }
         else if (startindex > 0)//放在最后
