@@ -432,8 +432,8 @@ public class HomeMimiController : MonoBehaviour
                 }
                 else if (Mimi._Mimi._MimiContainer[containerIdx].MimiItem.Count > 0)
                 {
-                    DateTime _topCreateTime = Mimi._Mimi._MimiContainer[containerIdx].MimiItem[Mimi._Mimi._MimiContainer[containerIdx].MimiItem.Count - 1]._thisData.CreateTime;
-                    DataTable uptable = DBHelper.Instance.GetUploadMimi(new DateTime(1970, 1, 1), _topCreateTime);
+                    DateTime _tailCreateTime = Mimi._Mimi._MimiContainer[containerIdx].MimiItem[Mimi._Mimi._MimiContainer[containerIdx].MimiItem.Count - 1]._thisData.CreateTime;
+                    DataTable uptable = DBHelper.Instance.GetUploadMimi(new DateTime(1970, 1, 1), _tailCreateTime);
                     int index = 0;
                     int dCount = uptable.Rows.Count;
                     while (index < dCount)
