@@ -16,7 +16,7 @@ public class Like
         request.AddField("token", User._User.Token);
         request.AddField("friendId", uid);
         request.AddField("dynamicId", did);
-        request.AddField("content", ""); ;
+        request.AddField("content", "");
         request.AddField("commentType", ((int)CommentType.LikeType).ToString());
         request.Send();
     }
