@@ -22,8 +22,7 @@ public class MessageManager : MonoBehaviour {
 		for (int i = 0; i < transform.childCount-1; i++) {
 			transform.GetChild(i).gameObject.SetActive(false);
 		}
-		string name = UIButton.current.name.Split('_') [1];
-		CurrentName = name;
+		CurrentName = UIButton.current.name.Split('_') [1];
 		BtnReturn.gameObject.SetActive(true);
 	}
 
