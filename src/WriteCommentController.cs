@@ -64,7 +64,7 @@ public class WriteCommentController : MonoBehaviour
             req.AddField("friendId", _TargetDynamicUserID);
             req.AddField("dynamicId", _TargetDynamicID);
             req.AddField("content", MMUtils._MRegex.RemoveEmoji(_ContentInput.value));
-            req.AddField("commentType", 2.ToString());
+            req.AddField("commentType", ((int)CommentType.Comment).ToString());
             req.Send();
         }
         else
