@@ -667,7 +667,7 @@ public class Mimi : MonoBehaviour
 					sbder.Insert(0,"file:///");
 				}
 				
-				Task spam = new Task(PhotoController.Instance.LoadTexture(sbder.ToString(), uitex[0], () =>
+				new Task(PhotoController.Instance.LoadTexture(sbder.ToString(), uitex[0], () =>
 				                                                          
 				                                                          {
 					uitex[markerIndex].mainTexture.name = 0.ToString();
@@ -701,7 +701,7 @@ public class Mimi : MonoBehaviour
 		}
 		else
 		{
-			Task spam = new Task(LoadMarker(markerType,_MimiMarkerIndex, localPath, id, markerIndex, markerUrl, postfixStr, uitex, finishedCallBack), true);
+			new Task(LoadMarker(markerType,_MimiMarkerIndex, localPath, id, markerIndex, markerUrl, postfixStr, uitex, finishedCallBack), true);
 		}
 	}
 	//未加载过增强现实接口并不会返回鉴别地址,只适用在详情页
@@ -833,7 +833,7 @@ public class Mimi : MonoBehaviour
 				{
 					Dictionary<string, object> detailDict = Json.Deserialize( resp.DataAsText ) as Dictionary<string, object>;
 					string[] marker = {detailDict["discernImg"].ToString().Split(',')[0]};
-					Task spam = new Task(LoadMarker(markerType,_MimiMarkerIndex, localPath, id, 0, marker, postfixStr, new UITexture[]{uitex}, finishedCallBack), true);
+					new Task(LoadMarker(markerType,_MimiMarkerIndex, localPath, id, 0, marker, postfixStr, new UITexture[]{uitex}, finishedCallBack), true);
 				}
 				else
 				{
@@ -846,7 +846,7 @@ public class Mimi : MonoBehaviour
 		else//控件化存储
 		{
 			string[] marker = {markerURL.Split(',')[0]};
-			Task spam = new Task(LoadMarker(markerType,_MimiMarkerIndex, localPath, id, 0, marker, postfixStr, new UITexture[]{uitex}, finishedCallBack), true);
+			new Task(LoadMarker(markerType,_MimiMarkerIndex, localPath, id, 0, marker, postfixStr, new UITexture[]{uitex}, finishedCallBack), true);
 		}
 
 	}
@@ -889,7 +889,7 @@ public class Mimi : MonoBehaviour
 			if(File.Exists(sbder.ToString()))
 			{
 				sbder.Insert(0,"file:///");
-				Task spam = new Task(PhotoController.Instance.LoadTexture(sbder.ToString(), uitex, () =>
+				new Task(PhotoController.Instance.LoadTexture(sbder.ToString(), uitex, () =>
 				{
 					uitex.mainTexture.name = 0.ToString();
 					SetTexureStretch(uitex);
@@ -935,7 +935,7 @@ public class Mimi : MonoBehaviour
 			if(Application.internetReachability != NetworkReachability.NotReachable && markerUrl[markerIndex] != "null")
 			{
 				sbder.Remove(0,localPath.Length);
-				Task spam = new Task(PhotoController.Instance.LoadTexture(markerUrl[markerIndex] + postfixStr, localPath, sbder.ToString(), uiTex[markerIndex], () =>
+				new Task(PhotoController.Instance.LoadTexture(markerUrl[markerIndex] + postfixStr, localPath, sbder.ToString(), uiTex[markerIndex], () =>
 				
 				{
 					uiTex[markerIndex].mainTexture.name = markerIndex.ToString();
@@ -955,7 +955,7 @@ public class Mimi : MonoBehaviour
 					markerIndex++;
 					if(markerIndex < markerUrl.Length)
 					{
-						Task spam1 = new Task(LoadMarker(type,_MimiMarkerIndex, localPath, id, markerIndex, markerUrl, postfixStr, uiTex, finishedCallBack), true);
+						new Task(LoadMarker(type,_MimiMarkerIndex, localPath, id, markerIndex, markerUrl, postfixStr, uiTex, finishedCallBack), true);
 					}
 					else if(finishedCallBack != null)
 					{
@@ -982,7 +982,7 @@ public class Mimi : MonoBehaviour
 				sbder.Insert(0,"file:///");
 			}
 			
-			Task spam = new Task(PhotoController.Instance.LoadTexture(sbder.ToString(), uiTex[markerIndex], () =>
+			new Task(PhotoController.Instance.LoadTexture(sbder.ToString(), uiTex[markerIndex], () =>
 			{
 				SetTexureStretch(uiTex[markerIndex]);
 				switch(type)
@@ -1000,7 +1000,7 @@ public class Mimi : MonoBehaviour
 				markerIndex++;
 				if(markerIndex < markerUrl.Length)
 				{
-					Task spam1 = new Task(LoadMarker(type,_MimiMarkerIndex, localPath, id, markerIndex, markerUrl, postfixStr, uiTex, finishedCallBack), true);
+					new Task(LoadMarker(type,_MimiMarkerIndex, localPath, id, markerIndex, markerUrl, postfixStr, uiTex, finishedCallBack), true);
 				}
 				else if(finishedCallBack != null)
 				{
