@@ -427,7 +427,6 @@ public class Mimi : MonoBehaviour
 			{
 				string xml = File.ReadAllText(sbder.ToString());
 				xmlDoc.LoadXml(xml);
-				XmlNodeList contentNodeList = xmlDoc.DocumentElement.ChildNodes;
 				XmlNodeList _NodeList = xmlDoc.SelectNodes("//dynamic");
 				callback(1,_NodeList);
 			}
@@ -445,7 +444,6 @@ public class Mimi : MonoBehaviour
 			{
 				string xml = File.ReadAllText(sbder.ToString());
 				xmlDoc.LoadXml(xml);
-				XmlNodeList contentNodeList = xmlDoc.DocumentElement.ChildNodes;
 				XmlNodeList _NodeList = xmlDoc.SelectNodes("//dynamic");
 				callback(1,_NodeList);
 			}
@@ -469,7 +467,6 @@ public class Mimi : MonoBehaviour
 			{
 				string xml = File.ReadAllText(sbder.ToString());
 				xmlDoc.LoadXml(xml);
-				XmlNodeList contentNodeList = xmlDoc.DocumentElement.ChildNodes;
 				XmlNodeList _NodeList = xmlDoc.SelectNodes("//dynamic");
 				callback(1,_NodeList);
 			}
@@ -487,7 +484,6 @@ public class Mimi : MonoBehaviour
 			{
 				string xml = File.ReadAllText(sbder.ToString());
 				xmlDoc.LoadXml(xml);
-				XmlNodeList contentNodeList = xmlDoc.DocumentElement.ChildNodes;
 				XmlNodeList _NodeList = xmlDoc.SelectNodes("//dynamic");
 				callback(1,_NodeList);
 			}
@@ -509,7 +505,6 @@ public class Mimi : MonoBehaviour
 		{
 			string xml = File.ReadAllText(sbder.ToString());
 			xmlDoc.LoadXml(xml);
-			XmlNodeList contentNodeList = xmlDoc.DocumentElement.ChildNodes;
 			XmlNodeList _NodeList = xmlDoc.SelectNodes("//dynamic");
 			callback(1,_NodeList);
 		}
