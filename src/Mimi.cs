@@ -397,7 +397,6 @@ public class Mimi : MonoBehaviour
 		_MimiData[mimiIndex] = reFreshData;
 		if(_MimiContainer == null)
 			return;
-		int containerIndex = _Mimi._MimiContainer.Count;
 		for(int i = 0 ; i < _Mimi._MimiContainer.Count;i++)
 		{
 			_Mimi._MimiContainer[i].AddUpdate(reFreshData);
@@ -406,7 +405,6 @@ public class Mimi : MonoBehaviour
 	public void OnRefreshMimi(string userid ,MimiData reFreshData , int mimiIndex)
 	{
 		_MimiData[mimiIndex] = reFreshData;
-		int containerIndex = _Mimi._MimiContainer.Count;
 		for(int i = 0 ; i < _Mimi._MimiContainer.Count;i++)
 		{
 			_Mimi._MimiContainer[i].AddUpdate(reFreshData);
