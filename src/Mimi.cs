@@ -319,12 +319,12 @@ public class Mimi : MonoBehaviour
 	public void DeleteItemFromAllContainer(MimiItem deleteItem)
 	{
 		int freashpos = deleteItem.MMUT.height + 20;//刷新的位置(+20)
-		int containerIndex = _Mimi._MimiContainer.Count;
+		int containerCount = _Mimi._MimiContainer.Count;
 		//检查转发
 		if(!MMTypeSupervise.IsForward(deleteItem._thisData.Type) && deleteItem._thisData.ID == deleteItem._thisData.OriginalID)//删除原始微米
 		{
 			int refreashMiti = 0;
-			for (int i = 0; i < containerIndex; i++)
+			for (int i = 0; i < containerCount; i++)
 			{
 				List<MimiItem> refreashItemList = _Mimi._MimiContainer[i].MimiItem.FindAll( (MimiItem o) => { return MMTypeSupervise.IsForward(o._thisData.Type) && o._thisData.OriginalID == deleteItem._MimiID;});
 				refreashMiti = refreashItemList.Count;
@@ -338,7 +338,7 @@ public class Mimi : MonoBehaviour
 			
 
 		}
-		for(int i = 0 ; i < containerIndex;i++)
+		for(int i = 0 ; i < containerCount;i++)
 		{
 			int deleteContainerIndex = _Mimi._MimiContainer[i].MimiItem.FindIndex((MimiItem o) => { return o._MimiID == deleteItem._MimiID && o._thisData.UID == deleteItem._thisData.UID; });
 			if(deleteContainerIndex == -1)
@@ -385,8 +385,8 @@ public class Mimi : MonoBehaviour
 		_MimiData[index] = reFreshData;
 		if(_MimiContainer == null)
 			return;
-		int containerIndex = _Mimi._MimiContainer.Count;
-		for(int i = 0 ; i < containerIndex;i++)
+		int containerCount = _Mimi._MimiContainer.Count;
+		for(int i = 0 ; i < containerCount;i++)
 		{
 			//刷新消息
 			_Mimi._MimiContainer[i].AddUpdate(reFreshData);
