@@ -323,16 +323,16 @@ public class Mimi : MonoBehaviour
 		//检查转发
 		if(!MMTypeSupervise.IsForward(deleteItem._thisData.Type) && deleteItem._thisData.ID == deleteItem._thisData.OriginalID)//删除原始微米
 		{
-			int refreashMiti = 0;
+			int forwardCount = 0;
 			for (int i = 0; i < containerCount; i++)
 			{
 				List<MimiItem> refreashItemList = _Mimi._MimiContainer[i].MimiItem.FindAll( (MimiItem o) => { return MMTypeSupervise.IsForward(o._thisData.Type) && o._thisData.OriginalID == deleteItem._MimiID;});
-				refreashMiti = refreashItemList.Count;
-				for (int j = 0; j < refreashMiti; j++)
+				forwardCount = refreashItemList.Count;
+				for (int j = 0; j < forwardCount; j++)
 				{
-					MimiData _tmimiData1 = _MimiData.Find(o=>o.ID==refreashItemList[j]._MimiID);
-					_tmimiData1.OriginalIsExist = false;
-					_Mimi._MimiContainer[i].AddUpdate(_tmimiData1);
+					MimiData forwardData = _MimiData.Find(o=>o.ID==refreashItemList[j]._MimiID);
+					forwardData.OriginalIsExist = false;
+					_Mimi._MimiContainer[i].AddUpdate(forwardData);
 				}
 			}
 			
