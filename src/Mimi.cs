@@ -414,16 +414,16 @@ public class Mimi : MonoBehaviour
 	#region Xml内容获取
 	public void GetXmlContent(string id,string uid, int mimiDataIndex , Action<int,XmlNodeList> callback)
 	{
-		StringBuilder sbder = new StringBuilder();
+		StringBuilder pathBuilder = new StringBuilder();
 		if(id == "-1")//服务器未获取ID(说明为本地微米)
 		{
-			sbder.Append(MMUtils._MPath.LocalUploadResPath);
-			sbder.Append("Content/");
-			sbder.Append(uid);
-			sbder.Append("Upload.xml");
-			if(File.Exists(sbder.ToString()))
+			pathBuilder.Append(MMUtils._MPath.LocalUploadResPath);
+			pathBuilder.Append("Content/");
+			pathBuilder.Append(uid);
+			pathBuilder.Append("Upload.xml");
+			if(File.Exists(pathBuilder.ToString()))
 			{
-				string xml = File.ReadAllText(sbder.ToString());
+				string xml = File.ReadAllText(pathBuilder.ToString());
 				xmlDoc.LoadXml(xml);
 				XmlNodeList _NodeList = xmlDoc.SelectNodes("//dynamic");
 				callback(1,_NodeList);
@@ -435,12 +435,12 @@ public class Mimi : MonoBehaviour
 		}
 		else
 		{
-			sbder.Append(MMUtils._MPath.LocalDynamicContentPath);
-			sbder.Append(id);
-			sbder.Append(".mimi");
-			if(File.Exists(sbder.ToString()))
+			pathBuilder.Append(MMUtils._MPath.LocalDynamicContentPath);
+			pathBuilder.Append(id);
+			pathBuilder.Append(".mimi");
+			if(File.Exists(pathBuilder.ToString()))
 			{
-				string xml = File.ReadAllText(sbder.ToString());
+				string xml = File.ReadAllText(pathBuilder.ToString());
 				xmlDoc.LoadXml(xml);
 				XmlNodeList _NodeList = xmlDoc.SelectNodes("//dynamic");
 				callback(1,_NodeList);
@@ -454,16 +454,16 @@ public class Mimi : MonoBehaviour
 	
 	public void GetXmlContent(string id ,string uid , string content/*服务器路径*/, Action<int,XmlNodeList> callback)
 	{
-		StringBuilder sbder = new StringBuilder();
+		StringBuilder pathBuilder = new StringBuilder();
 		if(id == "-1")//服务器未获取ID(说明为本地微米)
 		{
-			sbder.Append(MMUtils._MPath.LocalUploadResPath);
-			sbder.Append("Content/");
-			sbder.Append(uid);
-			sbder.Append("Upload.xml");
-			if(File.Exists(sbder.ToString()))
+			pathBuilder.Append(MMUtils._MPath.LocalUploadResPath);
+			pathBuilder.Append("Content/");
+			pathBuilder.Append(uid);
+			pathBuilder.Append("Upload.xml");
+			if(File.Exists(pathBuilder.ToString()))
 			{
-				string xml = File.ReadAllText(sbder.ToString());
+				string xml = File.ReadAllText(pathBuilder.ToString());
 				xmlDoc.LoadXml(xml);
 				XmlNodeList _NodeList = xmlDoc.SelectNodes("//dynamic");
 				callback(1,_NodeList);
@@ -475,12 +475,12 @@ public class Mimi : MonoBehaviour
 		}
 		else
 		{
-			sbder.Append(MMUtils._MPath.LocalDynamicContentPath);
-			sbder.Append(id);
-			sbder.Append(".mimi");
-			if(File.Exists(sbder.ToString()))
+			pathBuilder.Append(MMUtils._MPath.LocalDynamicContentPath);
+			pathBuilder.Append(id);
+			pathBuilder.Append(".mimi");
+			if(File.Exists(pathBuilder.ToString()))
 			{
-				string xml = File.ReadAllText(sbder.ToString());
+				string xml = File.ReadAllText(pathBuilder.ToString());
 				xmlDoc.LoadXml(xml);
 				XmlNodeList _NodeList = xmlDoc.SelectNodes("//dynamic");
 				callback(1,_NodeList);
@@ -494,14 +494,14 @@ public class Mimi : MonoBehaviour
 
 	public void GetXmlContent(string uid, Action<int, XmlNodeList> callback)
 	{
-		StringBuilder sbder = new StringBuilder();
-		sbder.Append(MMUtils._MPath.LocalUploadResPath);
-		sbder.Append("Content/");
-		sbder.Append(uid);
-		sbder.Append("Upload.xml");
-		if (File.Exists(sbder.ToString()))
+		StringBuilder pathBuilder = new StringBuilder();
+		pathBuilder.Append(MMUtils._MPath.LocalUploadResPath);
+		pathBuilder.Append("Content/");
+		pathBuilder.Append(uid);
+		pathBuilder.Append("Upload.xml");
+		if (File.Exists(pathBuilder.ToString()))
 		{
-			string xml = File.ReadAllText(sbder.ToString());
+			string xml = File.ReadAllText(pathBuilder.ToString());
 			xmlDoc.LoadXml(xml);
 			XmlNodeList _NodeList = xmlDoc.SelectNodes("//dynamic");
 			callback(1,_NodeList);
@@ -644,23 +644,23 @@ public class Mimi : MonoBehaviour
 		}
 		if(uid != "-1")
 		{
-			StringBuilder sbder = new StringBuilder();
-			sbder.Append(MMUtils._MPath.LocalUploadResPath);
-			sbder.Append("Marker/");
-			sbder.Append(uid);
-			sbder.Append(".png");
-			if(File.Exists(sbder.ToString()))
+			StringBuilder pathBuilder = new StringBuilder();
+			pathBuilder.Append(MMUtils._MPath.LocalUploadResPath);
+			pathBuilder.Append("Marker/");
+			pathBuilder.Append(uid);
+			pathBuilder.Append(".png");
+			if(File.Exists(pathBuilder.ToString()))
 			{
 				if(UnityEngine.Application.platform == RuntimePlatform.Android || UnityEngine.Application.platform == RuntimePlatform.IPhonePlayer)
 				{
-					sbder.Insert(0,"file://");
+					pathBuilder.Insert(0,"file://");
 				}
 				else
 				{
-					sbder.Insert(0,"file:///");
+					pathBuilder.Insert(0,"file:///");
 				}
 				
-				new Task(PhotoController.Instance.LoadTexture(sbder.ToString(), uitex[0], () =>
+				new Task(PhotoController.Instance.LoadTexture(pathBuilder.ToString(), uitex[0], () =>
 				                                                          
 				                                                          {
 					uitex[markerIndex].mainTexture.name = 0.ToString();
@@ -874,15 +874,15 @@ public class Mimi : MonoBehaviour
 		}
 		else
 		{
-			StringBuilder sbder = new StringBuilder();
-			sbder.Append(MMUtils._MPath.LocalUploadResPath);
-			sbder.Append("Marker/");
-			sbder.Append(uid);
-			sbder.Append(".png");
-			if(File.Exists(sbder.ToString()))
+			StringBuilder pathBuilder = new StringBuilder();
+			pathBuilder.Append(MMUtils._MPath.LocalUploadResPath);
+			pathBuilder.Append("Marker/");
+			pathBuilder.Append(uid);
+			pathBuilder.Append(".png");
+			if(File.Exists(pathBuilder.ToString()))
 			{
-				sbder.Insert(0,"file:///");
-				new Task(PhotoController.Instance.LoadTexture(sbder.ToString(), uitex, () =>
+				pathBuilder.Insert(0,"file:///");
+				new Task(PhotoController.Instance.LoadTexture(pathBuilder.ToString(), uitex, () =>
 				{
 					uitex.mainTexture.name = 0.ToString();
 					SetTexureStretch(uitex);
@@ -916,19 +916,19 @@ public class Mimi : MonoBehaviour
 	public IEnumerator LoadMarker(MarkerType type,int _MimiMarkerIndex , string localPath, string id, int markerIndex, string[] markerUrl, string postfixStr, UITexture[] uiTex, Action<int> finishedCallBack)
 	{
 		yield return new WaitForEndOfFrame();
-		StringBuilder sbder = new StringBuilder();
-		sbder.Append( localPath );
-		sbder.Append( id );
-		sbder.Append( "_" );
-		sbder.Append( markerIndex );
-		sbder.Append( ".mimi" );
-		if(!File.Exists(sbder.ToString()))
+		StringBuilder pathBuilder = new StringBuilder();
+		pathBuilder.Append( localPath );
+		pathBuilder.Append( id );
+		pathBuilder.Append( "_" );
+		pathBuilder.Append( markerIndex );
+		pathBuilder.Append( ".mimi" );
+		if(!File.Exists(pathBuilder.ToString()))
 		{
 			
 			if(Application.internetReachability != NetworkReachability.NotReachable && markerUrl[markerIndex] != "null")
 			{
-				sbder.Remove(0,localPath.Length);
-				new Task(PhotoController.Instance.LoadTexture(markerUrl[markerIndex] + postfixStr, localPath, sbder.ToString(), uiTex[markerIndex], () =>
+				pathBuilder.Remove(0,localPath.Length);
+				new Task(PhotoController.Instance.LoadTexture(markerUrl[markerIndex] + postfixStr, localPath, pathBuilder.ToString(), uiTex[markerIndex], () =>
 				
 				{
 					uiTex[markerIndex].mainTexture.name = markerIndex.ToString();
@@ -968,14 +968,14 @@ public class Mimi : MonoBehaviour
 		{
 			if(Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
 			{
-				sbder.Insert(0,"file://");
+				pathBuilder.Insert(0,"file://");
 			}
 			else
 			{
-				sbder.Insert(0,"file:///");
+				pathBuilder.Insert(0,"file:///");
 			}
 			
-			new Task(PhotoController.Instance.LoadTexture(sbder.ToString(), uiTex[markerIndex], () =>
+			new Task(PhotoController.Instance.LoadTexture(pathBuilder.ToString(), uiTex[markerIndex], () =>
 			{
 				SetTexureStretch(uiTex[markerIndex]);
 				switch(type)
