@@ -561,7 +561,7 @@ public class Mimi : MonoBehaviour
 			_MimiMarker.Add(new MimiMarker(id,uid,new List<Texture2D>(),new List<Texture2D>(),new List<Texture2D>()));
 			_MimiMarkerIndex = _MimiMarker.Count - 1;
 		}
-		bool isBackSequence = false;
+		bool isCached = false;
 		string postfixStr = string.Empty;
 		string localPath = string.Empty;
 		int markerIndex = 0;
@@ -574,8 +574,8 @@ public class Mimi : MonoBehaviour
 				markerIndex = 0;
 				while(markerIndex < count)
 				{
-					isBackSequence = _MimiMarker[_MimiMarkerIndex].MarkerTex.Count > markerIndex;
-					if(isBackSequence)
+					isCached = _MimiMarker[_MimiMarkerIndex].MarkerTex.Count > markerIndex;
+					if(isCached)
 					{
 						uitex[markerIndex].mainTexture = _MimiMarker[_MimiMarkerIndex].MarkerTex[markerIndex];
 						SetTexureStretch(uitex[markerIndex]);
@@ -586,7 +586,7 @@ public class Mimi : MonoBehaviour
 					}
 					markerIndex++;
 				}
-				if(isBackSequence && finishedCallBack != null)
+				if(isCached && finishedCallBack != null)
 				{
 					finishedCallBack(1);
 				}
@@ -597,8 +597,8 @@ public class Mimi : MonoBehaviour
 				markerIndex = 0;
 				while(markerIndex < count)
 				{
-					isBackSequence = _MimiMarker[_MimiMarkerIndex].PreviewTex.Count > markerIndex;
-					if(isBackSequence)
+					isCached = _MimiMarker[_MimiMarkerIndex].PreviewTex.Count > markerIndex;
+					if(isCached)
 					{
 						uitex[markerIndex].mainTexture = _MimiMarker[_MimiMarkerIndex].PreviewTex[markerIndex];
 						SetTexureStretch(uitex[markerIndex]);
@@ -609,7 +609,7 @@ public class Mimi : MonoBehaviour
 					}
 					markerIndex++;
 				}
-				if(isBackSequence && finishedCallBack != null)
+				if(isCached && finishedCallBack != null)
 				{	
 					finishedCallBack(1);
 				}
@@ -620,8 +620,8 @@ public class Mimi : MonoBehaviour
 				markerIndex = 0;
 				while(markerIndex < count)
 				{
-					isBackSequence = _MimiMarker[_MimiMarkerIndex].ThumbnailTex.Count > markerIndex;
-					if(isBackSequence)
+					isCached = _MimiMarker[_MimiMarkerIndex].ThumbnailTex.Count > markerIndex;
+					if(isCached)
 					{
 						uitex[markerIndex].mainTexture = _MimiMarker[_MimiMarkerIndex].ThumbnailTex[markerIndex];
 						SetTexureStretch(uitex[markerIndex]);
@@ -632,13 +632,13 @@ public class Mimi : MonoBehaviour
 					}
 					markerIndex++;
 				}
-				if(isBackSequence && finishedCallBack != null)
+				if(isCached && finishedCallBack != null)
 				{
 					finishedCallBack(1);
 				}
 			break;
 		}
-		if(isBackSequence)
+		if(isCached)
 		{
 			return;
 		}
@@ -706,7 +706,7 @@ public class Mimi : MonoBehaviour
 			_MimiMarker.Add(new MimiMarker(id,"-1",new List<Texture2D>(),new List<Texture2D>(),new List<Texture2D>()));
 			_MimiMarkerIndex = _MimiMarker.Count - 1;
 		}
-		bool isBackSequence = false;
+		bool isCached = false;
 		string postfixStr = string.Empty;
 		string localPath = string.Empty;
 		switch(markerType)
@@ -716,13 +716,13 @@ public class Mimi : MonoBehaviour
 			postfixStr = MarkerZoomStr;
 			try
 			{
-				isBackSequence = _MimiMarker[_MimiMarkerIndex].MarkerTex[0];
+				isCached = _MimiMarker[_MimiMarkerIndex].MarkerTex[0];
 			}
 			catch
 			{
-				isBackSequence = false;
+				isCached = false;
 			}
-			if(isBackSequence)
+			if(isCached)
 			{
 				
 				uitex.mainTexture = _MimiMarker[_MimiMarkerIndex].MarkerTex[0];
@@ -739,13 +739,13 @@ public class Mimi : MonoBehaviour
 			postfixStr = type.Contains("LBS") ? MarkerPreviewZoomStr : MarkerPreviewZoomStr + WatermarkStr;
 			try
 			{
-				isBackSequence = _MimiMarker[_MimiMarkerIndex].PreviewTex[0];
+				isCached = _MimiMarker[_MimiMarkerIndex].PreviewTex[0];
 			}
 			catch
 			{
-				isBackSequence = false;
+				isCached = false;
 			}
-			if(isBackSequence)
+			if(isCached)
 			{
 				
 				uitex.mainTexture = _MimiMarker[_MimiMarkerIndex].PreviewTex[0];
@@ -763,13 +763,13 @@ public class Mimi : MonoBehaviour
 			postfixStr = MarkerThumbnailZoomStr;
 			try
 			{
-				isBackSequence = _MimiMarker[_MimiMarkerIndex].ThumbnailTex[0];
+				isCached = _MimiMarker[_MimiMarkerIndex].ThumbnailTex[0];
 			}
 			catch
 			{
-				isBackSequence = false;
+				isCached = false;
 			}
-			if(isBackSequence)
+			if(isCached)
 			{
 				uitex.mainTexture = _MimiMarker[_MimiMarkerIndex].ThumbnailTex[0];
 				SetTexureStretch(uitex);
@@ -853,16 +853,16 @@ public class Mimi : MonoBehaviour
 			_MimiMarker.Add(new MimiMarker("-1",uid,new List<Texture2D>(),new List<Texture2D>(),new List<Texture2D>()));
 			_MimiMarkerIndex = _MimiMarker.Count - 1;
 		}
-		bool isBackSequence = false;
+		bool isCached = false;
 		try
 		{
-			isBackSequence = _MimiMarker[_MimiMarkerIndex].MarkerTex[0];
+			isCached = _MimiMarker[_MimiMarkerIndex].MarkerTex[0];
 		}
 		catch
 		{
-			isBackSequence = false;
+			isCached = false;
 		}
-		if(isBackSequence)
+		if(isCached)
 		{
 			uitex.mainTexture = _MimiMarker[_MimiMarkerIndex].MarkerTex[0];
 			SetTexureStretch(uitex);
