@@ -513,9 +513,9 @@ public class Mimi : MonoBehaviour
 	}
 	
 	//从网络下载xml
-	IEnumerator LoadXml(string fileName,string savePath,string saveFileName,Action<int,XmlNodeList> callback)
+	IEnumerator LoadXml(string url,string savePath,string saveFileName,Action<int,XmlNodeList> callback)
 	{
-		WWW wwwXml = new WWW(fileName);
+		WWW wwwXml = new WWW(url);
 		yield return wwwXml;
 		if(string.IsNullOrEmpty(wwwXml.error))
 		{
