@@ -238,7 +238,7 @@ public class MimiItem : MonoBehaviour
         if (!string.IsNullOrEmpty(desStr))
         {
             contentStr.Append("[333333]" + "[-]");
-            contentStr.Insert(0008, desStr);
+            contentStr.Insert(8, desStr);
         }
 
         contentStr.Append(Globe.GetTextFromUserData(remindUser));
