@@ -110,10 +110,10 @@ public class MimiItem : MonoBehaviour
     void RemoveForwardContent()
     {
         int tempHeight = MMForwardUT.height;
-        UILabel temp = _ForwardItem.transform.GetChild(0).GetComponent<UILabel>();
-        temp.text = "\n[333333]抱歉，该动态已被删除！[-]\n";
+        UILabel forwardLabel = _ForwardItem.transform.GetChild(0).GetComponent<UILabel>();
+        forwardLabel.text = "\n[333333]抱歉，该动态已被删除！[-]\n";
         _MarkerTexTran.gameObject.SetActive(false);
-        MMForwardUT.height = temp.height + 5;
+        MMForwardUT.height = forwardLabel.height + 5;
         _InitMarkerHeight = 0;
         int reduceHeight = tempHeight - MMForwardUT.height;
         _BottomActionTran.localPosition += new Vector3(0, reduceHeight);
