@@ -160,14 +160,14 @@ public class MimiItem : MonoBehaviour
 
             if (tHeight < _InitMarkerHeight)
             {
-                int t = _InitMarkerHeight - tHeight;
+                int reduceHeight = _InitMarkerHeight - tHeight;
                 if (ReFreshPosHandle != null)
-                    ReFreshPosHandle(_MimiID, _mimiType, t);
-                _BottomActionTran.localPosition += new Vector3(0, t);
-                _AddressItem.transform.localPosition += new Vector3(0, t);
-                MMUT.height -= t;
+                    ReFreshPosHandle(_MimiID, _mimiType, reduceHeight);
+                _BottomActionTran.localPosition += new Vector3(0, reduceHeight);
+                _AddressItem.transform.localPosition += new Vector3(0, reduceHeight);
+                MMUT.height -= reduceHeight;
                 if (_ForwardItem.activeSelf)
-                    MMForwardUT.height -= t;
+                    MMForwardUT.height -= reduceHeight;
             }
         }
         catch
