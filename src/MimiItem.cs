@@ -315,9 +315,7 @@ public class MimiItem : MonoBehaviour
             {
                 EventDelegate.Set(_btnPraise.onClick, () =>
                 {
-                    UIButton btn;
-                    btn = _btnPraise;
-                    btn.transform.FindChild("Checkmark").gameObject.SetActive(true);
+                    _btnPraise.transform.FindChild("Checkmark").gameObject.SetActive(true);
                     _btnReview.transform.FindChild("Checkmark").gameObject.SetActive(false);
                     _btnForward.transform.FindChild("Checkmark").gameObject.SetActive(false);
                     if (PraiseHandle != null)
