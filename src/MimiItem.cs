@@ -948,7 +948,7 @@ public class MimiItem : MonoBehaviour
         other.Add("PictureShareHandle", PictureShareHandle);
 
         arm.OParm = other;
-        ARSupervise s = new ARSupervise(arm, true);
+        new ARSupervise(arm, true);
     }
     #endregion
 
