@@ -897,14 +897,14 @@ public class MimiItem : MonoBehaviour
         mp.Content = new List<MiPackageContent>();
         for (int i = 0; i < _thisData.MarkerUrl.Length; i++)
         {
-            var t = new MiPackageContent();
-            t.ID = i.ToString();
-            t.Marker = _thisData.MarkerUrl[i];
-            t.Address = _thisData.Address;
-            t.LocalMarkerPath = _thisData.UID == "-1" ? MMUtils._MPath.LocalMarkerPath : MMUtils._MPath.LocalUploadResPath + "Marker/";
-            t.LocalMarkerName = _thisData.UID == "-1" ? _MimiID + "_" + i + ".mimi" : _thisData.UID + ".png";
+            var packageContent = new MiPackageContent();
+            packageContent.ID = i.ToString();
+            packageContent.Marker = _thisData.MarkerUrl[i];
+            packageContent.Address = _thisData.Address;
+            packageContent.LocalMarkerPath = _thisData.UID == "-1" ? MMUtils._MPath.LocalMarkerPath : MMUtils._MPath.LocalUploadResPath + "Marker/";
+            packageContent.LocalMarkerName = _thisData.UID == "-1" ? _MimiID + "_" + i + ".mimi" : _thisData.UID + ".png";
 
-            mp.Content.Add(t);
+            mp.Content.Add(packageContent);
         }
 
         arm.MPack = mp;
