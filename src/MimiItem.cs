@@ -961,14 +961,14 @@ public class MimiItem : MonoBehaviour
 
     public void MimiItem_TitleClicked()
     {
-        UILabel lable = UIButton.current.GetComponent<UILabel>();
-        if (lable != null)
+        UILabel label = UIButton.current.GetComponent<UILabel>();
+        if (label != null)
         {
-            string url = lable.GetMimiUrlAtPosition(UICamera.lastWorldPosition);
+            string url = label.GetMimiUrlAtPosition(UICamera.lastWorldPosition);
             if (!string.IsNullOrEmpty(url))
             {
-                string[] tarr = url.Split("@"[0]);
-                OnShowUserInfo(tarr[1], tarr[0]);
+                string[] parts = url.Split("@"[0]);
+                OnShowUserInfo(parts[1], parts[0]);
             }
             else
                 MimiItem_Review();
@@ -977,14 +977,14 @@ public class MimiItem : MonoBehaviour
 
     public void MimiItem_ForwardTitleClicked()
     {
-        UILabel lable = UIButton.current.GetComponent<UILabel>();
-        if (lable != null)
+        UILabel label = UIButton.current.GetComponent<UILabel>();
+        if (label != null)
         {
-            string url = lable.GetMimiUrlAtPosition(UICamera.lastWorldPosition);
+            string url = label.GetMimiUrlAtPosition(UICamera.lastWorldPosition);
             if (!string.IsNullOrEmpty(url))
             {
-                string[] tarr = url.Split("@"[0]);
-                OnShowUserInfo(tarr[1], tarr[0]);
+                string[] parts = url.Split("@"[0]);
+                OnShowUserInfo(parts[1], parts[0]);
             }
             else
                 MimiItem_ForwardReview();
