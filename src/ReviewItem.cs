@@ -210,8 +210,8 @@ public class ReviewItem : MonoBehaviour
             string url = currentlabel.GetMimiUrlAtPosition(UICamera.lastWorldPosition);
             if (!string.IsNullOrEmpty(url))
             {
-                string[] url_pars = url.Split(new char[] { '@' });
-                OnShowUserInfo(url_pars[1], url_pars[0]);
+                string[] parts = url.Split(new char[] { '@' });
+                OnShowUserInfo(parts[1], parts[0]);
             }
         }
     }
