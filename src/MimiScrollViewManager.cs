@@ -196,7 +196,7 @@ public class MimiScrollViewManager : MonoBehaviour {
                      else
                      {
                          remainIndex = 0;//新的一页接在后面，不覆盖已显示的
-                         numIndex = (int)numAll / 10;
+                         numIndex = numAll / 10;
                      }
 
                     for (startIndex = 0; startIndex < leng; startIndex++)
@@ -479,8 +479,8 @@ public class MimiScrollViewManager : MonoBehaviour {
                      }
                      else
                      {
-                         remainIndex = (int)numAll % leng;
-                         numIndex = (int)numAll / 10;
+                         remainIndex = numAll % leng;
+                         numIndex = numAll / 10;
                      }
 
                     for (int a = 0; a < leng; a++)
