@@ -938,7 +938,7 @@ public class MimiScrollViewManager : MonoBehaviour {
     {
         ShowSupervise._Instance.ShowCenterLoading(MainManagerController.GetUICamera.transform);
 
-        HTTPRequest httpResp = new HTTPRequest(new System.Uri(MMUtils._MPath.ServerRoot + "downPullByUser"),
+        HTTPRequest httpRequest = new HTTPRequest(new System.Uri(MMUtils._MPath.ServerRoot + "downPullByUser"),
             HTTPMethods.Post, (req, resp) =>
             {
                 bool result = false;
@@ -963,12 +963,12 @@ public class MimiScrollViewManager : MonoBehaviour {
                 ShowSupervise._Instance.CloseCenterLoading();
             });
 
-        httpResp.AddField("number", num);
-        httpResp.AddField("maxId", maxid);
-        httpResp.AddField("userId", userid);
-        httpResp.AddField("tokenId", User._User.Me.ID);
-        httpResp.AddField("token", User._User.Token);
-        httpResp.Send();
+        httpRequest.AddField("number", num);
+        httpRequest.AddField("maxId", maxid);
+        httpRequest.AddField("userId", userid);
+        httpRequest.AddField("tokenId", User._User.Me.ID);
+        httpRequest.AddField("token", User._User.Token);
+        httpRequest.Send();
     }
 
     /// <summary>
@@ -976,7 +976,7 @@ public class MimiScrollViewManager : MonoBehaviour {
     /// </summary>
     private  void GetUpPullByUser(string dynamicId, string num, string userid)
     {
-        HTTPRequest httpResp = new HTTPRequest(new System.Uri(MMUtils._MPath.ServerRoot + "upPullByUser"),
+        HTTPRequest httpRequest = new HTTPRequest(new System.Uri(MMUtils._MPath.ServerRoot + "upPullByUser"),
             HTTPMethods.Post, (req, resp) =>
             {
                 bool result = false;
@@ -1003,12 +1003,12 @@ public class MimiScrollViewManager : MonoBehaviour {
 
             });
 
-        httpResp.AddField("dynamicId", dynamicId);
-        httpResp.AddField("number", num);
-        httpResp.AddField("userId", userid);
+        httpRequest.AddField("dynamicId", dynamicId);
+        httpRequest.AddField("number", num);
+        httpRequest.AddField("userId", userid);
 
-        httpResp.AddField("tokenId", User._User.Me.ID);
-        httpResp.AddField("token", User._User.Token);
-        httpResp.Send();
+        httpRequest.AddField("tokenId", User._User.Me.ID);
+        httpRequest.AddField("token", User._User.Token);
+        httpRequest.Send();
     }
 }
