@@ -941,13 +941,13 @@ public class MimiScrollViewManager : MonoBehaviour {
         HTTPRequest httpRequest = new HTTPRequest(new System.Uri(MMUtils._MPath.ServerRoot + "downPullByUser"),
             HTTPMethods.Post, (req, resp) =>
             {
-                bool result = false;
+                bool isSuccess = false;
                 if(req.State == HTTPRequestStates.Finished && resp.IsSuccess)
                 {
-                    result = true;
+                    isSuccess = true;
                 }
 
-                if (result)
+                if (isSuccess)
                 {
                     List<object> dataList = Json.Deserialize(resp.DataAsText) as List<object>;
 
@@ -979,16 +979,16 @@ public class MimiScrollViewManager : MonoBehaviour {
         HTTPRequest httpRequest = new HTTPRequest(new System.Uri(MMUtils._MPath.ServerRoot + "upPullByUser"),
             HTTPMethods.Post, (req, resp) =>
             {
-                bool result = false;
+                bool isSuccess = false;
                 if(req.State == HTTPRequestStates.Finished && resp.IsSuccess)
                 {
-                    result = true;
+                    isSuccess = true;
                 }
 
                 if (resp != null)
                     Debug.Log(resp.DataAsText);
 
-                if (result)
+                if (isSuccess)
                 {
                     List<object> dataList = Json.Deserialize(resp.DataAsText) as List<object>;
 
