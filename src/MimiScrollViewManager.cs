@@ -855,9 +855,9 @@ public class MimiScrollViewManager : MonoBehaviour {
 
         CurrentIndex = index;
 
-        forcountn = itemList.Count;
+        forcount = itemList.Count;
 
-        for (int i = 0; i < forcountn; i++)
+        for (int i = 0; i < forcount; i++)
         {
             itemList[i].gameObject.SetActive(i < index - itemShowNum * 0.8f || i > index + itemShowNum * 0.8f ? 
                 false : true);
@@ -867,7 +867,7 @@ public class MimiScrollViewManager : MonoBehaviour {
 
     private int MimiContainerIdx = 0;
 
-    private int forcountn = 0;
+    private int forcount = 0;
 
 
     void OnDestroy()
