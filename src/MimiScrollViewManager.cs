@@ -101,8 +101,8 @@ public class MimiScrollViewManager : MonoBehaviour {
                 break;
 
             case MimiType.MyCollection:
-                string maxid2 = itemList.Count > 0 ? itemList[0].gameObject.name : "0";
-                MePage.GetMePage.GetDownPullByCollectionUser("10", maxid2, User._User.Me.ID);
+                string maxid = itemList.Count > 0 ? itemList[0].gameObject.name : "0";
+                MePage.GetMePage.GetDownPullByCollectionUser("10", maxid, User._User.Me.ID);
                 break;
 
             case MimiType.MissAsia:
