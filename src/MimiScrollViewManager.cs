@@ -886,8 +886,8 @@ public class MimiScrollViewManager : MonoBehaviour {
         maxValue -= moveHeight;
 
         //向上顶 向下移
-        int startIndex =itemList.Count;
-        for (int i = indexNum + 1; i < startIndex; i++)
+        int itemCount =itemList.Count;
+        for (int i = indexNum + 1; i < itemCount; i++)
         {
             itemList[i].transform.localPosition+=new Vector3(0,moveHeight,0);
         }
@@ -918,9 +918,9 @@ public class MimiScrollViewManager : MonoBehaviour {
 
         maxValue -= forHeight;
 
-        int startIndex = itemList.Count;
+        int itemCount = itemList.Count;
         //向前移
-        for (int i = indexNum + 1; i < startIndex; i++)
+        for (int i = indexNum + 1; i < itemCount; i++)
         {
             itemList[i].transform.localPosition += new Vector3(0, forHeight, 0);
         }
