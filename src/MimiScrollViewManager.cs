@@ -715,14 +715,14 @@ public class MimiScrollViewManager : MonoBehaviour {
 
     private void AddNewObjToList(int fid, MimiItem item, float nheight)
     {
-        int midLeng = 0;
+        int itemCount = 0;
         if (itemList.Count == 0 || fid > int.Parse(itemList[0].name))
         {
             item.transform.localPosition = Vector3.zero;
 
-            midLeng = itemList.Count;
+            itemCount = itemList.Count;
 
-            for (int i = 0; i < midLeng; i++)
+            for (int i = 0; i < itemCount; i++)
             {
                 itemList[i].transform.localPosition -= new Vector3(0, nheight, 0);
             }
@@ -738,9 +738,9 @@ public class MimiScrollViewManager : MonoBehaviour {
                 {
                     item.transform.localPosition = itemList[i].transform.localPosition;
 
-                    midLeng = itemList.Count;
+                    itemCount = itemList.Count;
 
-                    for (int j = i; j < midLeng; j++)
+                    for (int j = i; j < itemCount; j++)
                     {
                         itemList[j].transform.localPosition -= new Vector3(0, nheight, 0);
                     }
