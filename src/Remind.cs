@@ -50,12 +50,12 @@ public class Remind : MonoBehaviour
         {
             FindFriendsInput.value = string.Empty;
         }
-        int t = 0;
+        int row = 0;
         foreach (var item in friendsList)
         {
             item.gameObject.SetActive(true);
-            item.transform.localPosition = new Vector3(0, -t * ItemHeight, 0);
-            t++;
+            item.transform.localPosition = new Vector3(0, -row * ItemHeight, 0);
+            row++;
         }
         findList.Clear();
         IsFindResult = false;
@@ -250,14 +250,14 @@ public class Remind : MonoBehaviour
     /// </summary>
     public void OnFindFriendInputSubmit()
     {
-        int TempNum = 0;
+        int row = 0;
         if (string.IsNullOrEmpty(FindFriendsInput.value.Trim()))
         {
             foreach (var difriend in friendsList)
             {
                 difriend.gameObject.SetActive(true);
-                difriend.gameObject.transform.localPosition = new Vector3(0, -TempNum * ItemHeight, 0);
-                TempNum++;
+                difriend.gameObject.transform.localPosition = new Vector3(0, -row * ItemHeight, 0);
+                row++;
             }
             findList.Clear();
             IsFindResult = false;
@@ -269,8 +269,8 @@ public class Remind : MonoBehaviour
                 if (difriend._NickName.text.Contains(FindFriendsInput.value) || difriend._NickName.text.Contains(FindFriendsInput.value))
                 {
                     difriend.gameObject.SetActive(true);
-                    difriend.transform.localPosition = new Vector3(0, -TempNum * ItemHeight, 0);
-                    TempNum++;
+                    difriend.transform.localPosition = new Vector3(0, -row * ItemHeight, 0);
+                    row++;
                     findList.Add(difriend);
                 }
                 else
