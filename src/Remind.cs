@@ -253,10 +253,10 @@ public class Remind : MonoBehaviour
         int row = 0;
         if (string.IsNullOrEmpty(FindFriendsInput.value.Trim()))
         {
-            foreach (var difriend in friendsList)
+            foreach (var friendItem in friendsList)
             {
-                difriend.gameObject.SetActive(true);
-                difriend.gameObject.transform.localPosition = new Vector3(0, -row * ItemHeight, 0);
+                friendItem.gameObject.SetActive(true);
+                friendItem.gameObject.transform.localPosition = new Vector3(0, -row * ItemHeight, 0);
                 row++;
             }
             findList.Clear();
@@ -264,18 +264,18 @@ public class Remind : MonoBehaviour
         }
         else
         {
-            foreach (var difriend in friendsList)
+            foreach (var friendItem in friendsList)
             {
-                if (difriend._NickName.text.Contains(FindFriendsInput.value) || difriend._NickName.text.Contains(FindFriendsInput.value))
+                if (friendItem._NickName.text.Contains(FindFriendsInput.value) || friendItem._NickName.text.Contains(FindFriendsInput.value))
                 {
-                    difriend.gameObject.SetActive(true);
-                    difriend.transform.localPosition = new Vector3(0, -row * ItemHeight, 0);
+                    friendItem.gameObject.SetActive(true);
+                    friendItem.transform.localPosition = new Vector3(0, -row * ItemHeight, 0);
                     row++;
-                    findList.Add(difriend);
+                    findList.Add(friendItem);
                 }
                 else
                 {
-                    difriend.gameObject.SetActive(false);
+                    friendItem.gameObject.SetActive(false);
                 }
             }
             IsFindResult = true;
