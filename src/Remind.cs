@@ -201,9 +201,9 @@ public class Remind : MonoBehaviour
         {
         friendsItem = Instantiate(Resources.Load("Prefabs/RemindFriendsItem")) 
             as GameObject;
-        foreach (var gt in friendsItem.GetComponentsInChildren<Transform>())
+        foreach (var child in friendsItem.GetComponentsInChildren<Transform>())
         {
-            gt.gameObject.layer = Parent.gameObject.layer;
+            child.gameObject.layer = Parent.gameObject.layer;
         }
         EventDelegate.Set(friendsItem.GetComponent<RemindFriendsItem>()._SelectedToggle.onChange,OnRemindFriendsSelected);
         }
