@@ -32,7 +32,7 @@ public class Remind : MonoBehaviour
     public ScrollviewSupervise _ScrollviewSuperviseCtrl;//拖动列表控制
     private bool IsFindResult = false;
     float ItemHeight = 180;
-    private bool FromdDB = false;
+    private bool FromDB = false;
     public bool IsRecordLastData = false;
 
     private void OnEnable()
@@ -147,7 +147,7 @@ public class Remind : MonoBehaviour
         {
             IsSucceed = true;
         }
-        FromdDB = !IsSucceed;
+        FromDB = !IsSucceed;
         try
         {
             if (!IsSucceed)
@@ -213,7 +213,7 @@ public class Remind : MonoBehaviour
         friendsItem.transform.localPosition = new Vector3(0, -friendsList.Count * ItemHeight, 0);
         friendsList.Add(friendsItem.GetComponent<RemindFriendsItem>());
         friendsItem.name = friendsObj["id"].ToString();
-        friendsItem.GetComponent<RemindFriendsItem>().FillData(friendsObj, FromdDB);
+        friendsItem.GetComponent<RemindFriendsItem>().FillData(friendsObj, FromDB);
     }
 
     private void OnRemindFriendsSelected()
