@@ -191,11 +191,11 @@ public class Remind : MonoBehaviour
     void CreateFriendsItem(Dictionary<string, object> friendsObj)
     {
         GameObject friendsItem = null;
-        int num = friendsList.Count;
-        int extraObj = Parent.childCount - num; extraObj = extraObj < 0 ? 0 : extraObj;
+        int itemCount = friendsList.Count;
+        int extraObj = Parent.childCount - itemCount; extraObj = extraObj < 0 ? 0 : extraObj;
         if (extraObj>0)
         {
-            friendsItem = Parent.GetChild(num).gameObject;
+            friendsItem = Parent.GetChild(itemCount).gameObject;
         }
         else
         {
