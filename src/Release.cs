@@ -68,12 +68,12 @@ public class Release
     {
         ID = id;
         Title = title;
-        var temp = new string[remindList.Count];
+        var remindIds = new string[remindList.Count];
         for (int i = 0, length = remindList.Count; i < length; i++)
         {
-            temp[i] = (remindList[i] as Dictionary<string, object>)["id"].ToString();
+            remindIds[i] = (remindList[i] as Dictionary<string, object>)["id"].ToString();
         }
-        RemindsID = string.Join(",",temp);
+        RemindsID = string.Join(",",remindIds);
         Address = address;
         Type = type;
         RemindList = remindList;
