@@ -249,11 +249,11 @@ public class Release
                                 Directory.CreateDirectory(MMUtils._MPath.LocalMarkerPath);
                                 for (int i = ResList.Count, index = 0; index < i; index++)
                                 {
-                                    ReleaseInfo temp = ResList[index];
-                                    switch (temp.Type)
+                                    ReleaseInfo res = ResList[index];
+                                    switch (res.Type)
                                     {
                                         case MimiContentType.DiscernImg:
-                                            File.Copy(temp.Content, MMUtils._MPath.LocalMarkerPath + dict["dynamicId"].ToString() + "_0.mimi", true);
+                                            File.Copy(res.Content, MMUtils._MPath.LocalMarkerPath + dict["dynamicId"].ToString() + "_0.mimi", true);
                                             break;
                                         case MimiContentType.Model:
                                            
@@ -261,10 +261,10 @@ public class Release
 
                                             break;
                                         case MimiContentType.Video:
-                                            File.Copy(temp.Content, MMUtils._MPath.LocalDynamicContentPath + dict["dynamicId"].ToString() + "_" + index + (Application.platform == RuntimePlatform.Android ? ".mp4" : ".mimi"), true);
+                                            File.Copy(res.Content, MMUtils._MPath.LocalDynamicContentPath + dict["dynamicId"].ToString() + "_" + index + (Application.platform == RuntimePlatform.Android ? ".mp4" : ".mimi"), true);
                                             break;
                                         default:
-                                            File.Copy(temp.Content, MMUtils._MPath.LocalDynamicContentPath + dict["dynamicId"].ToString() + "_" + index + ".mimi", true);
+                                            File.Copy(res.Content, MMUtils._MPath.LocalDynamicContentPath + dict["dynamicId"].ToString() + "_" + index + ".mimi", true);
                                             break;
                                     }
                                 }
