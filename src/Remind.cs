@@ -156,7 +156,7 @@ public class Remind : MonoBehaviour
             }
             else
             {
-                Dictionary<string, object> temp;
+                Dictionary<string, object> friendDict;
                 var items = Json.Deserialize(resp.DataAsText) as List<object>;
                 if (GetNew)
                 {
@@ -168,9 +168,9 @@ public class Remind : MonoBehaviour
                 }
                 for (int i = 0; i < items.Count; i++)
                 {
-                    temp = items[i] as Dictionary<string, object>;
-                    temp.Add("isFollow", 1);
-                    CreateFriendsItem(temp);
+                    friendDict = items[i] as Dictionary<string, object>;
+                    friendDict.Add("isFollow", 1);
+                    CreateFriendsItem(friendDict);
                 }
                 
             }
