@@ -149,10 +149,10 @@ public class DNewsManager : MonoBehaviour {
             }
             if (list.Count > 0)
             {
-                Dictionary<string, object> type = list[0] as Dictionary<string, object>;
+                Dictionary<string, object> firstItem = list[0] as Dictionary<string, object>;
                 if (fromDB)
                 {
-                    if (type["type"].ToString() != Type.ToString())
+                    if (firstItem["type"].ToString() != Type.ToString())
                     {
                         return;
                     }
@@ -162,19 +162,19 @@ public class DNewsManager : MonoBehaviour {
                     switch (Type)
                     {
                         case ReviewType.Review:
-                            if (type["type"].ToString() != "2")
+                            if (firstItem["type"].ToString() != "2")
                             {
                                 return;
                             }
                             break;
                         case ReviewType.Praise:
-                            if (type["type"].ToString() != "1")
+                            if (firstItem["type"].ToString() != "1")
                             {
                                 return;
                             }
                             break;
                         case ReviewType.Forward:
-                            if (type["type"].ToString() != "3")
+                            if (firstItem["type"].ToString() != "3")
                             {
                                 return;
                             }
@@ -305,7 +305,7 @@ public class DNewsManager : MonoBehaviour {
         float height = ItemList.Count > 0 ? ItemList[ItemList.Count - 1].transform.localPosition.y - ItemList[ItemList.Count - 1]._ItemHeight - 5 : -startHeight;
         if (leftChild > 0)
         {
-            obj = Parent.GetChild(curStart).gameObject as GameObject;
+            obj = Parent.GetChild(curStart).gameObject;
             obj.SetActive(true);
         }
         else
@@ -316,7 +316,7 @@ public class DNewsManager : MonoBehaviour {
         obj.transform.localPosition = new Vector3(0, height);
         ItemList.Add(obj.GetComponent<ReviewItem>());
 
-        int i = SetItemData(obj.GetComponent<ReviewItem>(), dataDict, content);
+        SetItemData(obj.GetComponent<ReviewItem>(), dataDict, content);
     }
 
     private GameObject CreateNewItem()

@@ -54,14 +54,14 @@ public class FailMimiItem : MonoBehaviour
     /// </summary>
     public void ContentClicked()
     {
-        UILabel url = UIButton.current.GetComponent<UILabel>();
-        if (url != null)
+        UILabel label = UIButton.current.GetComponent<UILabel>();
+        if (label != null)
         {
-            String tt = url.GetMimiUrlAtPosition(UICamera.lastWorldPosition);
-            if (!String.IsNullOrEmpty(tt))
+            String url = label.GetMimiUrlAtPosition(UICamera.lastWorldPosition);
+            if (!String.IsNullOrEmpty(url))
             {
-                string[] s = tt.Split('@');
-                OnShowUserInfo(s[1], s[0]);
+                string[] parts = url.Split('@');
+                OnShowUserInfo(parts[1], parts[0]);
             }
             else
             {
@@ -87,15 +87,13 @@ public class FailMimiItem : MonoBehaviour
 
     private void ToResend()
     {
-        string _CurrentNName = FMData.ID;
-        string _CurrentMarkerPath = MMUtils._MPath.LocalUploadResPath + "Marker/" + _CurrentNName + ".png";
+        string _CurrentID = FMData.ID;
+        string _CurrentMarkerPath = MMUtils._MPath.LocalUploadResPath + "Marker/" + _CurrentID + ".png";
         string _CurrentContentPath = MMUtils._MPath.LocalUploadResPath + "Content/";
         Directory.CreateDirectory(MMUtils._MPath.LocalUploadResPath + "Marker/");
         Directory.CreateDirectory(MMUtils._MPath.LocalUploadResPath + "Content/");
 
-        string _NTag = FMData.Title;
-
-        Release _NRelease = new Release(_CurrentNName, _NTag, FMData.Address, FMData.Type, FMData.RemindUser);
+        Release _NRelease = new Release(_CurrentID, FMData.Title, FMData.Address, FMData.Type, FMData.RemindUser);
         Mimi._Mimi.GetXmlContent(FMData.ID, (result, nodelist) =>
             {
                 if (result == 0)
@@ -110,52 +108,52 @@ public class FailMimiItem : MonoBehaviour
                     switch (nodelist[i]["type"].InnerText)
                     {
                         case "Picture":
-                            if (!File.Exists(_CurrentContentPath + _CurrentNName + ".png"))
+                            if (!File.Exists(_CurrentContentPath + _CurrentID + ".png"))
                             {
                                 AllResIsOk = false;
                                 break;
                             }
-                            ReleaseInfo _RIPinfdo = new ReleaseInfo(_CurrentContentPath + _CurrentNName + ".png",
+                            ReleaseInfo pictureInfo = new ReleaseInfo(_CurrentContentPath + _CurrentID + ".png",
                                 nodelist[i]["position"].InnerText,
                                 nodelist[i]["rostation"].InnerText,
                                 nodelist[i]["scale"].InnerText,
                                 MimiContentType.Picture);
-                            _NRelease.Add(_RIPinfdo);
+                            _NRelease.Add(pictureInfo);
                             break;
                         case "Audio":
-                            if (!File.Exists(_CurrentContentPath + _CurrentNName + ".bytes"))
+                            if (!File.Exists(_CurrentContentPath + _CurrentID + ".bytes"))
                             {
                                 AllResIsOk = false;
                                 break;
                             }
-                            ReleaseInfo _RIAuInfo = new ReleaseInfo(_CurrentContentPath + _CurrentNName + ".bytes",
+                            ReleaseInfo audioInfo = new ReleaseInfo(_CurrentContentPath + _CurrentID + ".bytes",
                                 Vector3.zero.ToString(),
                                 Vector3.zero.ToString(),
                                 Vector3.one.ToString(),
                                 MimiContentType.Audio);
-                            _NRelease.Add(_RIAuInfo);
+                            _NRelease.Add(audioInfo);
                             break;
                         case "Model":
-                            ReleaseInfo _RI3Dinfdo = new ReleaseInfo(nodelist[i]["content"].InnerText,
+                            ReleaseInfo modelInfo = new ReleaseInfo(nodelist[i]["content"].InnerText,
                                 nodelist[i]["position"].InnerText,
                                 nodelist[i]["rostation"].InnerText,
                                 nodelist[i]["scale"].InnerText,
                                 MimiContentType.Model);
-                            _NRelease.Add(_RI3Dinfdo);
+                            _NRelease.Add(modelInfo);
                             break;
                         case "Video":
                         case "IOSVideo":
-                            if (!File.Exists(_CurrentContentPath + _CurrentNName + ".mp4"))
+                            if (!File.Exists(_CurrentContentPath + _CurrentID + ".mp4"))
                             {
                                 AllResIsOk = false;
                                 break;
                             }
-                            ReleaseInfo _RIVinfdo = new ReleaseInfo(_CurrentContentPath + _CurrentNName + ".mp4",
+                            ReleaseInfo videoInfo = new ReleaseInfo(_CurrentContentPath + _CurrentID + ".mp4",
                                 nodelist[i]["position"].InnerText,
                                 nodelist[i]["rostation"].InnerText,
                                 nodelist[i]["scale"].InnerText,
                                 MimiContentType.Video);
-                            _NRelease.Add(_RIVinfdo);
+                            _NRelease.Add(videoInfo);
                             break;
                     }
                     if (!AllResIsOk)
@@ -167,12 +165,12 @@ public class FailMimiItem : MonoBehaviour
                 }
                 else
                 {
-                    ReleaseInfo _RI_D_infdo = new ReleaseInfo(_CurrentMarkerPath,
+                    ReleaseInfo markerInfo = new ReleaseInfo(_CurrentMarkerPath,
                         Vector3.zero.ToString(),
                         Vector3.zero.ToString(),
                         Vector3.one.ToString(),
                         MimiContentType.DiscernImg);
-                    _NRelease.Add(_RI_D_infdo);
+                    _NRelease.Add(markerInfo);
                 }
                 DBHelper.Instance.ExcuteSQL(string.Format("UPDATE UploadingMimi SET createtime = {1} WHERE id = {0}", ToSqlNumber(FMData.ID), MMUtils._MTime.Convert_DateToStamp(DateTime.Now)));
                 ShowSupervise._Instance.CloseCircleLoding();

@@ -72,7 +72,7 @@ public class HomeMimiController : MonoBehaviour
     /// <param name="fromDB"></param>
     void CreateItemToList(Dictionary<string, object> itemDict, bool fromDB = false)
     {
-        int dcontantHeight = 0;
+        int contentHeight = 0;
         MimiItem _item = null;
         try
         {
@@ -121,34 +121,34 @@ public class HomeMimiController : MonoBehaviour
             User._User.AddUserData(itemDict, itemDict.ContainsKey("fromDB") ? true : fromDB);
             int mimiIndex = Mimi._Mimi.AddData(itemDict["ID"].ToString(), "-1", itemDict, itemDict.ContainsKey("fromDB") ? true : fromDB);
 
-            CMimiParameter result = new CMimiParameter();
-            result.mimiItemIndex = mimiItemIndex;
-            result.mimiIndex = mimiIndex;
-            result.mimiType = MimiType.MiMi;
-            result.deleteHandle = deleteFinished;
-            result.ReFreshPosHandle = OnRefreshScollListPos;
+            CMimiParameter param = new CMimiParameter();
+            param.mimiItemIndex = mimiItemIndex;
+            param.mimiIndex = mimiIndex;
+            param.mimiType = MimiType.MiMi;
+            param.deleteHandle = deleteFinished;
+            param.ReFreshPosHandle = OnRefreshScollListPos;
 
-            _item = Mimi._Mimi.CreatMimiToObj(result, out dcontantHeight);
+            _item = Mimi._Mimi.CreatMimiToObj(param, out contentHeight);
 
-            Vector3 itemTransform = Vector3.zero;
+            Vector3 itemPosition = Vector3.zero;
             if (mimiItemIndex == 0)//晚于目前所有数据中的创建时间，默认放在第一条;
             {
-                itemTransform = Vector3.zero;
+                itemPosition = Vector3.zero;
             }
             else if (mimiItemIndex == Mimi._Mimi._MimiContainer[containerIdx].MimiItem.Count - 1)//早于目前所有数据中的创建时间,默认放在最后;
             {
-                itemTransform = Mimi._Mimi._MimiContainer[containerIdx].MimiItem[mimiItemIndex - 1].MMTransform.localPosition - new Vector3(0, Mimi._Mimi._MimiContainer[containerIdx].MimiItem[mimiItemIndex - 1].MMUT.height + 20, 0);
+                itemPosition = Mimi._Mimi._MimiContainer[containerIdx].MimiItem[mimiItemIndex - 1].MMTransform.localPosition - new Vector3(0, Mimi._Mimi._MimiContainer[containerIdx].MimiItem[mimiItemIndex - 1].MMUT.height + 20, 0);
             }
             else
             {//介于当前数据的创建时间之间，进行判断时间放置位置#;
-                itemTransform = Mimi._Mimi._MimiContainer[containerIdx].MimiItem[mimiItemIndex + 1].MMTransform.localPosition;
+                itemPosition = Mimi._Mimi._MimiContainer[containerIdx].MimiItem[mimiItemIndex + 1].MMTransform.localPosition;
             }
-            _item.MMTransform.localPosition = itemTransform;
+            _item.MMTransform.localPosition = itemPosition;
 
             itemCount = Mimi._Mimi._MimiContainer[containerIdx].MimiItem.Count;
             for (int i = mimiItemIndex + 1; i < itemCount; i++)
             {
-                Mimi._Mimi._MimiContainer[containerIdx].MimiItem[i].MMTransform.localPosition -= new Vector3(0, dcontantHeight, 0);
+                Mimi._Mimi._MimiContainer[containerIdx].MimiItem[i].MMTransform.localPosition -= new Vector3(0, contentHeight, 0);
             }
             _item.SetData();
             //查看数据库中是否存在有待发表的未删除任务
@@ -186,15 +186,15 @@ public class HomeMimiController : MonoBehaviour
         {
             return;
         }
-        int dcontantHeight = 0;
+        int contentHeight = 0;
         int mimiIndex = Mimi._Mimi.AddData("-1", itemDict["ID"].ToString(), itemDict, true);
-        CMimiParameter result = new CMimiParameter();
+        CMimiParameter param = new CMimiParameter();
 
-        result.mimiItemIndex = startindex;
-        result.mimiIndex = mimiIndex;
-        result.mimiType = MimiType.MiMi;
-        result.deleteHandle = deleteFinished;
-        result.ReFreshPosHandle = (string ID, MimiType type, int moveHeight) =>
+        param.mimiItemIndex = startindex;
+        param.mimiIndex = mimiIndex;
+        param.mimiType = MimiType.MiMi;
+        param.deleteHandle = deleteFinished;
+        param.ReFreshPosHandle = (string ID, MimiType type, int moveHeight) =>
         {
             MimiContainer container = Mimi._Mimi._MimiContainer.Find(o => o.MimiType == type);
             int itemCount = container.MimiItem.Count;
@@ -204,7 +204,7 @@ public class HomeMimiController : MonoBehaviour
             }
         };
 
-        MimiItem _item = Mimi._Mimi.CreatMimiToObj(result, out dcontantHeight);
+        MimiItem _item = Mimi._Mimi.CreatMimiToObj(param, out contentHeight);
 
 
         if (Mimi._Mimi._MimiContainer[containerIdx].MimiItem.Count > startindex + 1)
@@ -213,7 +213,7 @@ public class HomeMimiController : MonoBehaviour
             int itemCount = Mimi._Mimi._MimiContainer[containerIdx].MimiItem.Count;
             for (int i = startindex + 1; i < itemCount; i++)
             {
-                Mimi._Mimi._MimiContainer[containerIdx].MimiItem[i].MMTransform.localPosition -= new Vector3(0, dcontantHeight, 0);
+                Mimi._Mimi._MimiContainer[containerIdx].MimiItem[i].MMTransform.localPosition -= new Vector3(0, contentHeight, 0);
             }
         }
         else if (startindex > 0)//放在最后
@@ -349,12 +349,12 @@ public class HomeMimiController : MonoBehaviour
 
     void OnGetDynamicGNewFinished(HTTPRequest req, HTTPResponse rep)
     {
-        bool finished = false;
+        bool isSuccess = false;
         if (req.State == HTTPRequestStates.Finished && rep.IsSuccess)
         {
-            finished = true;
+            isSuccess = true;
         }
-        if (finished && rep.DataAsText != "null")
+        if (isSuccess && rep.DataAsText != "null")
         {
             if (Application.loadedLevelName != "Main" || string.IsNullOrEmpty(rep.DataAsText))
             {
@@ -365,8 +365,7 @@ public class HomeMimiController : MonoBehaviour
             }
             try
             {
-                List<object> n = Json.Deserialize(rep.DataAsText) as List<object>;
-                List<object> retVal = n;
+                List<object> retVal = Json.Deserialize(rep.DataAsText) as List<object>;
 
                 if (retVal.Count > 0)
                 {
@@ -376,12 +375,12 @@ public class HomeMimiController : MonoBehaviour
                 {
                     DateTime _topCreateTime = Mimi._Mimi._MimiContainer[containerIdx].MimiItem.Count > 0 ? Mimi._Mimi._MimiContainer[containerIdx].MimiItem[0]._thisData.CreateTime : new DateTime(1970, 1, 2);
                     DataTable uptable = DBHelper.Instance.GetUploadMimi(_topCreateTime, new DateTime(1970, 1, 1));
-                    int indext = 0;
+                    int index = 0;
                     int dCount = uptable.Rows.Count;
-                    while (indext < dCount)
+                    while (index < dCount)
                     {
-                        CreateUploadItemToList(uptable[indext], 0);
-                        indext++;
+                        CreateUploadItemToList(uptable[index], 0);
+                        index++;
                     }
                 }
             }
@@ -409,12 +408,12 @@ public class HomeMimiController : MonoBehaviour
 
     void OnGetDynamicGOldFinished(HTTPRequest req, HTTPResponse rep)
     {
-        bool finished = false;
+        bool isSuccess = false;
         if (req.State == HTTPRequestStates.Finished && rep.IsSuccess)
         {
-            finished = true;
+            isSuccess = true;
         }
-        if (finished)
+        if (isSuccess)
         {
             if (Application.loadedLevelName != "Main" || string.IsNullOrEmpty(rep.DataAsText) || rep.DataAsText == "null")
             {
@@ -425,8 +424,7 @@ public class HomeMimiController : MonoBehaviour
             }
             try
             {
-                List<object> n = Json.Deserialize(rep.DataAsText) as List<object>;
-                List<object> retVal = n;
+                List<object> retVal = Json.Deserialize(rep.DataAsText) as List<object>;
 
                 if (retVal.Count > 0)
                 {
@@ -434,14 +432,14 @@ public class HomeMimiController : MonoBehaviour
                 }
                 else if (Mimi._Mimi._MimiContainer[containerIdx].MimiItem.Count > 0)
                 {
-                    DateTime _topCreateTime = Mimi._Mimi._MimiContainer[containerIdx].MimiItem[Mimi._Mimi._MimiContainer[containerIdx].MimiItem.Count - 1]._thisData.CreateTime;
-                    DataTable uptable = DBHelper.Instance.GetUploadMimi(new DateTime(1970, 1, 1), _topCreateTime);
-                    int indext = 0;
+                    DateTime _tailCreateTime = Mimi._Mimi._MimiContainer[containerIdx].MimiItem[Mimi._Mimi._MimiContainer[containerIdx].MimiItem.Count - 1]._thisData.CreateTime;
+                    DataTable uptable = DBHelper.Instance.GetUploadMimi(new DateTime(1970, 1, 1), _tailCreateTime);
+                    int index = 0;
                     int dCount = uptable.Rows.Count;
-                    while (indext < dCount)
+                    while (index < dCount)
                     {
-                        CreateUploadItemToList(uptable[indext], Mimi._Mimi._MimiContainer[containerIdx].MimiItem.Count);
-                        indext++;
+                        CreateUploadItemToList(uptable[index], Mimi._Mimi._MimiContainer[containerIdx].MimiItem.Count);
+                        index++;
                     }
                 }
             }

@@ -319,26 +319,26 @@ public class Mimi : MonoBehaviour
 	public void DeleteItemFromAllContainer(MimiItem deleteItem)
 	{
 		int freashpos = deleteItem.MMUT.height + 20;//刷新的位置(+20)
-		int containerIndex = _Mimi._MimiContainer.Count;
+		int containerCount = _Mimi._MimiContainer.Count;
 		//检查转发
 		if(!MMTypeSupervise.IsForward(deleteItem._thisData.Type) && deleteItem._thisData.ID == deleteItem._thisData.OriginalID)//删除原始微米
 		{
-			int refreashMiti = 0;
-			for (int i = 0; i < containerIndex; i++)
+			int forwardCount = 0;
+			for (int i = 0; i < containerCount; i++)
 			{
 				List<MimiItem> refreashItemList = _Mimi._MimiContainer[i].MimiItem.FindAll( (MimiItem o) => { return MMTypeSupervise.IsForward(o._thisData.Type) && o._thisData.OriginalID == deleteItem._MimiID;});
-				refreashMiti = refreashItemList.Count;
-				for (int j = 0; j < refreashMiti; j++)
+				forwardCount = refreashItemList.Count;
+				for (int j = 0; j < forwardCount; j++)
 				{
-					MimiData _tmimiData1 = _MimiData.Find(o=>o.ID==refreashItemList[j]._MimiID);
-					_tmimiData1.OriginalIsExist = false;
-					_Mimi._MimiContainer[i].AddUpdate(_tmimiData1);
+					MimiData forwardData = _MimiData.Find(o=>o.ID==refreashItemList[j]._MimiID);
+					forwardData.OriginalIsExist = false;
+					_Mimi._MimiContainer[i].AddUpdate(forwardData);
 				}
 			}
 			
 
 		}
-		for(int i = 0 ; i < containerIndex;i++)
+		for(int i = 0 ; i < containerCount;i++)
 		{
 			int deleteContainerIndex = _Mimi._MimiContainer[i].MimiItem.FindIndex((MimiItem o) => { return o._MimiID == deleteItem._MimiID && o._thisData.UID == deleteItem._thisData.UID; });
 			if(deleteContainerIndex == -1)
@@ -385,8 +385,8 @@ public class Mimi : MonoBehaviour
 		_MimiData[index] = reFreshData;
 		if(_MimiContainer == null)
 			return;
-		int containerIndex = _Mimi._MimiContainer.Count;
-		for(int i = 0 ; i < containerIndex;i++)
+		int containerCount = _Mimi._MimiContainer.Count;
+		for(int i = 0 ; i < containerCount;i++)
 		{
 			//刷新消息
 			_Mimi._MimiContainer[i].AddUpdate(reFreshData);
@@ -397,7 +397,6 @@ public class Mimi : MonoBehaviour
 		_MimiData[mimiIndex] = reFreshData;
 		if(_MimiContainer == null)
 			return;
-		int containerIndex = _Mimi._MimiContainer.Count;
 		for(int i = 0 ; i < _Mimi._MimiContainer.Count;i++)
 		{
 			_Mimi._MimiContainer[i].AddUpdate(reFreshData);
@@ -406,7 +405,6 @@ public class Mimi : MonoBehaviour
 	public void OnRefreshMimi(string userid ,MimiData reFreshData , int mimiIndex)
 	{
 		_MimiData[mimiIndex] = reFreshData;
-		int containerIndex = _Mimi._MimiContainer.Count;
 		for(int i = 0 ; i < _Mimi._MimiContainer.Count;i++)
 		{
 			_Mimi._MimiContainer[i].AddUpdate(reFreshData);
@@ -416,18 +414,17 @@ public class Mimi : MonoBehaviour
 	#region Xml内容获取
 	public void GetXmlContent(string id,string uid, int mimiDataIndex , Action<int,XmlNodeList> callback)
 	{
-		StringBuilder sbder = new StringBuilder();
+		StringBuilder pathBuilder = new StringBuilder();
 		if(id == "-1")//服务器未获取ID(说明为本地微米)
 		{
-			sbder.Append(MMUtils._MPath.LocalUploadResPath);
-			sbder.Append("Content/");
-			sbder.Append(uid);
-			sbder.Append("Upload.xml");
-			if(File.Exists(sbder.ToString()))
+			pathBuilder.Append(MMUtils._MPath.LocalUploadResPath);
+			pathBuilder.Append("Content/");
+			pathBuilder.Append(uid);
+			pathBuilder.Append("Upload.xml");
+			if(File.Exists(pathBuilder.ToString()))
 			{
-				string xml = File.ReadAllText(sbder.ToString());
+				string xml = File.ReadAllText(pathBuilder.ToString());
 				xmlDoc.LoadXml(xml);
-				XmlNodeList contentNodeList = xmlDoc.DocumentElement.ChildNodes;
 				XmlNodeList _NodeList = xmlDoc.SelectNodes("//dynamic");
 				callback(1,_NodeList);
 			}
@@ -438,14 +435,13 @@ public class Mimi : MonoBehaviour
 		}
 		else
 		{
-			sbder.Append(MMUtils._MPath.LocalDynamicContentPath);
-			sbder.Append(id);
-			sbder.Append(".mimi");
-			if(File.Exists(sbder.ToString()))
+			pathBuilder.Append(MMUtils._MPath.LocalDynamicContentPath);
+			pathBuilder.Append(id);
+			pathBuilder.Append(".mimi");
+			if(File.Exists(pathBuilder.ToString()))
 			{
-				string xml = File.ReadAllText(sbder.ToString());
+				string xml = File.ReadAllText(pathBuilder.ToString());
 				xmlDoc.LoadXml(xml);
-				XmlNodeList contentNodeList = xmlDoc.DocumentElement.ChildNodes;
 				XmlNodeList _NodeList = xmlDoc.SelectNodes("//dynamic");
 				callback(1,_NodeList);
 			}
@@ -458,18 +454,17 @@ public class Mimi : MonoBehaviour
 	
 	public void GetXmlContent(string id ,string uid , string content/*服务器路径*/, Action<int,XmlNodeList> callback)
 	{
-		StringBuilder sbder = new StringBuilder();
+		StringBuilder pathBuilder = new StringBuilder();
 		if(id == "-1")//服务器未获取ID(说明为本地微米)
 		{
-			sbder.Append(MMUtils._MPath.LocalUploadResPath);
-			sbder.Append("Content/");
-			sbder.Append(uid);
-			sbder.Append("Upload.xml");
-			if(File.Exists(sbder.ToString()))
+			pathBuilder.Append(MMUtils._MPath.LocalUploadResPath);
+			pathBuilder.Append("Content/");
+			pathBuilder.Append(uid);
+			pathBuilder.Append("Upload.xml");
+			if(File.Exists(pathBuilder.ToString()))
 			{
-				string xml = File.ReadAllText(sbder.ToString());
+				string xml = File.ReadAllText(pathBuilder.ToString());
 				xmlDoc.LoadXml(xml);
-				XmlNodeList contentNodeList = xmlDoc.DocumentElement.ChildNodes;
 				XmlNodeList _NodeList = xmlDoc.SelectNodes("//dynamic");
 				callback(1,_NodeList);
 			}
@@ -480,14 +475,13 @@ public class Mimi : MonoBehaviour
 		}
 		else
 		{
-			sbder.Append(MMUtils._MPath.LocalDynamicContentPath);
-			sbder.Append(id);
-			sbder.Append(".mimi");
-			if(File.Exists(sbder.ToString()))
+			pathBuilder.Append(MMUtils._MPath.LocalDynamicContentPath);
+			pathBuilder.Append(id);
+			pathBuilder.Append(".mimi");
+			if(File.Exists(pathBuilder.ToString()))
 			{
-				string xml = File.ReadAllText(sbder.ToString());
+				string xml = File.ReadAllText(pathBuilder.ToString());
 				xmlDoc.LoadXml(xml);
-				XmlNodeList contentNodeList = xmlDoc.DocumentElement.ChildNodes;
 				XmlNodeList _NodeList = xmlDoc.SelectNodes("//dynamic");
 				callback(1,_NodeList);
 			}
@@ -500,16 +494,15 @@ public class Mimi : MonoBehaviour
 
 	public void GetXmlContent(string uid, Action<int, XmlNodeList> callback)
 	{
-		StringBuilder sbder = new StringBuilder();
-		sbder.Append(MMUtils._MPath.LocalUploadResPath);
-		sbder.Append("Content/");
-		sbder.Append(uid);
-		sbder.Append("Upload.xml");
-		if (File.Exists(sbder.ToString()))
+		StringBuilder pathBuilder = new StringBuilder();
+		pathBuilder.Append(MMUtils._MPath.LocalUploadResPath);
+		pathBuilder.Append("Content/");
+		pathBuilder.Append(uid);
+		pathBuilder.Append("Upload.xml");
+		if (File.Exists(pathBuilder.ToString()))
 		{
-			string xml = File.ReadAllText(sbder.ToString());
+			string xml = File.ReadAllText(pathBuilder.ToString());
 			xmlDoc.LoadXml(xml);
-			XmlNodeList contentNodeList = xmlDoc.DocumentElement.ChildNodes;
 			XmlNodeList _NodeList = xmlDoc.SelectNodes("//dynamic");
 			callback(1,_NodeList);
 		}
@@ -520,9 +513,9 @@ public class Mimi : MonoBehaviour
 	}
 	
 	//从网络下载xml
-	IEnumerator LoadXml(string fileName,string savePath,string saveFileName,Action<int,XmlNodeList> callback)
+	IEnumerator LoadXml(string url,string savePath,string saveFileName,Action<int,XmlNodeList> callback)
 	{
-		WWW wwwXml = new WWW(fileName);
+		WWW wwwXml = new WWW(url);
 		yield return wwwXml;
 		if(string.IsNullOrEmpty(wwwXml.error))
 		{
@@ -568,7 +561,7 @@ public class Mimi : MonoBehaviour
 			_MimiMarker.Add(new MimiMarker(id,uid,new List<Texture2D>(),new List<Texture2D>(),new List<Texture2D>()));
 			_MimiMarkerIndex = _MimiMarker.Count - 1;
 		}
-		bool isBackSequence = false;
+		bool isCached = false;
 		string postfixStr = string.Empty;
 		string localPath = string.Empty;
 		int markerIndex = 0;
@@ -581,8 +574,8 @@ public class Mimi : MonoBehaviour
 				markerIndex = 0;
 				while(markerIndex < count)
 				{
-					isBackSequence = _MimiMarker[_MimiMarkerIndex].MarkerTex.Count > markerIndex;
-					if(isBackSequence)
+					isCached = _MimiMarker[_MimiMarkerIndex].MarkerTex.Count > markerIndex;
+					if(isCached)
 					{
 						uitex[markerIndex].mainTexture = _MimiMarker[_MimiMarkerIndex].MarkerTex[markerIndex];
 						SetTexureStretch(uitex[markerIndex]);
@@ -593,7 +586,7 @@ public class Mimi : MonoBehaviour
 					}
 					markerIndex++;
 				}
-				if(isBackSequence && finishedCallBack != null)
+				if(isCached && finishedCallBack != null)
 				{
 					finishedCallBack(1);
 				}
@@ -604,8 +597,8 @@ public class Mimi : MonoBehaviour
 				markerIndex = 0;
 				while(markerIndex < count)
 				{
-					isBackSequence = _MimiMarker[_MimiMarkerIndex].PreviewTex.Count > markerIndex;
-					if(isBackSequence)
+					isCached = _MimiMarker[_MimiMarkerIndex].PreviewTex.Count > markerIndex;
+					if(isCached)
 					{
 						uitex[markerIndex].mainTexture = _MimiMarker[_MimiMarkerIndex].PreviewTex[markerIndex];
 						SetTexureStretch(uitex[markerIndex]);
@@ -616,7 +609,7 @@ public class Mimi : MonoBehaviour
 					}
 					markerIndex++;
 				}
-				if(isBackSequence && finishedCallBack != null)
+				if(isCached && finishedCallBack != null)
 				{	
 					finishedCallBack(1);
 				}
@@ -627,8 +620,8 @@ public class Mimi : MonoBehaviour
 				markerIndex = 0;
 				while(markerIndex < count)
 				{
-					isBackSequence = _MimiMarker[_MimiMarkerIndex].ThumbnailTex.Count > markerIndex;
-					if(isBackSequence)
+					isCached = _MimiMarker[_MimiMarkerIndex].ThumbnailTex.Count > markerIndex;
+					if(isCached)
 					{
 						uitex[markerIndex].mainTexture = _MimiMarker[_MimiMarkerIndex].ThumbnailTex[markerIndex];
 						SetTexureStretch(uitex[markerIndex]);
@@ -639,35 +632,35 @@ public class Mimi : MonoBehaviour
 					}
 					markerIndex++;
 				}
-				if(isBackSequence && finishedCallBack != null)
+				if(isCached && finishedCallBack != null)
 				{
 					finishedCallBack(1);
 				}
 			break;
 		}
-		if(isBackSequence)
+		if(isCached)
 		{
 			return;
 		}
 		if(uid != "-1")
 		{
-			StringBuilder sbder = new StringBuilder();
-			sbder.Append(MMUtils._MPath.LocalUploadResPath);
-			sbder.Append("Marker/");
-			sbder.Append(uid);
-			sbder.Append(".png");
-			if(File.Exists(sbder.ToString()))
+			StringBuilder pathBuilder = new StringBuilder();
+			pathBuilder.Append(MMUtils._MPath.LocalUploadResPath);
+			pathBuilder.Append("Marker/");
+			pathBuilder.Append(uid);
+			pathBuilder.Append(".png");
+			if(File.Exists(pathBuilder.ToString()))
 			{
 				if(UnityEngine.Application.platform == RuntimePlatform.Android || UnityEngine.Application.platform == RuntimePlatform.IPhonePlayer)
 				{
-					sbder.Insert(0,"file://");
+					pathBuilder.Insert(0,"file://");
 				}
 				else
 				{
-					sbder.Insert(0,"file:///");
+					pathBuilder.Insert(0,"file:///");
 				}
 				
-				Task spam = new Task(PhotoController.Instance.LoadTexture(sbder.ToString(), uitex[0], () =>
+				new Task(PhotoController.Instance.LoadTexture(pathBuilder.ToString(), uitex[0], () =>
 				                                                          
 				                                                          {
 					uitex[markerIndex].mainTexture.name = 0.ToString();
@@ -701,7 +694,7 @@ public class Mimi : MonoBehaviour
 		}
 		else
 		{
-			Task spam = new Task(LoadMarker(markerType,_MimiMarkerIndex, localPath, id, markerIndex, markerUrl, postfixStr, uitex, finishedCallBack), true);
+			new Task(LoadMarker(markerType,_MimiMarkerIndex, localPath, id, markerIndex, markerUrl, postfixStr, uitex, finishedCallBack), true);
 		}
 	}
 	//未加载过增强现实接口并不会返回鉴别地址,只适用在详情页
@@ -713,7 +706,7 @@ public class Mimi : MonoBehaviour
 			_MimiMarker.Add(new MimiMarker(id,"-1",new List<Texture2D>(),new List<Texture2D>(),new List<Texture2D>()));
 			_MimiMarkerIndex = _MimiMarker.Count - 1;
 		}
-		bool isBackSequence = false;
+		bool isCached = false;
 		string postfixStr = string.Empty;
 		string localPath = string.Empty;
 		switch(markerType)
@@ -723,13 +716,13 @@ public class Mimi : MonoBehaviour
 			postfixStr = MarkerZoomStr;
 			try
 			{
-				isBackSequence = _MimiMarker[_MimiMarkerIndex].MarkerTex[0];
+				isCached = _MimiMarker[_MimiMarkerIndex].MarkerTex[0];
 			}
 			catch
 			{
-				isBackSequence = false;
+				isCached = false;
 			}
-			if(isBackSequence)
+			if(isCached)
 			{
 				
 				uitex.mainTexture = _MimiMarker[_MimiMarkerIndex].MarkerTex[0];
@@ -746,13 +739,13 @@ public class Mimi : MonoBehaviour
 			postfixStr = type.Contains("LBS") ? MarkerPreviewZoomStr : MarkerPreviewZoomStr + WatermarkStr;
 			try
 			{
-				isBackSequence = _MimiMarker[_MimiMarkerIndex].PreviewTex[0];
+				isCached = _MimiMarker[_MimiMarkerIndex].PreviewTex[0];
 			}
 			catch
 			{
-				isBackSequence = false;
+				isCached = false;
 			}
-			if(isBackSequence)
+			if(isCached)
 			{
 				
 				uitex.mainTexture = _MimiMarker[_MimiMarkerIndex].PreviewTex[0];
@@ -770,13 +763,13 @@ public class Mimi : MonoBehaviour
 			postfixStr = MarkerThumbnailZoomStr;
 			try
 			{
-				isBackSequence = _MimiMarker[_MimiMarkerIndex].ThumbnailTex[0];
+				isCached = _MimiMarker[_MimiMarkerIndex].ThumbnailTex[0];
 			}
 			catch
 			{
-				isBackSequence = false;
+				isCached = false;
 			}
-			if(isBackSequence)
+			if(isCached)
 			{
 				uitex.mainTexture = _MimiMarker[_MimiMarkerIndex].ThumbnailTex[0];
 				SetTexureStretch(uitex);
@@ -833,7 +826,7 @@ public class Mimi : MonoBehaviour
 				{
 					Dictionary<string, object> detailDict = Json.Deserialize( resp.DataAsText ) as Dictionary<string, object>;
 					string[] marker = {detailDict["discernImg"].ToString().Split(',')[0]};
-					Task spam = new Task(LoadMarker(markerType,_MimiMarkerIndex, localPath, id, 0, marker, postfixStr, new UITexture[]{uitex}, finishedCallBack), true);
+					new Task(LoadMarker(markerType,_MimiMarkerIndex, localPath, id, 0, marker, postfixStr, new UITexture[]{uitex}, finishedCallBack), true);
 				}
 				else
 				{
@@ -846,7 +839,7 @@ public class Mimi : MonoBehaviour
 		else//控件化存储
 		{
 			string[] marker = {markerURL.Split(',')[0]};
-			Task spam = new Task(LoadMarker(markerType,_MimiMarkerIndex, localPath, id, 0, marker, postfixStr, new UITexture[]{uitex}, finishedCallBack), true);
+			new Task(LoadMarker(markerType,_MimiMarkerIndex, localPath, id, 0, marker, postfixStr, new UITexture[]{uitex}, finishedCallBack), true);
 		}
 
 	}
@@ -860,16 +853,16 @@ public class Mimi : MonoBehaviour
 			_MimiMarker.Add(new MimiMarker("-1",uid,new List<Texture2D>(),new List<Texture2D>(),new List<Texture2D>()));
 			_MimiMarkerIndex = _MimiMarker.Count - 1;
 		}
-		bool isBackSequence = false;
+		bool isCached = false;
 		try
 		{
-			isBackSequence = _MimiMarker[_MimiMarkerIndex].MarkerTex[0];
+			isCached = _MimiMarker[_MimiMarkerIndex].MarkerTex[0];
 		}
 		catch
 		{
-			isBackSequence = false;
+			isCached = false;
 		}
-		if(isBackSequence)
+		if(isCached)
 		{
 			uitex.mainTexture = _MimiMarker[_MimiMarkerIndex].MarkerTex[0];
 			SetTexureStretch(uitex);
@@ -881,15 +874,15 @@ public class Mimi : MonoBehaviour
 		}
 		else
 		{
-			StringBuilder sbder = new StringBuilder();
-			sbder.Append(MMUtils._MPath.LocalUploadResPath);
-			sbder.Append("Marker/");
-			sbder.Append(uid);
-			sbder.Append(".png");
-			if(File.Exists(sbder.ToString()))
+			StringBuilder pathBuilder = new StringBuilder();
+			pathBuilder.Append(MMUtils._MPath.LocalUploadResPath);
+			pathBuilder.Append("Marker/");
+			pathBuilder.Append(uid);
+			pathBuilder.Append(".png");
+			if(File.Exists(pathBuilder.ToString()))
 			{
-				sbder.Insert(0,"file:///");
-				Task spam = new Task(PhotoController.Instance.LoadTexture(sbder.ToString(), uitex, () =>
+				pathBuilder.Insert(0,"file:///");
+				new Task(PhotoController.Instance.LoadTexture(pathBuilder.ToString(), uitex, () =>
 				{
 					uitex.mainTexture.name = 0.ToString();
 					SetTexureStretch(uitex);
@@ -923,19 +916,19 @@ public class Mimi : MonoBehaviour
 	public IEnumerator LoadMarker(MarkerType type,int _MimiMarkerIndex , string localPath, string id, int markerIndex, string[] markerUrl, string postfixStr, UITexture[] uiTex, Action<int> finishedCallBack)
 	{
 		yield return new WaitForEndOfFrame();
-		StringBuilder sbder = new StringBuilder();
-		sbder.Append( localPath );
-		sbder.Append( id );
-		sbder.Append( "_" );
-		sbder.Append( markerIndex );
-		sbder.Append( ".mimi" );
-		if(!File.Exists(sbder.ToString()))
+		StringBuilder pathBuilder = new StringBuilder();
+		pathBuilder.Append( localPath );
+		pathBuilder.Append( id );
+		pathBuilder.Append( "_" );
+		pathBuilder.Append( markerIndex );
+		pathBuilder.Append( ".mimi" );
+		if(!File.Exists(pathBuilder.ToString()))
 		{
 			
 			if(Application.internetReachability != NetworkReachability.NotReachable && markerUrl[markerIndex] != "null")
 			{
-				sbder.Remove(0,localPath.Length);
-				Task spam = new Task(PhotoController.Instance.LoadTexture(markerUrl[markerIndex] + postfixStr, localPath, sbder.ToString(), uiTex[markerIndex], () =>
+				pathBuilder.Remove(0,localPath.Length);
+				new Task(PhotoController.Instance.LoadTexture(markerUrl[markerIndex] + postfixStr, localPath, pathBuilder.ToString(), uiTex[markerIndex], () =>
 				
 				{
 					uiTex[markerIndex].mainTexture.name = markerIndex.ToString();
@@ -955,7 +948,7 @@ public class Mimi : MonoBehaviour
 					markerIndex++;
 					if(markerIndex < markerUrl.Length)
 					{
-						Task spam1 = new Task(LoadMarker(type,_MimiMarkerIndex, localPath, id, markerIndex, markerUrl, postfixStr, uiTex, finishedCallBack), true);
+						new Task(LoadMarker(type,_MimiMarkerIndex, localPath, id, markerIndex, markerUrl, postfixStr, uiTex, finishedCallBack), true);
 					}
 					else if(finishedCallBack != null)
 					{
@@ -975,14 +968,14 @@ public class Mimi : MonoBehaviour
 		{
 			if(Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
 			{
-				sbder.Insert(0,"file://");
+				pathBuilder.Insert(0,"file://");
 			}
 			else
 			{
-				sbder.Insert(0,"file:///");
+				pathBuilder.Insert(0,"file:///");
 			}
 			
-			Task spam = new Task(PhotoController.Instance.LoadTexture(sbder.ToString(), uiTex[markerIndex], () =>
+			new Task(PhotoController.Instance.LoadTexture(pathBuilder.ToString(), uiTex[markerIndex], () =>
 			{
 				SetTexureStretch(uiTex[markerIndex]);
 				switch(type)
@@ -1000,7 +993,7 @@ public class Mimi : MonoBehaviour
 				markerIndex++;
 				if(markerIndex < markerUrl.Length)
 				{
-					Task spam1 = new Task(LoadMarker(type,_MimiMarkerIndex, localPath, id, markerIndex, markerUrl, postfixStr, uiTex, finishedCallBack), true);
+					new Task(LoadMarker(type,_MimiMarkerIndex, localPath, id, markerIndex, markerUrl, postfixStr, uiTex, finishedCallBack), true);
 				}
 				else if(finishedCallBack != null)
 				{

@@ -110,10 +110,10 @@ public class MimiItem : MonoBehaviour
     void RemoveForwardContent()
     {
         int tempHeight = MMForwardUT.height;
-        UILabel temp = _ForwardItem.transform.GetChild(0).GetComponent<UILabel>();
-        temp.text = "\n[333333]抱歉，该动态已被删除！[-]\n";
+        UILabel forwardLabel = _ForwardItem.transform.GetChild(0).GetComponent<UILabel>();
+        forwardLabel.text = "\n[333333]抱歉，该动态已被删除！[-]\n";
         _MarkerTexTran.gameObject.SetActive(false);
-        MMForwardUT.height = temp.height + 5;
+        MMForwardUT.height = forwardLabel.height + 5;
         _InitMarkerHeight = 0;
         int reduceHeight = tempHeight - MMForwardUT.height;
         _BottomActionTran.localPosition += new Vector3(0, reduceHeight);
@@ -160,14 +160,14 @@ public class MimiItem : MonoBehaviour
 
             if (tHeight < _InitMarkerHeight)
             {
-                int t = _InitMarkerHeight - tHeight;
+                int reduceHeight = _InitMarkerHeight - tHeight;
                 if (ReFreshPosHandle != null)
-                    ReFreshPosHandle(_MimiID, _mimiType, t);
-                _BottomActionTran.localPosition += new Vector3(0, t);
-                _AddressItem.transform.localPosition += new Vector3(0, t);
-                MMUT.height -= t;
+                    ReFreshPosHandle(_MimiID, _mimiType, reduceHeight);
+                _BottomActionTran.localPosition += new Vector3(0, reduceHeight);
+                _AddressItem.transform.localPosition += new Vector3(0, reduceHeight);
+                MMUT.height -= reduceHeight;
                 if (_ForwardItem.activeSelf)
-                    MMForwardUT.height -= t;
+                    MMForwardUT.height -= reduceHeight;
             }
         }
         catch
@@ -238,7 +238,7 @@ public class MimiItem : MonoBehaviour
         if (!string.IsNullOrEmpty(desStr))
         {
             contentStr.Append("[333333]" + "[-]");
-            contentStr.Insert(0008, desStr);
+            contentStr.Insert(8, desStr);
         }
 
         contentStr.Append(Globe.GetTextFromUserData(remindUser));
@@ -315,9 +315,7 @@ public class MimiItem : MonoBehaviour
             {
                 EventDelegate.Set(_btnPraise.onClick, () =>
                 {
-                    UIButton btn;
-                    btn = _btnPraise;
-                    btn.transform.FindChild("Checkmark").gameObject.SetActive(true);
+                    _btnPraise.transform.FindChild("Checkmark").gameObject.SetActive(true);
                     _btnReview.transform.FindChild("Checkmark").gameObject.SetActive(false);
                     _btnForward.transform.FindChild("Checkmark").gameObject.SetActive(false);
                     if (PraiseHandle != null)
@@ -899,14 +897,14 @@ public class MimiItem : MonoBehaviour
         mp.Content = new List<MiPackageContent>();
         for (int i = 0; i < _thisData.MarkerUrl.Length; i++)
         {
-            var t = new MiPackageContent();
-            t.ID = i.ToString();
-            t.Marker = _thisData.MarkerUrl[i];
-            t.Address = _thisData.Address;
-            t.LocalMarkerPath = _thisData.UID == "-1" ? MMUtils._MPath.LocalMarkerPath : MMUtils._MPath.LocalUploadResPath + "Marker/";
-            t.LocalMarkerName = _thisData.UID == "-1" ? _MimiID + "_" + i + ".mimi" : _thisData.UID + ".png";
+            var packageContent = new MiPackageContent();
+            packageContent.ID = i.ToString();
+            packageContent.Marker = _thisData.MarkerUrl[i];
+            packageContent.Address = _thisData.Address;
+            packageContent.LocalMarkerPath = _thisData.UID == "-1" ? MMUtils._MPath.LocalMarkerPath : MMUtils._MPath.LocalUploadResPath + "Marker/";
+            packageContent.LocalMarkerName = _thisData.UID == "-1" ? _MimiID + "_" + i + ".mimi" : _thisData.UID + ".png";
 
-            mp.Content.Add(t);
+            mp.Content.Add(packageContent);
         }
 
         arm.MPack = mp;
@@ -950,7 +948,7 @@ public class MimiItem : MonoBehaviour
         other.Add("PictureShareHandle", PictureShareHandle);
 
         arm.OParm = other;
-        ARSupervise s = new ARSupervise(arm, true);
+        new ARSupervise(arm, true);
     }
     #endregion
 
@@ -963,14 +961,14 @@ public class MimiItem : MonoBehaviour
 
     public void MimiItem_TitleClicked()
     {
-        UILabel lable = UIButton.current.GetComponent<UILabel>();
-        if (lable != null)
+        UILabel label = UIButton.current.GetComponent<UILabel>();
+        if (label != null)
         {
-            string url = lable.GetMimiUrlAtPosition(UICamera.lastWorldPosition);
+            string url = label.GetMimiUrlAtPosition(UICamera.lastWorldPosition);
             if (!string.IsNullOrEmpty(url))
             {
-                string[] tarr = url.Split("@"[0]);
-                OnShowUserInfo(tarr[1], tarr[0]);
+                string[] parts = url.Split("@"[0]);
+                OnShowUserInfo(parts[1], parts[0]);
             }
             else
                 MimiItem_Review();
@@ -979,14 +977,14 @@ public class MimiItem : MonoBehaviour
 
     public void MimiItem_ForwardTitleClicked()
     {
-        UILabel lable = UIButton.current.GetComponent<UILabel>();
-        if (lable != null)
+        UILabel label = UIButton.current.GetComponent<UILabel>();
+        if (label != null)
         {
-            string url = lable.GetMimiUrlAtPosition(UICamera.lastWorldPosition);
+            string url = label.GetMimiUrlAtPosition(UICamera.lastWorldPosition);
             if (!string.IsNullOrEmpty(url))
             {
-                string[] tarr = url.Split("@"[0]);
-                OnShowUserInfo(tarr[1], tarr[0]);
+                string[] parts = url.Split("@"[0]);
+                OnShowUserInfo(parts[1], parts[0]);
             }
             else
                 MimiItem_ForwardReview();

@@ -101,8 +101,8 @@ public class MimiScrollViewManager : MonoBehaviour {
                 break;
 
             case MimiType.MyCollection:
-                string maxid2 = itemList.Count > 0 ? itemList[0].gameObject.name : "0";
-                MePage.GetMePage.GetDownPullByCollectionUser("10", maxid2, User._User.Me.ID);
+                string maxid = itemList.Count > 0 ? itemList[0].gameObject.name : "0";
+                MePage.GetMePage.GetDownPullByCollectionUser("10", maxid, User._User.Me.ID);
                 break;
 
             case MimiType.MissAsia:
@@ -196,7 +196,7 @@ public class MimiScrollViewManager : MonoBehaviour {
                      else
                      {
                          remainIndex = 0;//新的一页接在后面，不覆盖已显示的
-                         numIndex = (int)numAll / 10;
+                         numIndex = numAll / 10;
                      }
 
                     for (startIndex = 0; startIndex < leng; startIndex++)
@@ -479,8 +479,8 @@ public class MimiScrollViewManager : MonoBehaviour {
                      }
                      else
                      {
-                         remainIndex = (int)numAll % leng;
-                         numIndex = (int)numAll / 10;
+                         remainIndex = numAll % leng;
+                         numIndex = numAll / 10;
                      }
 
                     for (int a = 0; a < leng; a++)
@@ -715,14 +715,14 @@ public class MimiScrollViewManager : MonoBehaviour {
 
     private void AddNewObjToList(int fid, MimiItem item, float nheight)
     {
-        int midLeng = 0;
+        int itemCount = 0;
         if (itemList.Count == 0 || fid > int.Parse(itemList[0].name))
         {
             item.transform.localPosition = Vector3.zero;
 
-            midLeng = itemList.Count;
+            itemCount = itemList.Count;
 
-            for (int i = 0; i < midLeng; i++)
+            for (int i = 0; i < itemCount; i++)
             {
                 itemList[i].transform.localPosition -= new Vector3(0, nheight, 0);
             }
@@ -738,9 +738,9 @@ public class MimiScrollViewManager : MonoBehaviour {
                 {
                     item.transform.localPosition = itemList[i].transform.localPosition;
 
-                    midLeng = itemList.Count;
+                    itemCount = itemList.Count;
 
-                    for (int j = i; j < midLeng; j++)
+                    for (int j = i; j < itemCount; j++)
                     {
                         itemList[j].transform.localPosition -= new Vector3(0, nheight, 0);
                     }
@@ -855,9 +855,9 @@ public class MimiScrollViewManager : MonoBehaviour {
 
         CurrentIndex = index;
 
-        forcountn = itemList.Count;
+        forcount = itemList.Count;
 
-        for (int i = 0; i < forcountn; i++)
+        for (int i = 0; i < forcount; i++)
         {
             itemList[i].gameObject.SetActive(i < index - itemShowNum * 0.8f || i > index + itemShowNum * 0.8f ? 
                 false : true);
@@ -867,7 +867,7 @@ public class MimiScrollViewManager : MonoBehaviour {
 
     private int MimiContainerIdx = 0;
 
-    private int forcountn = 0;
+    private int forcount = 0;
 
 
     void OnDestroy()
@@ -886,8 +886,8 @@ public class MimiScrollViewManager : MonoBehaviour {
         maxValue -= moveHeight;
 
         //向上顶 向下移
-        int startIndex =itemList.Count;
-        for (int i = indexNum + 1; i < startIndex; i++)
+        int itemCount =itemList.Count;
+        for (int i = indexNum + 1; i < itemCount; i++)
         {
             itemList[i].transform.localPosition+=new Vector3(0,moveHeight,0);
         }
@@ -918,9 +918,9 @@ public class MimiScrollViewManager : MonoBehaviour {
 
         maxValue -= forHeight;
 
-        int startIndex = itemList.Count;
+        int itemCount = itemList.Count;
         //向前移
-        for (int i = indexNum + 1; i < startIndex; i++)
+        for (int i = indexNum + 1; i < itemCount; i++)
         {
             itemList[i].transform.localPosition += new Vector3(0, forHeight, 0);
         }
@@ -938,16 +938,16 @@ public class MimiScrollViewManager : MonoBehaviour {
     {
         ShowSupervise._Instance.ShowCenterLoading(MainManagerController.GetUICamera.transform);
 
-        HTTPRequest httpResp = new HTTPRequest(new System.Uri(MMUtils._MPath.ServerRoot + "downPullByUser"),
+        HTTPRequest httpRequest = new HTTPRequest(new System.Uri(MMUtils._MPath.ServerRoot + "downPullByUser"),
             HTTPMethods.Post, (req, resp) =>
             {
-                bool result = false;
+                bool isSuccess = false;
                 if(req.State == HTTPRequestStates.Finished && resp.IsSuccess)
                 {
-                    result = true;
+                    isSuccess = true;
                 }
 
-                if (result)
+                if (isSuccess)
                 {
                     List<object> dataList = Json.Deserialize(resp.DataAsText) as List<object>;
 
@@ -963,12 +963,12 @@ public class MimiScrollViewManager : MonoBehaviour {
                 ShowSupervise._Instance.CloseCenterLoading();
             });
 
-        httpResp.AddField("number", num);
-        httpResp.AddField("maxId", maxid);
-        httpResp.AddField("userId", userid);
-        httpResp.AddField("tokenId", User._User.Me.ID);
-        httpResp.AddField("token", User._User.Token);
-        httpResp.Send();
+        httpRequest.AddField("number", num);
+        httpRequest.AddField("maxId", maxid);
+        httpRequest.AddField("userId", userid);
+        httpRequest.AddField("tokenId", User._User.Me.ID);
+        httpRequest.AddField("token", User._User.Token);
+        httpRequest.Send();
     }
 
     /// <summary>
@@ -976,19 +976,19 @@ public class MimiScrollViewManager : MonoBehaviour {
     /// </summary>
     private  void GetUpPullByUser(string dynamicId, string num, string userid)
     {
-        HTTPRequest httpResp = new HTTPRequest(new System.Uri(MMUtils._MPath.ServerRoot + "upPullByUser"),
+        HTTPRequest httpRequest = new HTTPRequest(new System.Uri(MMUtils._MPath.ServerRoot + "upPullByUser"),
             HTTPMethods.Post, (req, resp) =>
             {
-                bool result = false;
+                bool isSuccess = false;
                 if(req.State == HTTPRequestStates.Finished && resp.IsSuccess)
                 {
-                    result = true;
+                    isSuccess = true;
                 }
 
                 if (resp != null)
                     Debug.Log(resp.DataAsText);
 
-                if (result)
+                if (isSuccess)
                 {
                     List<object> dataList = Json.Deserialize(resp.DataAsText) as List<object>;
 
@@ -1003,12 +1003,12 @@ public class MimiScrollViewManager : MonoBehaviour {
 
             });
 
-        httpResp.AddField("dynamicId", dynamicId);
-        httpResp.AddField("number", num);
-        httpResp.AddField("userId", userid);
+        httpRequest.AddField("dynamicId", dynamicId);
+        httpRequest.AddField("number", num);
+        httpRequest.AddField("userId", userid);
 
-        httpResp.AddField("tokenId", User._User.Me.ID);
-        httpResp.AddField("token", User._User.Token);
-        httpResp.Send();
+        httpRequest.AddField("tokenId", User._User.Me.ID);
+        httpRequest.AddField("token", User._User.Token);
+        httpRequest.Send();
     }
 }

@@ -32,7 +32,7 @@ public class Remind : MonoBehaviour
     public ScrollviewSupervise _ScrollviewSuperviseCtrl;//拖动列表控制
     private bool IsFindResult = false;
     float ItemHeight = 180;
-    private bool FromdDB = false;
+    private bool FromDB = false;
     public bool IsRecordLastData = false;
 
     private void OnEnable()
@@ -50,12 +50,12 @@ public class Remind : MonoBehaviour
         {
             FindFriendsInput.value = string.Empty;
         }
-        int t = 0;
+        int row = 0;
         foreach (var item in friendsList)
         {
             item.gameObject.SetActive(true);
-            item.transform.localPosition = new Vector3(0, -t * ItemHeight, 0);
-            t++;
+            item.transform.localPosition = new Vector3(0, -row * ItemHeight, 0);
+            row++;
         }
         findList.Clear();
         IsFindResult = false;
@@ -147,7 +147,7 @@ public class Remind : MonoBehaviour
         {
             IsSucceed = true;
         }
-        FromdDB = !IsSucceed;
+        FromDB = !IsSucceed;
         try
         {
             if (!IsSucceed)
@@ -156,7 +156,7 @@ public class Remind : MonoBehaviour
             }
             else
             {
-                Dictionary<string, object> temp;
+                Dictionary<string, object> friendDict;
                 var items = Json.Deserialize(resp.DataAsText) as List<object>;
                 if (GetNew)
                 {
@@ -168,9 +168,9 @@ public class Remind : MonoBehaviour
                 }
                 for (int i = 0; i < items.Count; i++)
                 {
-                    temp = items[i] as Dictionary<string, object>;
-                    temp.Add("isFollow", 1);
-                    CreateFriendsItem(temp);
+                    friendDict = items[i] as Dictionary<string, object>;
+                    friendDict.Add("isFollow", 1);
+                    CreateFriendsItem(friendDict);
                 }
                 
             }
@@ -191,19 +191,19 @@ public class Remind : MonoBehaviour
     void CreateFriendsItem(Dictionary<string, object> friendsObj)
     {
         GameObject friendsItem = null;
-        int num = friendsList.Count;
-        int extraObj = Parent.childCount - num; extraObj = extraObj < 0 ? 0 : extraObj;
+        int itemCount = friendsList.Count;
+        int extraObj = Parent.childCount - itemCount; extraObj = extraObj < 0 ? 0 : extraObj;
         if (extraObj>0)
         {
-            friendsItem = Parent.GetChild(num).gameObject;
+            friendsItem = Parent.GetChild(itemCount).gameObject;
         }
         else
         {
         friendsItem = Instantiate(Resources.Load("Prefabs/RemindFriendsItem")) 
             as GameObject;
-        foreach (var gt in friendsItem.GetComponentsInChildren<Transform>())
+        foreach (var child in friendsItem.GetComponentsInChildren<Transform>())
         {
-            gt.gameObject.layer = Parent.gameObject.layer;
+            child.gameObject.layer = Parent.gameObject.layer;
         }
         EventDelegate.Set(friendsItem.GetComponent<RemindFriendsItem>()._SelectedToggle.onChange,OnRemindFriendsSelected);
         }
@@ -213,7 +213,7 @@ public class Remind : MonoBehaviour
         friendsItem.transform.localPosition = new Vector3(0, -friendsList.Count * ItemHeight, 0);
         friendsList.Add(friendsItem.GetComponent<RemindFriendsItem>());
         friendsItem.name = friendsObj["id"].ToString();
-        friendsItem.GetComponent<RemindFriendsItem>().FillData(friendsObj, FromdDB);
+        friendsItem.GetComponent<RemindFriendsItem>().FillData(friendsObj, FromDB);
     }
 
     private void OnRemindFriendsSelected()
@@ -250,32 +250,32 @@ public class Remind : MonoBehaviour
     /// </summary>
     public void OnFindFriendInputSubmit()
     {
-        int TempNum = 0;
+        int row = 0;
         if (string.IsNullOrEmpty(FindFriendsInput.value.Trim()))
         {
-            foreach (var difriend in friendsList)
+            foreach (var friendItem in friendsList)
             {
-                difriend.gameObject.SetActive(true);
-                difriend.gameObject.transform.localPosition = new Vector3(0, -TempNum * ItemHeight, 0);
-                TempNum++;
+                friendItem.gameObject.SetActive(true);
+                friendItem.gameObject.transform.localPosition = new Vector3(0, -row * ItemHeight, 0);
+                row++;
             }
             findList.Clear();
             IsFindResult = false;
         }
         else
         {
-            foreach (var difriend in friendsList)
+            foreach (var friendItem in friendsList)
             {
-                if (difriend._NickName.text.Contains(FindFriendsInput.value) || difriend._NickName.text.Contains(FindFriendsInput.value))
+                if (friendItem._NickName.text.Contains(FindFriendsInput.value) || friendItem._NickName.text.Contains(FindFriendsInput.value))
                 {
-                    difriend.gameObject.SetActive(true);
-                    difriend.transform.localPosition = new Vector3(0, -TempNum * ItemHeight, 0);
-                    TempNum++;
-                    findList.Add(difriend);
+                    friendItem.gameObject.SetActive(true);
+                    friendItem.transform.localPosition = new Vector3(0, -row * ItemHeight, 0);
+                    row++;
+                    findList.Add(friendItem);
                 }
                 else
                 {
-                    difriend.gameObject.SetActive(false);
+                    friendItem.gameObject.SetActive(false);
                 }
             }
             IsFindResult = true;
